@@ -1,0 +1,193 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Windows.Forms;
+
+namespace QUALANIX
+{
+	/// <summary>
+	/// Summary description for WCheckColumnsReport.
+	/// </summary>
+	public class WCheckColumnsReport : GDataQualityReport
+	{
+		public WCheckColumnsReport():base()
+		{
+			InitializeComponent();
+			this.helpPage = Help.Data_Mapping_Quick_Check;
+			this.DefaultFilename = "qi_column_mapping";
+		}
+
+		// Shows the unassigned columns
+		protected override void ShowReport()
+		{
+			SqlCommand comm;
+			SqlDataReader dr = null;
+
+			try{
+				// Get variables from stage database to extract other data from
+				SqlConnection conn = new SqlConnection(QUALANIX.@global.ExtractStringFromSS (QUALANIX.@global.dbSecureConnString));
+				conn.Open();
+				
+				// These are tab stops for the two-column summary lines that follow.
+				ReportBox.SelectionTabs = (new int[] {5, 300}) ;
+				Section("Summary of Variables");
+				PageCaption("This report summarizes the Data Mapping between the input file and the QI Dataset that you assigned on the previous screen. Certain variables are required to continue with the data analysis. See the Host User Guide for more detailed information.               \n\nValues for Present on Admission (POA) will be automatically mapped as follows:", 500);
+				PageCaptionDetail("     ‘Y’ or ‘W’ map to ‘1’ (Present);\t\t\t\t\t\t\t\t\t\n     ‘N’, ‘U’,  ‘E’, ,‘1’, ‘0’ or blank value map to ‘0’ (Not Present);\t", 200);
+				PageCaption("See the QUALANIX QI Software Documentation for details.\n", 100);
+				
+				// Number Values
+				int numTTbls = 0;
+				int numTTblsMatch = 0;
+				int numTTblsNotMatch =0;
+				int numTReq = 0;
+				int numTNReq = 0;
+				
+				// Count total number of variables in stage file.
+				comm = new SqlCommand("SELECT COUNT(*) FROM stage_columns" , conn);
+				// COUNT(*) returns an int, so the cast succeeds. A value larger than int would
+				// need a different cast.
+				numTTbls = (int) comm.ExecuteScalar();
+				
+				// Count total number of variables used from stage() file
+				comm = new SqlCommand(
+					"SELECT COUNT(*) FROM stage_columns WHERE target_column IS NOT NULL" , conn);
+				numTTblsMatch = (int) comm.ExecuteScalar();
+				
+				// Count total number of columns that are excluded from process
+				numTTblsNotMatch = numTTbls - numTTblsMatch;
+				
+				// Count number required that were not found.
+				String cmdptr = "SELECT COUNT(*) FROM dataset_columns dc WHERE NOT EXISTS(SELECT * FROM stage_columns sc " + 
+					" WHERE sc.target_column = dc.target_column) ";
+				if (@global.CurrentMapping.Use3MGrouper)
+				{
+					cmdptr += " AND aprdrg_required = 'Y'";
+				}
+				else
+				{
+					cmdptr += " AND is_required = 'Y'";
+				}
+				comm = new SqlCommand(cmdptr, conn);
+  				numTReq = (int) comm.ExecuteScalar();
+				
+				// Count number not required that were not found
+				String cmd = "SELECT COUNT(*) FROM dataset_columns dc " +
+					"WHERE dc.warning_msg IS NOT NULL AND dc.warning_msg <> '' " +
+					" AND NOT EXISTS(SELECT * FROM stage_columns sc " + 
+					" WHERE sc.target_column = dc.target_column) " + 
+					" AND dc.source <> 'CALCULATED'";
+
+				comm = new SqlCommand(cmd, conn);
+				numTNReq = (int) comm.ExecuteScalar();
+				
+				// Outputs to Report
+					Data("\tVariables in Input File:\t" + numTTbls + "\n");
+					Data("\tInput Variables Mapped to QI Variables:\t" + numTTblsMatch + "\n");
+					Data("\tUnused Input Variables:\t" + numTTblsNotMatch + "\n");
+				
+					// Any unmapped required variable is shown as an error line rather than plain
+					// data.
+					if (numTReq > 0) {
+						Err("\tUnmapped Required QI Variables:\t" + numTReq + "\n");
+					} else {
+					Data("\tUnmapped Required QI Variables:\t0\n");
+					}
+					Data("\tUnmapped QI Variable Warnings:\t" + numTNReq + "\n");
+
+// Detailed Lists
+				
+				bool qi_err = false;
+				ReportBox.SelectionTabs = (new int[] {5, 220, 350}) ;
+				
+				this.Section("\nVariables");
+				this.Bold("QI Variable\tInput Variable(column #)\n");
+				
+				// The column indexes commented here are the ones the reader loop below relies on.
+				cmd = "SELECT  " + 				// Columns
+					"ds.target_column, " +		// 0
+					"ds.is_required, " +		//1
+					"sc.column_heading, " + 	//2
+					"sc.column_number,  " +		// 3
+					"ds.target_type, " +		// 4
+					"ds.warning_msg " +			//5
+					"FROM dataset_columns ds " + 
+					"LEFT OUTER JOIN stage_columns sc " +
+					" ON sc.target_column = ds.target_column " +
+					"WHERE source <> 'CALCULATED' " +
+					"ORDER BY ds.sort_order";
+				
+				comm = new SqlCommand(cmd, conn);
+				dr = comm.ExecuteReader();
+				string targetCol;
+				string required;
+				string outData;
+				while (dr.Read())
+				{
+					targetCol = (string)dr[0];
+					// The cast throws if is_required is null, because DBNull cannot be cast to
+					// string.
+					required = (string)dr[1];
+					outData = "\t" + targetCol + "\t";
+
+					// No stage column is joined to this variable, so it is unmapped.
+					if (dr.IsDBNull(2) && dr.IsDBNull(3))
+					{
+						
+						if(required.Equals("Y"))
+						{
+							Err(outData + "No Input Variable\tNo analysis can be performed\n");
+							qi_err = true;
+						}
+						else
+						{
+							if(!dr.IsDBNull(5))
+								Warn(outData + "No Input Variable\t" + dr.GetString(5) + "\n");
+							else
+								Warn(outData + "No Input Variable\n");
+						}
+					}
+					else	//Not NULL
+					{
+						Data(outData + dr[2] + " (" + dr[3] + ")\n");
+					}		
+				}		
+				dr.Close();
+				// Next stays disabled until every required variable is mapped. The user has to go
+				// back to the mapping screen to fix this.
+				if (qi_err == true)
+				{
+					this.Buttons.DisableNext("The QI Wizard cannot continue until all the required QI variables have an input variable assigned.\n\n" 
+						+ "Please click Back and correct the errors " 
+						+ " in the Data Mapper screen.");
+				}
+				// The connection is only closed on success. After a SqlException it is left open.
+				if (conn != null && conn.State == ConnectionState.Open) {
+					conn.Close();
+				}
+			}			
+			catch(System.Data.SqlClient.SqlException sqlEx)
+			{
+				// Only SqlException is caught here. Any other exception leaves this method.
+				QUALANIX.@global.Logger.ShowError(sqlEx);   
+			}
+		}
+	
+			
+		#region Windows Form Designer generated code
+		private void InitializeComponent () {
+			this.ReportBox.Name = "ReportBox";
+			this.WorkArea.DockPadding.All = 46;
+			this.WorkArea.Name = "WorkArea";
+			this.WorkArea.Size = new System.Drawing.Size(712, 554);
+			this.Buttons.Name = "Buttons";
+			this.ProgressPanel.Name = "ProgressPanel";
+			this.Banner.Name = "Banner";
+			this.Banner.Size = new System.Drawing.Size(1504, 46);
+			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+			this.ClientSize = new System.Drawing.Size(858, 632);
+			this.Name = "WCheckColumnsReport";
+			this.Text = "Data Mapping Quick Check";
+		}
+		#endregion
+	}
+}
