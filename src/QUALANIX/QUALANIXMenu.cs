@@ -175,7 +175,7 @@ namespace QUALANIX
             if (item == ImportData)
             {
                 // The wizard is shown by its constructor; the local is not used afterwards.
-                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.ImportWizard);
+                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.DataLoad);
             }
             else if(item == ExportData)
             {
@@ -183,15 +183,15 @@ namespace QUALANIX
             }
             else if (item == AreaReport)
             {
-                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.AreaReportWizard);
+                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.AreaReport);
             }
             else if (item == ProviderReport)
             {
-                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.ProviderReportWizard);
+                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.ProviderReport);
             }
             else if (item == WebReport)
             {
-                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.WebReportWizard);
+                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.WebReport);
             }
             else if (item == ViewReport)
             {

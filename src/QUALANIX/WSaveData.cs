@@ -9,7 +9,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Threading;
 
-using ZENVITRA.DataApplicationBlock;
+using CPHRE.DataApplicationBlock;
 
 namespace QUALANIX
 {

@@ -29,7 +29,7 @@ namespace QUALANIX
 			//
 			InitializeComponent();
 
-			helpPage = GWizardScreen.Help.Select_Input_File;
+			helpPage = Help.Select_Input_File;
 
 			// Set default screen values
 			if (global.options.SelectedInputFilename != null)

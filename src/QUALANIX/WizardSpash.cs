@@ -35,7 +35,7 @@ namespace QUALANIX
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-			helpPage = GWizardScreen.Help.Welcome_to_the_Quality_Indicators_Wizard;
+			helpPage = Help.Welcome_to_the_Quality_Indicators_Wizard;
 			// Set default screen values
 			this.Buttons.BackBtn.Visible = false;
 			// No Back button here because this is the first screen; Next reads "Begin >" instead.

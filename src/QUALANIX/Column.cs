@@ -1,0 +1,6 @@
+namespace QUALANIX
+{
+	public class Column
+	{
+	}
+}

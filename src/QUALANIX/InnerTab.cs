@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace QUALANIX
+{
+	public class InnerTab : TabPage
+	{
+	}
+}

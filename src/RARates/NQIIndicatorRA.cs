@@ -1,0 +1,6 @@
+namespace RARates
+{
+	internal class NQIIndicatorRA : QIRARates
+	{
+	}
+}
