@@ -107,6 +107,7 @@ namespace QUALANIX
                 if ( global.ExtractStringFromSS( global.dbSecureConnString ).Equals( originalConnStr ) )
                 {
                     this.Close();
+                    return;
                 }
             }
 
@@ -322,6 +323,15 @@ namespace QUALANIX
             return;
         }
         #endregion
+
+        /// <summary>
+        /// Called before the Data Load Report is shown from the menu: brings the shown file name
+        /// and loaded row count up to date with the options.
+        /// </summary>
+        public void LoadDataLoadReport()
+        {
+            ShowCurrentFile();
+        }
 
         public void ShowCurrentFile()
         {

@@ -365,9 +365,11 @@ namespace QUALANIX
                             break;
                         case MaxLogFileSizeBytesParm:
                             MaxLogFileSizeBytes = intVal;
+                            if (intVal > 0) global.MaxLogFileSizeBytes = intVal;
                             break;
                         case ShowQueriesToLogParm:
                             ShowQueriesToLog = boolVal;
+                            debug.showEveryQuery = boolVal;
                             break;
 
 
