@@ -122,6 +122,13 @@ namespace QUALANIX {
                 Buttons.NextBtn.Enabled = true;
 
             }
+            catch (Exception e) {
+                // Runs on a worker thread, so a failure here (opening the connection, reading the
+                // query list, an empty list) closes the screen with an error instead of ending
+                // the program.
+                global.Logger.ShowError(e);
+                CloseWithError();
+            }
             finally {
                 // The risk-adjustment step closes and reopens the connection, so the state is
                 // checked before closing it here.
@@ -290,8 +297,7 @@ namespace QUALANIX {
                 global.Logger.Log("Collected a list of " + IndicatorQueries.Count + " indicator queries to run.");
 
                 // An empty list gives false, but Run ignores the return value. RunIndicatorFlags
-                // then reads element 0, and the exception that follows is caught without closing
-                // the form.
+                // then reads element 0, and Run closes the form with an error.
                 if (IndicatorQueries.Count == 0) {
                     return false;
                 }
@@ -308,8 +314,8 @@ namespace QUALANIX {
         /// <summary>
         /// Runs every query in order, reporting progress and timing per task. It stops early on
         /// Cancel or when the window closes. A SqlException on one query is counted and the loop
-        /// goes on. Any other exception ends the run, and the form closes only for a
-        /// risk-adjustment error or a timeout.
+        /// goes on. Any other exception ends the run and is logged; the form closes for a
+        /// risk-adjustment error, a timeout, or any error in batch mode.
         /// </summary>
         private void RunIndicatorFlags(SqlConnection conn) {
 
@@ -463,6 +469,7 @@ namespace QUALANIX {
                     catch (SqlException e) {
                         global.Logger.ShowError("SQL Error with rule # " + qq.ruleId + " (" + qq.module + qq.indicator_number + " " + qq.ShowClause + ") : " + e.Message);
                         numErrors ++;
+                        ExceptionCount ++;
                     }
 
                     // Update the progress
@@ -533,8 +540,8 @@ namespace QUALANIX {
 
                 if (global.BatchMode) {
                     DialogResult = DialogResult.OK;
-                    // In batch mode, Cancel reports failure; ExceptionCount is never changed in
-                    // this class.
+                    // In batch mode, Cancel reports failure; ExceptionCount counts the queries
+                    // that failed.
                     if (ExceptionCount > 0) {
                         DialogResult = DialogResult.Cancel;
                     }
@@ -549,6 +556,13 @@ namespace QUALANIX {
                 else if (RiskAdjError) {
                     global.Logger.ShowError(e);
                     CloseWithError();
+                }
+                else {
+                    // Logged; a batch run would otherwise wait on this screen for good.
+                    global.Logger.ShowError(e);
+                    if (global.BatchMode) {
+                        CloseWithError();
+                    }
                 }
 
  

@@ -93,12 +93,12 @@ namespace RARates
               " lka.age_cat_id as POPCAT,   " + // IQI uses age_cat.
               " lka.age_cat_id as AGECAT,  " +
               " sex as SEXCAT,    " +
-              " Case dm.payer     " +
+              " Case IsNull(dm.payer, 0)     " +
                   " when null Then 6     " +
                   " When 0 Then 6     " + 
                   " Else dm.payer " + 
               " End as PAYCAT,   " +
-              " Case dm.race     " +
+              " Case IsNull(dm.race, 0)     " +
                   " when null Then 6     " +
                   " When 0 Then 6     " + 
                   " Else dm.race " + 

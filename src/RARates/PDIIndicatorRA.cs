@@ -108,11 +108,11 @@ namespace RARates
             "IsNull(pdi1_risk_cat, 0) As GPPD01, IsNull(pdi2_risk_cat, 0) As GPPD02, IsNull(pdi8_risk_cat, 0) As GPPD08, " +
             "IsNull(pdi10_risk_cat, 0) As GPPD10, IsNull(pdi11_risk_cat, 0) As GPPD11, IsNull(pdi12_risk_cat, 0) As GPPD12, " +
             "IsNull(rachs_multiple, 0) As MULTIPL, " +
-            "Case dm.payer    " +
+            "Case IsNull(dm.payer, 0)    " +
             "    when null Then 6    " +
             "    When 0 Then 6    " +
             "    Else dm.payer End as PAYCAT,  " +
-            "Case dm.race    " +
+            "Case IsNull(dm.race, 0)    " +
             "    when null Then 6    " +
             "    When 0 Then 6    " +
             "    Else dm.race End as RACECAT,  " +

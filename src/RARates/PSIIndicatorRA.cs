@@ -152,17 +152,16 @@ namespace RARates
             HOSPID = "";
             KEY = "";
 
-            // A discharge with no age-category match still comes back because of the left join on
-            // lookup_age. POPCAT and AGECAT then come back null, and Int32.Parse of the empty
-            // string throws further down.
+            // A discharge with no age-category match is dropped by the join on lookup_age, as in
+            // the IQI and PDI modules, because POPCAT must parse as a number further down.
             query = "Select dm.row_number as [KEY], " +
                 " dm.HOSPID, " +
                 " lka.age_cat_id as POPCAT, " + "lka.age_cat_id as AGECAT, " +
                 " sex as SEXCAT, " +
-                " Case dm.payer when null Then 6 " + 
+                " Case IsNull(dm.payer, 0) when null Then 6 " + 
                 "    When 0 Then 6" +
                 "    Else dm.payer End as PAYCAT, " +
-                " Case dm.race when null Then 6" +
+                " Case IsNull(dm.race, 0) when null Then 6" +
                 "    when 0 Then 6 " +
                 "   Else dm.race End as RACECAT, ";
 
@@ -240,7 +239,7 @@ namespace RARates
                 " IsNull(rafx.BLDLOSS, 0) AS XBLDLOSS, " +
                 " IsNull(rafx.HTN_C, 0) AS XHTN_C "+
                 " From discharge_main dm " +
-                " Left Join lookup_age lka On dm.age = lka.age " +
+                " Join lookup_age lka On dm.age = lka.age " +
                 " Left Join ra_flags raf ON dm.row_number = raf.row_number " +
                 " Left Join ra_xflags rafx ON dm.row_number = rafx.row_number " +
                 " Where " + indicator + " is not null " +

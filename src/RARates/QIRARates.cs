@@ -229,6 +229,10 @@ namespace RARates
                 AARline = AARread.ReadLine();
                 lineNumber++;
             }
+            // One pair of readers is opened per discharge, so they are closed here rather than
+            // left to the garbage collector.
+            AAread.Close();
+            AARread.Close();
 
             string query = @" Select ind.id as indicator_id , ind.indicator_number, irt.intercept_term, irt.pop_rate, irt.intercept_term_wopoa, irt.pop_rate_wopoa 
                                      From indicators ind 
