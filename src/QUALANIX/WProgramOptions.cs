@@ -28,6 +28,7 @@ namespace QUALANIX
 		private NumericUpDown MaxRowsInReadabilityCheck;
 		private NumericUpDown MaxLogFileSizeBytes;
 		private CheckBox ShowQueriesToLog;
+		private TextBox LogFile;
 		private NumericUpDown MaxIndividualErrorsToLog;
 		private NumericUpDown MaxTotalErrorsToLog;
 		private NumericUpDown NumRowsBetweenLogMessages;
@@ -68,6 +69,7 @@ namespace QUALANIX
 			SetValue(MaxRowsInReadabilityCheck, o.MaxRowsInReadabilityCheck);
 			SetValue(MaxLogFileSizeBytes, o.MaxLogFileSizeBytes);
 			ShowQueriesToLog.Checked = o.ShowQueriesToLog;
+			LogFile.Text = global.LogFilename != null ? global.LogFilename : "";
 			SetValue(MaxIndividualErrorsToLog, o.MaxIndividualErrorsToLog);
 			SetValue(MaxTotalErrorsToLog, o.MaxTotalErrorsToLog);
 			SetValue(NumRowsBetweenLogMessages, o.NumRowsBetweenLogMessages);
@@ -221,6 +223,9 @@ namespace QUALANIX
 			// The log reads these two under their global names.
 			debug.showEveryQuery = o.ShowQueriesToLog;
 			global.MaxLogFileSizeBytes = o.MaxLogFileSizeBytes;
+			// A new session log file is opened and kept in the registry (LOG_FILE).
+			if (LogFile.Text.Trim() != (global.LogFilename != null ? global.LogFilename : ""))
+				global.Logger.ChangeLogFile(LogFile.Text.Trim());
 
 			// The save needs the names read from QI_OPTIONS, so it runs only once they have been
 			// read from a reachable database.
@@ -279,8 +284,8 @@ namespace QUALANIX
 		{
 			this.SuspendLayout();
 			this.WorkArea.AutoScroll = true;
-			this.WorkArea.Size = new Size(590, 680);
-			this.ClientSize = new Size(590, 760);
+			this.WorkArea.Size = new Size(590, 640);
+			this.ClientSize = new Size(590, 720);
 
 			Label title = new Label();
 			title.Text = "Program Options";
@@ -324,6 +329,8 @@ namespace QUALANIX
 			MaxRowsInReadabilityCheck = Number(int.MaxValue);
 			MaxLogFileSizeBytes = Number(int.MaxValue);
 			ShowQueriesToLog = new CheckBox();
+			LogFile = new TextBox();
+			LogFile.Size = new Size(290, 20);
 			MaxIndividualErrorsToLog = Number(int.MaxValue);
 			MaxTotalErrorsToLog = Number(int.MaxValue);
 			NumRowsBetweenLogMessages = Number(int.MaxValue);
@@ -344,6 +351,7 @@ namespace QUALANIX
 			AddRow("Short Query Timeout (seconds)", QueryShortTimeout);
 			AddRow("Max Log File Size (bytes)", MaxLogFileSizeBytes);
 			AddRow("Show Queries To User", ShowQueriesToLog);
+			AddRow("Session log file", LogFile);
 			AddHeading("Reports");
 			AddRow("Maximum number of Hospitals for selection", MaxHosptitalsCheck);
 			AddRow("Prediction Module Seed 1", Seed1);
