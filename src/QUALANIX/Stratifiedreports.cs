@@ -162,16 +162,6 @@ using System.Windows.Forms;
 			this.Close(); 
 		}
 		#endregion
-
-		/// <summary>
-		/// The wizard calls this when the screen loads; in batch mode the reports are saved to
-		/// the batch file and the screen closes itself.
-		/// </summary>
-		public override void KickOffRunThread(object obj, EventArgs pa)
-		{
-			if (@global.BatchMode)
-				BatchSaveFile();
-		}
 		#region CloseWithError 
 
 		/// <summary>
