@@ -469,7 +469,7 @@ namespace QUALANIX
 
 		public override void UpdateStatsDisplay(long rowCount)
 		{
-			if (global.CurrentMapping.FileType != FileType.Delimited)
+			if (global.CurrentMapping.FileType != FileType.CommaSeparatedText)
 			{
 				CountMinMax.Text = "-";
 				CountMostFreq.Text = "-";
