@@ -115,8 +115,16 @@ namespace QUALANIX
 					break;
 			};
 			// Next is enabled again after ProcessFile whatever its result, but stays disabled if
-			// the connection fails above.
-			this.ProcessFile(reader);
+			// the connection fails above. This runs on a worker thread, so an error is shown here
+			// instead of ending the program.
+			try
+			{
+				this.ProcessFile(reader);
+			}
+			catch (Exception e)
+			{
+				global.Logger.ShowError("Reading " + global.options.SelectedInputFilename, e);
+			}
 			this.SpinStop();
 			Buttons.NextBtn.Enabled = true;
 		} // Run()

@@ -189,7 +189,6 @@ namespace QUALANIX
             string msVersion = GetOfficeVersion();
             connectionString = "";
             System.IO.FileInfo fileInfo = new System.IO.FileInfo(global.options.SelectedInputFilename);
-            screen.PrepareToReadFile();
 
             if (msVersion == "2003")
             {

@@ -148,7 +148,6 @@ namespace QUALANIX
         {
             global.Logger.Log("Reading MS Access Table [" + mapping.AccessTableName + "]");
 
-            screen.PrepareToReadFile();
             System.IO.FileInfo fileInfo = new System.IO.FileInfo(global.options.SelectedInputFilename);
 
             // Pick Connection String 

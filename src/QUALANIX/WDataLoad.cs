@@ -542,6 +542,9 @@ namespace QUALANIX
                     RowsWithTooManyValues++;
                 }
             }
+            // A short row is padded with missing values, so every mapped column can be indexed.
+            if (vals.Length < columns.Length)
+                Array.Resize(ref vals, columns.Length);
 
 
             // icdver stays 0 unless both year and quarter parse.
@@ -1406,6 +1409,10 @@ namespace QUALANIX
             }
 
             global.Logger.LogDbSize(conn, "After Data Load");
+
+            // The grouper library is closed once the file is done.
+            if (grouper != null)
+                grouper.Close();
 
             // In batch mode the screen closes itself with the next-step result so the wizard
             // continues without user input.

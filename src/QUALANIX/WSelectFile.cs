@@ -195,11 +195,21 @@ namespace QUALANIX
 		}
 		#endregion
 
+		// Checked again on Next because the file may have been removed since Next was enabled;
+		// false keeps the user on this screen.
+		public override bool ValidateUserInput()
+		{
+			if (! ValidFile(Filename.Text))
+			{
+				System.Windows.Forms.MessageBox.Show("Selected input file does not exist");
+				return false;
+			}
+			return true;
+		}
+
 		public override void CompleteScreen()
 		{
-			// Checked again on completion because the file may have been removed since Next was
-			// enabled; returning early keeps the user on this screen and leaves the saved filename
-			// unchanged.
+			// A guard only: ValidateUserInput has already kept the user here if the file is gone.
 			if (! ValidFile(Filename.Text))
 			{
                 System.Windows.Forms.MessageBox.Show("Selected input file does not exist");

@@ -246,6 +246,20 @@ namespace QUALANIX
       }
     }
 
+    // Next only moves on when this is true: Excel and Access need a worksheet or table.
+    public override bool ValidateUserInput()
+    {
+      if ((MyFileType == FileType.Excel || MyFileType == FileType.MSAccess)
+        && (TableSelector.Items.Count == 0 || TableSelector.SelectedIndex < 0))
+      {
+        MessageBox.Show(MyFileType == FileType.Excel
+          ? "You do not have a worksheet selected for this Excel file."
+          : "You do not have a table selected for this Access file.");
+        return false;
+      }
+      return true;
+    }
+
     public override void CompleteScreen()
     {
       Mapping localMapping = null;
@@ -259,8 +273,9 @@ namespace QUALANIX
       else
       {
         localMapping = new Mapping();
-        localMapping.FileType = MyFileType;
       }
+      // The mapping describes the file being loaded, even when it was made for another type.
+      localMapping.FileType = MyFileType;
 
       // ....................................
       // slam in the values from the controls
@@ -273,8 +288,8 @@ namespace QUALANIX
           localMapping.firstRowIsColumnHeadings = this.FirstRowContainsNames.Checked;
           break;
         case FileType.Excel:
-          // Returning here skips base.CompleteScreen, so the wizard stays on this screen until a
-          // worksheet is chosen.
+          // ValidateUserInput keeps the wizard on this screen until a worksheet is chosen; this
+          // return only guards the mapping.
           if (TableSelector.Items.Count == 0 || TableSelector.SelectedIndex < 0)
           {
             MessageBox.Show("You do not have a worksheet selected for this Excel file.");
@@ -439,7 +454,7 @@ namespace QUALANIX
         }
 
         // The first entry is preselected so Excel and Access files have a table chosen by default;
-        // an empty list leaves no selection, which CompleteScreen rejects.
+        // an empty list leaves no selection, which ValidateUserInput rejects.
         if (TableSelector.Items.Count > 0)
           TableSelector.SelectedIndex = 0;
       }
