@@ -466,7 +466,7 @@ namespace QUALANIX
 				}
 
 				// Access the choice from the UI 
-                if (BirthWeightOptionChoice <= BirthWeightOptions.Length &&  BirthWeightOptionChoice > 0)
+                if (BirthWeightOptionChoice < BirthWeightOptions.Length &&  BirthWeightOptionChoice > 0)
 					bwoption = BirthWeightOptionChoice;
 
 				// the option is passed in at the Group() method:

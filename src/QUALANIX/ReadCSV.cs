@@ -76,7 +76,6 @@ namespace QUALANIX
 							{
 								screen.Spin();
 								screen.UpdateStatsDisplay(rowsRead);
-								screen.SetFileProgressKb(sr.BaseStream.Position / 1024);
 							}
 							screen.SetRecordsRead(rowsRead);
 						}

@@ -111,7 +111,7 @@ namespace QUALANIX
                 // the same command text runs for every column and value.
                 SqlParameter mcol = new SqlParameter("@col", SqlDbType.VarChar, 50);
                 SqlParameter target = new SqlParameter("@tg", SqlDbType.SmallInt, 4);
-                SqlParameter mval = new SqlParameter("@val", SqlDbType.VarChar, 30);
+                SqlParameter mval = new SqlParameter("@val", SqlDbType.VarChar, 100);
                
                 comm.Parameters.Add(mcol);
                 comm.Parameters.Add(target);

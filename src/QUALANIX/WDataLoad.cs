@@ -798,6 +798,7 @@ namespace QUALANIX
                                 vals[col.columnNumber - 1] = "0";
                                 break;
 
+                            case "0":
                             case " ":
                                 vals[col.columnNumber - 1] = "0";
                                 break;
