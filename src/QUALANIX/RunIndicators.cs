@@ -484,6 +484,9 @@ namespace QUALANIX {
                 displayElapsed.Add(Math.Round(finaldiff.TotalSeconds,2));
 
 
+                // Count the indicator tallies the Quick Report shows, now that the flags are set.
+                TallyIndicators(conn);
+
                 // Log the database size - as a reference
                 global.Logger.LogDbSize(conn, "After All Indicator Queries");
 
@@ -555,6 +558,43 @@ namespace QUALANIX {
             }
         }
 
+
+        /// <summary>
+        /// Fills indicators.total_numerator and total_denominator, which each new load clears: the
+        /// numerator counts the discharges flagged 1, the denominator every discharge with a flag
+        /// (NULL = not in the denominator). Area denominators are populations, not discharges, so
+        /// they stay NULL.
+        /// </summary>
+        private void TallyIndicators(SqlConnection conn) {
+            ArrayList ids = new ArrayList();
+            ArrayList colnames = new ArrayList();
+            try {
+                if (conn.State != ConnectionState.Open) {
+                    conn.Open();
+                }
+                SqlCommand cmd = new SqlCommand("SELECT cast(id as int), colname FROM indicators WHERE is_visible = 'Y'", conn);
+                SqlDataReader reader = cmd.ExecuteReader();
+                while (reader.Read()) {
+                    ids.Add(reader.GetInt32(0));
+                    colnames.Add(reader.GetString(1));
+                }
+                reader.Close();
+
+                for (int i = 0; i < ids.Count; i++) {
+                    cmd = new SqlCommand("UPDATE indicators SET total_numerator = ISNULL(t.num, 0), " +
+                        " total_denominator = CASE WHEN target = 'Provider' THEN t.den END " +
+                        " FROM (SELECT SUM(CAST(" + colnames[i] + " AS int)) num, COUNT(" + colnames[i] + ") den FROM discharge_main) t " +
+                        " WHERE id = @id", conn);
+                    cmd.CommandTimeout = global.options.QueryFlagTimeout;
+                    cmd.Parameters.AddWithValue("@id", ids[i]);
+                    cmd.ExecuteNonQuery();
+                }
+                global.Logger.Log("Counted the tallies of " + ids.Count + " indicators.");
+            }
+            catch (SqlException e) {
+                global.Logger.ShowError("Error counting indicator tallies: " + e.Message);
+            }
+        }
 
         private void RANotificationReceived(object sender, QINotificationEventArgs e) {
             showMessage(e.Status);
