@@ -370,9 +370,10 @@ namespace QUALANIX
 
 		/// <summary>
 		/// allStrats keeps SetupHeader's trailing ", " form. "Quarter, " means the single
-		/// stratifier is Quarter. In that case expected_rate on total rows is divided by 4 instead
-		/// of being clamped. Example: 0.08 becomes 0.02. Other columns are clamped to the range 0
-		/// to 1.
+		/// stratifier is Quarter. In that case expected_rate on area total rows is divided by 4
+		/// instead of being clamped. Example: 0.08 becomes 0.02. Other columns are clamped to the
+		/// range 0 to 1. Provider expected values are sums over discharges, so they need no
+		/// annualizing.
 		/// </summary>
 		protected void TruncateRate(SqlConnection conn, int reportId, string colname)
 		{
@@ -381,7 +382,7 @@ namespace QUALANIX
 
 			// Only rows with a positive expected_rate are divided. Zero and null rows are left
 			// alone.
-			if ((allStrats == "Quarter, ") && (colname == "expected_rate"))
+			if ((allStrats == "Quarter, ") && (colname == "expected_rate") && (@global.Target == Target.Area))
 			{
 				query = "UPDATE report_data SET " + colname + " = " + colname + "/4.0 " +
 					"WHERE report_id = " + reportId + " AND " + colname + " > 0 AND is_total_row = 'Y'";

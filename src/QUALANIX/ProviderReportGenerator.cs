@@ -202,7 +202,7 @@ namespace QUALANIX
 						" observed_numerator, observed_denominator, expected_numerator, expected_dse) " +
 						" SELECT " + reportId + ", " + indicator.quotedModule + ", " + indicator.indicatorNumber + ", 'N', " +
 						(haveStratifiers ? dischargeStrats + ", " : "") +
-						" SUM(CAST(" + flag + " AS int)), COUNT(*), " +
+						" COALESCE(SUM(CAST(" + flag + " AS int)), 0), COUNT(*), " +
 						(indicator.riskAdjustDischarge
 							? " COALESCE(SUM(" + rate + "), 0), COALESCE(SUM(" + rate + " * (1 - " + rate + ")), 0)"
 							: " 0, 0") +

@@ -559,6 +559,13 @@ namespace QUALANIX {
         }
 
 
+        private void RANotificationReceived(object sender, QINotificationEventArgs e) {
+            showMessage(e.Status);
+        }
+
+
+
+
         /// <summary>
         /// Fills indicators.total_numerator and total_denominator, which each new load clears: the
         /// numerator counts the discharges flagged 1, the denominator every discharge with a flag
@@ -595,13 +602,6 @@ namespace QUALANIX {
                 global.Logger.ShowError("Error counting indicator tallies: " + e.Message);
             }
         }
-
-        private void RANotificationReceived(object sender, QINotificationEventArgs e) {
-            showMessage(e.Status);
-        }
-
-
-
 
         private void ShowIndicatorList(IndicatorQuery qq) {
             // Columns match this: "Task\tIndicator\t#\tRule Type\tRows\tElapsed\n";

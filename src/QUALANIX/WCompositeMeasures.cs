@@ -67,6 +67,10 @@ namespace QUALANIX
 				@global.Logger.ShowQuery("getting composites", sqlCmd);
 				@global.Logger.ShowError(ex);
 			}
+			catch (Exception ex)
+			{
+				@global.Logger.ShowError(ex);
+			}
 			finally
 			{
 				if (conn != null && conn.State != ConnectionState.Closed)

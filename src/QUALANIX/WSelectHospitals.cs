@@ -95,6 +95,11 @@ namespace QUALANIX
 
 		public override bool ValidateUserInput()
 		{
+			if (HospitalList.Items.Count == 0)
+			{
+				MessageBox.Show("The hospital table is empty.  Load it from the Hospital Table window first.", "Select Hospitals");
+				return false;
+			}
 			if (HospitalList.CheckedItems.Count == 0)
 			{
 				MessageBox.Show("Please select at least one hospital.", "Select Hospitals");
