@@ -758,6 +758,7 @@ namespace QUALANIX
                 InsertOrUpdateBoolOption(conn, Options.ApplyCellSuppressionParm, ApplyCellSuppression);
                 InsertOrUpdateBoolOption(conn, CalculateConfidenceIntervalParm, CalculateConfidenceInterval);
                 InsertOrUpdateBoolOption(conn, UsePOARateCalcParm, UsePOARateCalc);
+                InsertOrUpdateBoolOption(conn, Options.CalculateTotalsParm, CalculateTotals);
 
 
                 InsertOrUpdateIntOption(conn, ConfidenceIntervalPercentParm, ConfidenceIntervalPercent);

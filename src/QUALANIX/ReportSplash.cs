@@ -55,6 +55,14 @@ namespace QUALANIX
 			global.options.SkipWizardReportWelcome = ! ShowOnStartup.Checked;
 		}
 
+		/// <summary>
+		/// When the skip option is set, this screen asks to advance on its own.
+		/// </summary>
+		public override bool DoScreenAutoNextResponse()
+		{
+			return (global.options.SkipWizardReportWelcome);
+		}
+
 
 
 

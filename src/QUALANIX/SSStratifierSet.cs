@@ -25,9 +25,6 @@ namespace QUALANIX
 			this.screen = screen;
 			BorderStyle = BorderStyle.FixedSingle;
 			BackColor = Color.WhiteSmoke;
-			AllowDrop = true;
-			DragEnter += new DragEventHandler(SetDragEnter);
-			DragDrop += new DragEventHandler(SetDragDrop);
 
 			hint = new Label();
 			hint.Text = title.Length > 0 ? title : "Drag stratifiers here";
@@ -35,6 +32,8 @@ namespace QUALANIX
 			hint.Location = new Point(SetMargin + WSelectStratifiers.StratWidth + SetMargin, SetMargin);
 			hint.Size = new Size(SetWidth - WSelectStratifiers.StratWidth - 3 * SetMargin, WSelectStratifiers.StratHeight);
 			hint.Parent = this;
+			AcceptDrops(hint);
+			AcceptDrops(this);
 			LayoutMembers();
 		}
 
@@ -49,6 +48,7 @@ namespace QUALANIX
 			SSStratifier s = new SSStratifier(name, 0, true, -1);
 			s.Set = this;
 			s.Parent = this;
+			AcceptDrops(s);
 			members.Add(s);
 			LayoutMembers();
 		}
@@ -87,6 +87,16 @@ namespace QUALANIX
 			if (members.Count == 0)
 				y += WSelectStratifiers.StratHeight + WSelectStratifiers.SpaceBetweenStratsInPanel;
 			Size = new Size(SetWidth, y - WSelectStratifiers.SpaceBetweenStratsInPanel + SetMargin);
+		}
+
+		/// <summary>
+		/// The set and everything on it take drops, so a stratifier can be dropped anywhere on the set.
+		/// </summary>
+		private void AcceptDrops(Control c)
+		{
+			c.AllowDrop = true;
+			c.DragEnter += new DragEventHandler(SetDragEnter);
+			c.DragDrop += new DragEventHandler(SetDragDrop);
 		}
 
 		private void SetDragEnter(object sender, DragEventArgs e)

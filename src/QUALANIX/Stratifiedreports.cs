@@ -109,6 +109,17 @@ using System.Windows.Forms;
 		#region BatchSaveFile 
 
 		/// <summary>
+		/// In batch mode the reports are written to the batch file as soon as the screen loads.
+		/// </summary>
+		public override void KickOffRunThread(object obj, EventArgs pa)
+		{
+			if (@global.BatchMode)
+			{
+				BatchSaveFile();
+			}
+		}
+
+		/// <summary>
 		/// Batch Save File allows users to export the reports pragmatically without having to navigate the UI.
 		/// Works almost identical to the SaveReport function.
 		/// </summary>
