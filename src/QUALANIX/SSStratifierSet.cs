@@ -51,6 +51,7 @@ namespace QUALANIX
 			AcceptDrops(s);
 			members.Add(s);
 			LayoutMembers();
+			screen.ArrangeSets();
 		}
 
 		/// <summary>
@@ -117,7 +118,6 @@ namespace QUALANIX
 				if (s.IsInAStratGroup())
 					s.Set.RemoveStrat(s);
 				AddStratifier(s.Text);
-				screen.ArrangeSets();
 			}
 			catch (Exception ex)
 			{

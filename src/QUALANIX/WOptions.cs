@@ -73,7 +73,8 @@ namespace QUALANIX
 				RatesPer.SelectedIndex = 0;
 			IndicatorsAsColumns.Checked = o.ShowIndicatorsAsColumns;
 			IndicatorNames.Checked = o.ShowIndicatorNames;
-			ReportTitle.Text = o.ReportTitle;
+			ReportTitle.Text = (o.ReportTitle.Length > 0) ? o.ReportTitle :
+				((@global.Target == Target.Area) ? "Area" : "Provider") + " Report";
 			TotalPopulation.Checked = o.UseTotalPopulation;
 			GeoNames.Checked = o.ShowGeoNames;
 		}
