@@ -5,6 +5,7 @@
 //   --db PATH       the SQLite file (default qualityindicators.db in the current folder)
 //   --init PATH     a T-SQL script run statement by statement when the db file does not exist yet
 //   --user NAME, --password TEXT   when given, a SQL login must name them
+//   --trace         writes each request received to standard error
 using System;
 using System.IO;
 using System.Net;
@@ -19,13 +20,16 @@ static class Program
     public static readonly object DbLock = new object();
     public static string DbPath = "qualityindicators.db";
     public static string User, Password;
+    public static bool Trace;
 
     static int Main(string[] args)
     {
         int port = 1433;
         string init = null;
-        for (int i = 0; i + 1 < args.Length; i += 2)
+        for (int i = 0; i < args.Length; i += 2)
         {
+            if (args[i] == "--trace") { Trace = true; i--; continue; }
+            if (i + 1 == args.Length) { Console.Error.WriteLine("setting " + args[i] + " needs a value"); return 2; }
             switch (args[i])
             {
                 case "--port": port = int.Parse(args[i + 1]); break;

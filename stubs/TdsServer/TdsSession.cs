@@ -38,13 +38,21 @@ sealed class TdsSession
             byte[] msg;
             while ((msg = ReadMessage(out type)) != null)
             {
+                if (Program.Trace && type != 0x01 && type != 0x03) Console.Error.WriteLine("request type 0x" + type.ToString("X2") + ", " + msg.Length + " bytes");
                 if (type == 0x12) Prelogin();
                 else if (type == 0x10) { if (!Login(msg)) break; }
                 else if (db == null) break;
                 else if (type == 0x01) Batch(msg);
                 else if (type == 0x03) Rpc(msg);
                 else if (type == 0x07) BulkLoad(msg);
-                else if (type == 0x06) { TdsBuf o = new TdsBuf(); Done(o, DONE, DONE_ATTN, 0, 0); Send(o); }
+                else if (type == 0x06)
+                {
+                    // The request before it has been answered in full; this acknowledges the attention.
+                    bulkTable = null;
+                    TdsBuf o = new TdsBuf();
+                    Done(o, DONE, DONE_ATTN, 0, 0);
+                    Send(o);
+                }
                 else
                 {
                     TdsBuf o = new TdsBuf();
@@ -246,6 +254,7 @@ sealed class TdsSession
     {
         int headers = BitConverter.ToInt32(msg, 0);
         string text = Encoding.Unicode.GetString(msg, headers, msg.Length - headers);
+        if (Program.Trace) Console.Error.WriteLine("batch: " + text);
         TdsBuf o = new TdsBuf();
         Match m;
         if ((m = BulkMeta.Match(text)).Success)
@@ -295,6 +304,13 @@ sealed class TdsSession
             }
             else
                 throw new NotSupportedException("procedure id " + procId + " is not supported");
+            if (Program.Trace)
+            {
+                StringBuilder sb = new StringBuilder("rpc " + (proc ?? procId.ToString()) + ": " + text);
+                foreach (KeyValuePair<string, object> p in pars)
+                    sb.Append(" ").Append(p.Key).Append("=").Append(p.Value is DBNull ? "NULL" : p.Value);
+                Console.Error.WriteLine(sb);
+            }
         }
         catch (Exception ex)
         {
@@ -415,6 +431,13 @@ sealed class TdsSession
             string decl = null;
             try { decl = rd.GetDataTypeName(i); } catch (Exception) { }
             ResultCol c = new ResultCol { Name = rd.GetName(i) };
+            // An expression has no declared type; the translation may name one as "alias::type".
+            int hint = c.Name.LastIndexOf("::", StringComparison.Ordinal);
+            if (hint >= 0)
+            {
+                decl = c.Name.Substring(hint + 2);
+                c.Name = c.Name.Substring(0, hint);
+            }
             c.Kind = ResultCol.KindOf(decl, out c.Len);
             cols.Add(c);
         }
@@ -553,10 +576,28 @@ sealed class TdsSession
             for (int i = 0; i < n; i++)
                 sql.Append(i == 0 ? "" : ", ").Append(Quote(cols[i].Name));
             sql.Append(") VALUES (");
-            for (int i = 0; i < n; i++)
-                sql.Append(i == 0 ? "@p" : ", @p").Append(i);
-            sql.Append(")");
             lock (Program.DbLock)
+            {
+                // As SqlBulkCopy does without KeepNulls, a NULL takes the column's default.
+                Dictionary<string, string> defaults = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                using (SqliteCommand cmd = db.CreateCommand())
+                {
+                    cmd.CommandText = "PRAGMA table_info(" + Quote(bulkTable) + ")";
+                    using (SqliteDataReader rd = cmd.ExecuteReader())
+                        while (rd.Read())
+                            if (!rd.IsDBNull(4))
+                                defaults[rd.GetString(1)] = rd.GetString(4);
+                }
+                for (int i = 0; i < n; i++)
+                {
+                    string dflt;
+                    sql.Append(i == 0 ? "" : ", ");
+                    if (defaults.TryGetValue(cols[i].Name, out dflt))
+                        sql.Append("COALESCE(@p" + i + ", " + dflt + ")");
+                    else
+                        sql.Append("@p" + i);
+                }
+                sql.Append(")");
                 using (SqliteTransaction tx = db.BeginTransaction())
                 using (SqliteCommand cmd = db.CreateCommand())
                 {
@@ -572,7 +613,9 @@ sealed class TdsSession
                     }
                     tx.Commit();
                 }
+            }
             count = rows.Count;
+            if (Program.Trace) Console.Error.WriteLine("bulk load: " + count + " rows into " + bulkTable);
             Done(o, DONE, DONE_COUNT, 0, count);
         }
         catch (Exception ex)
