@@ -43,7 +43,20 @@ static class Program
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
         if (init != null && !File.Exists(DbPath))
-            RunInit(init);
+        {
+            try
+            {
+                RunInit(init);
+            }
+            catch (Exception ex)
+            {
+                // no half-made database is left behind to be taken as made
+                SqliteConnection.ClearAllPools();
+                File.Delete(DbPath);
+                Console.Error.WriteLine("init: " + ex.Message);
+                return 1;
+            }
+        }
 
         TcpListener listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
