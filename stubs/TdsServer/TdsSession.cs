@@ -336,6 +336,7 @@ sealed class TdsSession
         int status = 0;
         try
         {
+            using (new System.Threading.Timer(_ => Watch(), null, 1000, 1000))
             foreach (string stmt in TSqlDialect.Translate(text))
             {
                 if (stmt.Trim().Length == 0)
@@ -366,6 +367,19 @@ sealed class TdsSession
         }
         else
             Done(o, DONE, status, 0, 0);
+    }
+
+    // Stops the running statement when the client has gone (Mono's client closes the connection
+    // when a command times out; it sends its attention only after the answer has come).
+    void Watch()
+    {
+        try
+        {
+            Socket so = client.Client;
+            if (so.Poll(0, SelectMode.SelectRead) && so.Available == 0)
+                SQLitePCL.raw.sqlite3_interrupt(db.Handle);
+        }
+        catch (Exception) { }
     }
 
     void RunStatement(TdsBuf o, string stmt, List<KeyValuePair<string, object>> pars, bool fmtOnly, bool rpc)
