@@ -821,7 +821,7 @@ CREATE TABLE dataset_columns (
 );
 
 INSERT INTO dataset_columns (target_column, database_column, database_table, database_num, target_type, description, is_required, aprdrg_required, aprdrg_available, expect_leading_0, paired_null_check, min_val, max_val, warn_on_decimals, source, set_nulls_to_zero, min_string_length, max_string_length, int_bytes, sort_order, warning_msg) VALUES
-    ('Key', 'key_id', 'discharge_main', NULL, 'STRING', 'Record key', 'N', 'N', 'Y', 'N', NULL, NULL, NULL, 'N', 'FILE', 'N', 1, 20, NULL, 1, NULL),
+    ('Key', 'KEY_ID', 'discharge_main', NULL, 'STRING', 'Record key', 'N', 'N', 'Y', 'N', NULL, NULL, NULL, 'N', 'FILE', 'N', 1, 20, NULL, 1, NULL),
     ('Hospital ID', 'hospid', 'discharge_main', NULL, 'STRING', 'Hospital identifier', 'N', 'N', 'Y', 'N', NULL, NULL, NULL, 'N', 'FILE', 'N', 1, 12, NULL, 2, NULL),
     ('Age', 'age', 'discharge_main', NULL, 'INTEGER', 'Age in years at admission', 'N', 'Y', 'Y', 'N', NULL, 0, 124, 'Y', 'FILE', 'N', NULL, NULL, 1, 3, NULL),
     ('Age in Days', 'ageday', 'discharge_main', NULL, 'INTEGER', 'Age in days (under one year)', 'N', 'Y', 'Y', 'N', NULL, 0, 365, 'Y', 'FILE', 'N', NULL, NULL, 2, 4, NULL),
@@ -1260,7 +1260,7 @@ CREATE TABLE dataset_column_statistics (
 -- those of the indicators defined above.
 CREATE TABLE discharge_main (
     row_number int NOT NULL,
-    key_id varchar(20) NULL,
+    KEY_ID varchar(20) NULL,
     hospid varchar(12) NULL,
     age int NULL,
     ageday int NULL,
