@@ -132,6 +132,19 @@ CREATE TABLE indicators (
     PRIMARY KEY (id)
 );
 
+-- Example indicators (numerator / denominator as set by the indicator_sql rules):
+--  1 IQI 30 Provider: died (disp 20) / age >= 18 with a procedure code 021...; transfers out (disp 2)
+--    excluded. Risk adjusted: logit = -2.944439 (rate 0.05) + 0.693147 female + 0.693147 age 65+
+--    + 1.098612 transfer in (rawork/IQI/QI50_IQI_30_*.csv).
+--  2 PSI 9 Provider: secondary diagnosis D62... not POA / age >= 18 with a procedure code 0...;
+--    principal D62... excluded. Risk adjusted: logit = -2.197225 (rate 0.1) + 0.810930 female
+--    + 0.693147 heart failure (rates 0.1, 0.2 female, 0.181818 CHF, 0.333333 both).
+--  3 PDI 3 Provider: secondary diagnosis T81... not POA / age < 18 with a procedure code 0...;
+--    newborn admissions (atype 4) excluded. Not risk adjusted.
+--  4 NQI 1 Provider: secondary diagnosis P36... not POA / age 0. Risk adjusted: logit =
+--    -4.595120 (rate 0.01) + 0.693147 female (rate 0.019802).
+--  5 PSI 21 Area: age >= 18 with principal diagnosis T81... / resident population (area_population).
+--    Expected rates from ra_base.
 INSERT INTO indicators (id, module, indicator_number, name, description, target, colname, summary_table, summarize_num, summarize_den, risk_adjust_discharge, risk_adjust_pop, is_composite, is_selected, is_visible, risk_adj_method, has_rates, age_min, age_max, female_only) VALUES
     (1, 'IQI', 30, 'Death after a heart procedure (example)', 'In-hospital deaths among adult discharges with a heart procedure (procedure code 021...). Written for this project.', 'Provider', 'IQI30', 'sum_provider_w_denominator', 'Y', 'Y', 'Y', 'N', 'N', 'Y', 'Y', 'mcmc', 'Y', 18, 120, 'N'),
     (2, 'PSI', 9, 'Bleeding anemia after surgery (example)', 'Adult surgical discharges with a secondary diagnosis D62... not present on admission. Written for this project.', 'Provider', 'PSI9', 'sum_provider_w_denominator', 'Y', 'Y', 'Y', 'N', 'N', 'Y', 'Y', 'mcmc', 'Y', 18, 120, 'N'),
@@ -148,11 +161,11 @@ CREATE TABLE indicator_tabs (
 );
 
 INSERT INTO indicator_tabs (level1, level2, module, indicator_number) VALUES
-    ('By Module', 'IQI', 'IQI', 30),
-    ('By Module', 'PSI', 'PSI', 9),
-    ('By Module', 'PDI', 'PDI', 3),
-    ('By Module', 'NQI', 'NQI', 1),
-    ('By Module', 'PSI', 'PSI', 21);
+    ('By Module', 'Inpatient Quality Indicators', 'IQI', 30),
+    ('By Module', 'Patient Safety Indicators', 'PSI', 9),
+    ('By Module', 'Pediatric Quality Indicators', 'PDI', 3),
+    ('By Module', 'Neonatal Quality Indicators', 'NQI', 1),
+    ('By Module', 'Patient Safety Indicators', 'PSI', 21);
 
 -- Composite measures (ids 1..4 = report_data_Provider.Composite1..4).
 CREATE TABLE composites (
