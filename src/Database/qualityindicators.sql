@@ -167,17 +167,31 @@ INSERT INTO indicator_tabs (level1, level2, module, indicator_number) VALUES
     ('By Module', 'Neonatal Quality Indicators', 'NQI', 1),
     ('By Module', 'Patient Safety Indicators', 'PSI', 21);
 
--- Composite measures (ids 1..4 = report_data_Provider.Composite1..4).
+-- Composite measures (ids 1..4 = report_data_Provider.Composite1..4); the score is the weighted
+-- mean of the smoothed rates of the indicators in composite_weights.
 CREATE TABLE composites (
     id int NOT NULL,
     short_name varchar(20) NOT NULL,
     name varchar(100) NOT NULL,
     module varchar(3) NOT NULL,
+    is_selected char(1) NULL,
     PRIMARY KEY (id)
 );
 
-INSERT INTO composites (id, short_name, name, module) VALUES
-    (1, 'PSI Comp', 'Patient safety composite (example)', 'PSI');
+INSERT INTO composites (id, short_name, name, module, is_selected) VALUES
+    (1, 'PSI Comp', 'Surgical safety composite (example)', 'PSI', 'Y');
+
+CREATE TABLE composite_weights (
+    composite_id int NOT NULL,
+    module varchar(3) NOT NULL,
+    indicator_number smallint NOT NULL,
+    weight float NOT NULL,
+    PRIMARY KEY (composite_id, module, indicator_number)
+);
+
+INSERT INTO composite_weights (composite_id, module, indicator_number, weight) VALUES
+    (1, 'PSI', 9, 0.5),
+    (1, 'IQI', 30, 0.5);
 
 -- Reference (population) rates and signal variances; the has_poa = N row is the one risk
 -- adjustment reads.
@@ -420,21 +434,6 @@ INSERT INTO indicator_sql (sort_order, task, module, indicator_number, clause_ty
     (300, 'Summaries', NULL, NULL, NULL, NULL, 'INSERT INTO sum_area_keys (id, pstco, age_cat, sex, race, race_text, year, dqtr, num_rows) SELECT MIN(row_number), pstco, age_cat, sex, race, '''', year, dqtr, COUNT(*) FROM discharge_main WHERE pstco IS NOT NULL AND year IS NOT NULL AND dqtr IS NOT NULL GROUP BY pstco, age_cat, sex, race, year, dqtr'),
     (301, 'Summaries', NULL, NULL, NULL, NULL, 'UPDATE discharge_main SET area_key_id = (SELECT ky.id FROM sum_area_keys ky WHERE ky.pstco = discharge_main.pstco AND ky.age_cat = discharge_main.age_cat AND ky.sex = discharge_main.sex AND ky.race = discharge_main.race AND ky.year = discharge_main.year AND ky.dqtr = discharge_main.dqtr)'),
     (302, 'Summaries', 'PSI', 21, NULL, NULL, 'INSERT INTO sum_area_numerator (stratifier_key_id, indicator_id, numerator) SELECT area_key_id, 5, COUNT(*) FROM discharge_main WHERE PSI21 = 1 AND area_key_id IS NOT NULL GROUP BY area_key_id'),
-    (310, 'Summaries', NULL, NULL, NULL, NULL, 'INSERT INTO sum_provider_keys (id, hospid, year, dqtr, age_cat, sex, race, payer, num_rows) SELECT MIN(row_number), hospid, year, dqtr, age_cat, sex, race, payer, COUNT(*) FROM discharge_main WHERE hospid IS NOT NULL AND year IS NOT NULL AND dqtr IS NOT NULL GROUP BY hospid, year, dqtr, age_cat, sex, race, payer'),
-    (311, 'Summaries', NULL, NULL, NULL, NULL, 'UPDATE discharge_main SET provider_key_id = (SELECT ky.id FROM sum_provider_keys ky WHERE ky.hospid = discharge_main.hospid AND ky.year = discharge_main.year AND ky.dqtr = discharge_main.dqtr AND ky.age_cat = discharge_main.age_cat AND ky.sex = discharge_main.sex AND ky.race = discharge_main.race AND ky.payer = discharge_main.payer)'),
-    (320, 'Summaries', 'IQI', 30, NULL, NULL, 'INSERT INTO sum_provider_w_denominator (stratifier_key_id, indicator_id, numerator, denominator, expected_numerator, expected_dse) SELECT dm.provider_key_id, 1, SUM(CASE WHEN dm.IQI30 = 1 THEN 1 ELSE 0 END), COUNT(*), SUM(de.rate), SUM(de.rate * (1 - de.rate)) FROM discharge_main dm LEFT OUTER JOIN discharge_expected de ON de.row_number = dm.row_number AND de.indicator_id = 1 WHERE dm.IQI30 IS NOT NULL AND dm.provider_key_id IS NOT NULL GROUP BY dm.provider_key_id'),
-    (321, 'Summaries', 'IQI', 30, NULL, NULL, 'INSERT INTO sum_provider_w_denom_wopoa (stratifier_key_id, indicator_id, numerator, denominator, expected_numerator, expected_dse) SELECT dm.provider_key_id, 1, SUM(CASE WHEN dm.IQI30 = 1 THEN 1 ELSE 0 END), COUNT(*), SUM(de.rate_wopoa), SUM(de.rate_wopoa * (1 - de.rate_wopoa)) FROM discharge_main dm LEFT OUTER JOIN discharge_expected de ON de.row_number = dm.row_number AND de.indicator_id = 1 WHERE dm.IQI30 IS NOT NULL AND dm.provider_key_id IS NOT NULL GROUP BY dm.provider_key_id'),
-    (322, 'Summaries', 'PSI', 9, NULL, NULL, 'INSERT INTO sum_provider_w_denominator (stratifier_key_id, indicator_id, numerator, denominator, expected_numerator, expected_dse) SELECT dm.provider_key_id, 2, SUM(CASE WHEN dm.PSI9 = 1 THEN 1 ELSE 0 END), COUNT(*), SUM(de.rate), SUM(de.rate * (1 - de.rate)) FROM discharge_main dm LEFT OUTER JOIN discharge_expected de ON de.row_number = dm.row_number AND de.indicator_id = 2 WHERE dm.PSI9 IS NOT NULL AND dm.provider_key_id IS NOT NULL GROUP BY dm.provider_key_id'),
-    (323, 'Summaries', 'PSI', 9, NULL, NULL, 'INSERT INTO sum_provider_w_denom_wopoa (stratifier_key_id, indicator_id, numerator, denominator, expected_numerator, expected_dse) SELECT dm.provider_key_id, 2, SUM(CASE WHEN dm.PSI9 = 1 THEN 1 ELSE 0 END), COUNT(*), SUM(de.rate_wopoa), SUM(de.rate_wopoa * (1 - de.rate_wopoa)) FROM discharge_main dm LEFT OUTER JOIN discharge_expected de ON de.row_number = dm.row_number AND de.indicator_id = 2 WHERE dm.PSI9 IS NOT NULL AND dm.provider_key_id IS NOT NULL GROUP BY dm.provider_key_id'),
-    (324, 'Summaries', 'PDI', 3, NULL, NULL, 'INSERT INTO sum_provider_w_denominator (stratifier_key_id, indicator_id, numerator, denominator, expected_numerator, expected_dse) SELECT dm.provider_key_id, 3, SUM(CASE WHEN dm.PDI3 = 1 THEN 1 ELSE 0 END), COUNT(*), SUM(de.rate), SUM(de.rate * (1 - de.rate)) FROM discharge_main dm LEFT OUTER JOIN discharge_expected de ON de.row_number = dm.row_number AND de.indicator_id = 3 WHERE dm.PDI3 IS NOT NULL AND dm.provider_key_id IS NOT NULL GROUP BY dm.provider_key_id'),
-    (325, 'Summaries', 'PDI', 3, NULL, NULL, 'INSERT INTO sum_provider_w_denom_wopoa (stratifier_key_id, indicator_id, numerator, denominator, expected_numerator, expected_dse) SELECT dm.provider_key_id, 3, SUM(CASE WHEN dm.PDI3 = 1 THEN 1 ELSE 0 END), COUNT(*), SUM(de.rate_wopoa), SUM(de.rate_wopoa * (1 - de.rate_wopoa)) FROM discharge_main dm LEFT OUTER JOIN discharge_expected de ON de.row_number = dm.row_number AND de.indicator_id = 3 WHERE dm.PDI3 IS NOT NULL AND dm.provider_key_id IS NOT NULL GROUP BY dm.provider_key_id'),
-    (326, 'Summaries', 'NQI', 1, NULL, NULL, 'INSERT INTO sum_provider_w_denominator (stratifier_key_id, indicator_id, numerator, denominator, expected_numerator, expected_dse) SELECT dm.provider_key_id, 4, SUM(CASE WHEN dm.NQI1 = 1 THEN 1 ELSE 0 END), COUNT(*), SUM(de.rate), SUM(de.rate * (1 - de.rate)) FROM discharge_main dm LEFT OUTER JOIN discharge_expected de ON de.row_number = dm.row_number AND de.indicator_id = 4 WHERE dm.NQI1 IS NOT NULL AND dm.provider_key_id IS NOT NULL GROUP BY dm.provider_key_id'),
-    (327, 'Summaries', 'NQI', 1, NULL, NULL, 'INSERT INTO sum_provider_w_denom_wopoa (stratifier_key_id, indicator_id, numerator, denominator, expected_numerator, expected_dse) SELECT dm.provider_key_id, 4, SUM(CASE WHEN dm.NQI1 = 1 THEN 1 ELSE 0 END), COUNT(*), SUM(de.rate_wopoa), SUM(de.rate_wopoa * (1 - de.rate_wopoa)) FROM discharge_main dm LEFT OUTER JOIN discharge_expected de ON de.row_number = dm.row_number AND de.indicator_id = 4 WHERE dm.NQI1 IS NOT NULL AND dm.provider_key_id IS NOT NULL GROUP BY dm.provider_key_id'),
-    (340, 'Summaries', 'IQI', 30, NULL, NULL, 'UPDATE indicators SET total_numerator = (SELECT COUNT(*) FROM discharge_main WHERE IQI30 = 1), total_denominator = (SELECT COUNT(*) FROM discharge_main WHERE IQI30 IS NOT NULL) WHERE id = 1'),
-    (341, 'Summaries', 'PSI', 9, NULL, NULL, 'UPDATE indicators SET total_numerator = (SELECT COUNT(*) FROM discharge_main WHERE PSI9 = 1), total_denominator = (SELECT COUNT(*) FROM discharge_main WHERE PSI9 IS NOT NULL) WHERE id = 2'),
-    (342, 'Summaries', 'PDI', 3, NULL, NULL, 'UPDATE indicators SET total_numerator = (SELECT COUNT(*) FROM discharge_main WHERE PDI3 = 1), total_denominator = (SELECT COUNT(*) FROM discharge_main WHERE PDI3 IS NOT NULL) WHERE id = 3'),
-    (343, 'Summaries', 'NQI', 1, NULL, NULL, 'UPDATE indicators SET total_numerator = (SELECT COUNT(*) FROM discharge_main WHERE NQI1 = 1), total_denominator = (SELECT COUNT(*) FROM discharge_main WHERE NQI1 IS NOT NULL) WHERE id = 4'),
-    (344, 'Summaries', 'PSI', 21, NULL, NULL, 'UPDATE indicators SET total_numerator = (SELECT COUNT(*) FROM discharge_main WHERE PSI21 = 1), total_denominator = (SELECT COUNT(*) FROM discharge_main WHERE PSI21 IS NOT NULL) WHERE id = 5'),
     (350, 'Summaries', NULL, NULL, NULL, NULL, 'INSERT INTO lookup_hospital (hospid, hospstco, name, num_discharges, user_edited, is_selected) SELECT DISTINCT dm.hospid, NULL, NULL, 0, ''N'', ''Y'' FROM discharge_main dm WHERE dm.hospid IS NOT NULL AND NOT EXISTS (SELECT * FROM lookup_hospital h WHERE h.hospid = dm.hospid)'),
     (351, 'Summaries', NULL, NULL, NULL, NULL, 'UPDATE lookup_hospital SET num_discharges = (SELECT COUNT(*) FROM discharge_main dm WHERE dm.hospid = lookup_hospital.hospid)');
 
@@ -624,29 +623,43 @@ INSERT INTO lookup_quarter (id, name) VALUES
     (3, '3'),
     (4, '4');
 
--- Report period (is_selected_area) and the census year used for each discharge year.
+-- Report periods (is_selected_area, is_selected_provider) and the census year of each discharge
+-- year. Area reports: 2022 only, since every selected year adds one year of population.
 CREATE TABLE lookup_year_quarter (
     year int NOT NULL,
     dqtr int NOT NULL,
     is_selected_area char(1) NULL,
+    is_selected_provider char(1) NULL,
     census_pop_year int NULL,
     population_multiplier float NULL,
     PRIMARY KEY (year, dqtr)
 );
 
-INSERT INTO lookup_year_quarter (year, dqtr, is_selected_area, census_pop_year, population_multiplier) VALUES
-    (2021, 1, 'N', 2020, 1.0),
-    (2021, 2, 'N', 2020, 1.0),
-    (2021, 3, 'N', 2020, 1.0),
-    (2021, 4, 'N', 2020, 1.0),
-    (2022, 1, 'Y', 2020, 1.0),
-    (2022, 2, 'Y', 2020, 1.0),
-    (2022, 3, 'Y', 2020, 1.0),
-    (2022, 4, 'Y', 2020, 1.0),
-    (2023, 1, 'N', 2020, 1.0),
-    (2023, 2, 'N', 2020, 1.0),
-    (2023, 3, 'N', 2020, 1.0),
-    (2023, 4, 'N', 2020, 1.0);
+INSERT INTO lookup_year_quarter (year, dqtr, is_selected_area, is_selected_provider, census_pop_year, population_multiplier) VALUES
+    (2019, 1, 'N', 'Y', 2020, 1.0),
+    (2019, 2, 'N', 'Y', 2020, 1.0),
+    (2019, 3, 'N', 'Y', 2020, 1.0),
+    (2019, 4, 'N', 'Y', 2020, 1.0),
+    (2020, 1, 'N', 'Y', 2020, 1.0),
+    (2020, 2, 'N', 'Y', 2020, 1.0),
+    (2020, 3, 'N', 'Y', 2020, 1.0),
+    (2020, 4, 'N', 'Y', 2020, 1.0),
+    (2021, 1, 'N', 'Y', 2020, 1.0),
+    (2021, 2, 'N', 'Y', 2020, 1.0),
+    (2021, 3, 'N', 'Y', 2020, 1.0),
+    (2021, 4, 'N', 'Y', 2020, 1.0),
+    (2022, 1, 'Y', 'Y', 2020, 1.0),
+    (2022, 2, 'Y', 'Y', 2020, 1.0),
+    (2022, 3, 'Y', 'Y', 2020, 1.0),
+    (2022, 4, 'Y', 'Y', 2020, 1.0),
+    (2023, 1, 'N', 'Y', 2020, 1.0),
+    (2023, 2, 'N', 'Y', 2020, 1.0),
+    (2023, 3, 'N', 'Y', 2020, 1.0),
+    (2023, 4, 'N', 'Y', 2020, 1.0),
+    (2024, 1, 'N', 'Y', 2020, 1.0),
+    (2024, 2, 'N', 'Y', 2020, 1.0),
+    (2024, 3, 'N', 'Y', 2020, 1.0),
+    (2024, 4, 'N', 'Y', 2020, 1.0);
 
 -- A few invented counties (state code 99).
 CREATE TABLE lookup_county (
@@ -1303,7 +1316,6 @@ CREATE TABLE discharge_main (
     no_poa bit NULL,
     age_cat tinyint NULL,
     area_key_id int NULL,
-    provider_key_id int NULL,
     agedaycat int NULL,
     bwhtcat int NULL,
     comorb_flag1 int NULL,
@@ -1550,7 +1562,7 @@ CREATE TABLE sample_discharges (
 );
 
 -- =====================================================================================
--- Summaries filled by the Summaries rules (after risk adjustment)
+-- Summaries (area ones filled by the Summaries rules, after risk adjustment)
 -- =====================================================================================
 CREATE TABLE sum_discharge_temp (
     row_number int NULL
@@ -1591,16 +1603,11 @@ CREATE TABLE sum_area_w_denominator (
     PRIMARY KEY (stratifier_key_id, indicator_id)
 );
 
--- One row per hospital, year, quarter, age category, sex, race and payer (id = lowest row_number).
+-- Provider summaries: emptied by each data load; the provider report reads discharge_main and
+-- discharge_expected itself, so no rule fills them.
 CREATE TABLE sum_provider_keys (
     id int NOT NULL,
     hospid varchar(12) NULL,
-    year int NULL,
-    dqtr int NULL,
-    age_cat int NULL,
-    sex int NULL,
-    race int NULL,
-    payer int NULL,
     num_rows int NULL,
     PRIMARY KEY (id)
 );
@@ -1612,8 +1619,7 @@ CREATE TABLE sum_provider_numerator (
     PRIMARY KEY (stratifier_key_id, indicator_id)
 );
 
--- Per provider key and indicator: numerator, denominator, expected numerator = sum of the
--- expected rates of the discharges (with POA), expected_dse = sum of rate * (1 - rate).
+-- Named by indicators.summary_table of the provider indicators (with POA rates).
 CREATE TABLE sum_provider_w_denominator (
     stratifier_key_id int NOT NULL,
     indicator_id tinyint NOT NULL,
@@ -1624,7 +1630,7 @@ CREATE TABLE sum_provider_w_denominator (
     PRIMARY KEY (stratifier_key_id, indicator_id)
 );
 
--- The same with the rates without POA.
+-- Summary table name used for mcmc indicators when POA rate calculation is off.
 CREATE TABLE sum_provider_w_denom_wopoa (
     stratifier_key_id int NOT NULL,
     indicator_id tinyint NOT NULL,
@@ -1673,9 +1679,9 @@ CREATE TABLE report_list (
     PRIMARY KEY (id)
 );
 
--- Report rows in display order: sort_order is numbered by the database on insert.
+-- Report rows; sort_order (display order) is numbered by the database on insert.
 CREATE TABLE report_data (
-    sort_order INTEGER,
+    sort_order int IDENTITY(1,1) NOT NULL,
     report_id int NOT NULL,
     module varchar(3) NULL,
     indicator_number smallint NULL,
@@ -1709,13 +1715,12 @@ CREATE TABLE report_data (
     observed_ci_low float NULL,
     observed_ci_high float NULL,
     risk_adj_ci_low float NULL,
-    risk_adj_ci_high float NULL,
-    PRIMARY KEY (sort_order)
+    risk_adj_ci_high float NULL
 );
 
 -- Report with one column set per Area indicator (colname_...).
 CREATE TABLE report_data_Area (
-    sort_order INTEGER,
+    sort_order int IDENTITY(1,1) NOT NULL,
     report_id int NOT NULL,
     is_total_row char(1) NULL,
     strat1 varchar(100) NULL,
@@ -1739,13 +1744,12 @@ CREATE TABLE report_data_Area (
     PSI21_risk_adjusted_rate float NULL,
     PSI21_smoothed_rate float NULL,
     PSI21_risk_adj_ci_low float NULL,
-    PSI21_risk_adj_ci_high float NULL,
-    PRIMARY KEY (sort_order)
+    PSI21_risk_adj_ci_high float NULL
 );
 
 -- Report with one column set per Provider indicator (colname_...) and the composites.
 CREATE TABLE report_data_Provider (
-    sort_order INTEGER,
+    sort_order int IDENTITY(1,1) NOT NULL,
     report_id int NOT NULL,
     is_total_row char(1) NULL,
     strat1 varchar(100) NULL,
@@ -1809,8 +1813,7 @@ CREATE TABLE report_data_Provider (
     NQI1_risk_adjusted_rate float NULL,
     NQI1_smoothed_rate float NULL,
     NQI1_risk_adj_ci_low float NULL,
-    NQI1_risk_adj_ci_high float NULL,
-    PRIMARY KEY (sort_order)
+    NQI1_risk_adj_ci_high float NULL
 );
 
 -- =====================================================================================
