@@ -17,6 +17,13 @@ static class TSqlDialect
 
     enum K { Word, Quoted, Str, Num, Param, Op }
 
+    // Declared column types of the database (table -> column -> type), read on a connection of
+    // its own, for the type hints of expression columns.
+    static string connectionString;
+    static Dictionary<string, Dictionary<string, string>> columnTypes;
+    static DateTime typesRead;
+    static readonly object typesLock = new object();
+
     class Tok
     {
         public K Kind;
@@ -48,6 +55,8 @@ static class TSqlDialect
     // Registers on a newly opened connection the functions and collations SQLite lacks.
     public static void Register(SqliteConnection conn)
     {
+        if (conn.DataSource != "" && conn.DataSource != ":memory:")
+            connectionString = conn.ConnectionString;
         conn.CreateCollation(Collation, (a, b) =>
             string.Compare(a.TrimEnd(' '), b.TrimEnd(' '), StringComparison.OrdinalIgnoreCase));
         conn.CreateFunction("square", (double? x) => x * x);
@@ -268,6 +277,8 @@ static class TSqlDialect
             return new[] { RewriteExec(s) };
         if (Is(s[0], "CREATE"))
             return RewriteCreate(s);
+        if (Is(s[0], "SELECT"))
+            TypeHints(s);
         return new[] { Text(s, 0, s.Count).Trim() };
     }
 
@@ -391,6 +402,117 @@ static class TSqlDialect
             return a > 0 && (Is(s[a], "TEXT") || CharTypes.Contains(Name(s[a])));
         }
         return StringFunctions.Contains(t.Text);
+    }
+
+    // An expression column has no declared type in SQLite; where SQL Server's type of it is known
+    // (ISNULL and COALESCE of columns take the column's type, CAST its target type) the column
+    // name carries it as "name::type", which the server puts in the result's metadata and drops
+    // from the name. ISNULL(bit_column, 0) so stays bit, COALESCE(smallint, smallint) smallint.
+    static void TypeHints(List<Tok> s)
+    {
+        int from = TopLevel(s, "FROM", 1), listEnd = from < 0 ? s.Count : from;
+        List<FromItem> items = null;
+        int a = Is(At(s, 1), "DISTINCT") || Is(At(s, 1), "ALL") ? 2 : 1;
+        while (a < listEnd)
+        {
+            int b = a, depth = 0;
+            for (; b < listEnd && !(depth == 0 && IsOp(s[b], ",")); b++)
+                depth += IsOp(s[b], "(") ? 1 : IsOp(s[b], ")") ? -1 : 0;
+            int exprEnd = b, alias = -1;
+            if (b - a >= 3 && Is(s[b - 2], "AS") && IsName(s[b - 1])) { alias = b - 1; exprEnd = b - 2; }
+            else if (b - a >= 2 && IsName(s[b - 1]) && IsOp(s[b - 2], ")")) { alias = b - 1; exprEnd = b - 1; }
+            string type = null;
+            if ((Is(s[a], "IFNULL") || Is(s[a], "COALESCE") || Is(s[a], "CAST")) && IsOp(At(s, a + 1), "(") && Match(s, a + 1) == exprEnd - 1)
+            {
+                if (Is(s[a], "CAST"))
+                {
+                    int t = CastType(s, a);
+                    if (t > 0 && !Is(s[t], "TEXT")) type = Text(s, t, exprEnd - 1).Trim();
+                }
+                else
+                {
+                    if (items == null)
+                    {
+                        int end = s.Count;
+                        foreach (string w in new[] { "WHERE", "GROUP", "ORDER", "HAVING", "LIMIT", "UNION" })
+                        {
+                            int k = from < 0 ? -1 : TopLevel(s, w, from + 1);
+                            if (k >= 0 && k < end) end = k;
+                        }
+                        items = from < 0 ? new List<FromItem>() : FromItems(s.GetRange(from + 1, end - from - 1));
+                    }
+                    // every argument a column of the same type (ISNULL: the first one decides)
+                    for (int x = a + 2, n = 0; x < exprEnd - 1; n++)
+                    {
+                        int y = x;
+                        while (y < exprEnd - 1 && !IsOp(s[y], ",")) y++;
+                        string t = y - x == 1 && IsName(s[x]) ? ColumnType(items, null, Name(s[x]))
+                            : y - x == 3 && IsName(s[x]) && IsOp(s[x + 1], ".") && IsName(s[x + 2]) ? ColumnType(items, Name(s[x]), Name(s[x + 2])) : null;
+                        if (n == 0) type = t;
+                        else if (Is(s[a], "COALESCE") && t != type) type = null;
+                        if (type == null || Is(s[a], "IFNULL")) break;
+                        x = y + 1;
+                    }
+                }
+            }
+            if (type != null && !type.Contains("]"))
+            {
+                if (alias < 0)
+                    s.Insert(exprEnd, new Tok(K.Quoted, "AS [::" + type + "]", " "));
+                else if (!Enumerable.Range(listEnd, s.Count - listEnd).Any(k => IsName(s[k]) && !IsOp(s[k - 1], ".") &&
+                    Name(s[k]).Equals(Name(s[alias]), StringComparison.OrdinalIgnoreCase)))
+                    s[alias] = new Tok(K.Quoted, "[" + Name(s[alias]) + "::" + type + "]", s[alias].Pre);
+                if (alias < 0) { b++; listEnd++; if (from >= 0) from++; }
+            }
+            a = b + 1;
+        }
+    }
+
+    // Declared type of a column named in a SELECT: [qualifier.]column, looked up in its FROM tables.
+    static string ColumnType(List<FromItem> items, string qualifier, string column)
+    {
+        foreach (FromItem it in items)
+        {
+            if (qualifier != null && !qualifier.Equals(it.HasAlias ? Unquote(it.Alias) : it.TableLast, StringComparison.OrdinalIgnoreCase))
+                continue;
+            string t = ColumnType(it.TableLast, column);
+            if (t != null || qualifier != null) return t;
+        }
+        return null;
+    }
+
+    static string ColumnType(string table, string column)
+    {
+        lock (typesLock)
+        {
+            Dictionary<string, string> cols;
+            if ((columnTypes == null || !columnTypes.ContainsKey(table)) && connectionString != null && DateTime.Now - typesRead > TimeSpan.FromSeconds(2))
+            {
+                // (re)read when a table is not known yet
+                typesRead = DateTime.Now;
+                var types = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
+                try
+                {
+                    using (var conn = new SqliteConnection(connectionString))
+                    using (var cmd = conn.CreateCommand())
+                    {
+                        conn.Open();
+                        cmd.CommandText = "SELECT m.name, p.name, p.type FROM sqlite_master m, pragma_table_info(m.name) p WHERE m.type = 'table'";
+                        using (var r = cmd.ExecuteReader())
+                            while (r.Read())
+                            {
+                                if (!types.TryGetValue(r.GetString(0), out cols))
+                                    types[r.GetString(0)] = cols = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                                cols[r.GetString(1)] = r.GetString(2);
+                            }
+                    }
+                    columnTypes = types;
+                }
+                catch (SqliteException) { }
+            }
+            string type;
+            return columnTypes != null && columnTypes.TryGetValue(table, out cols) && cols.TryGetValue(column, out type) && type != "" ? type : null;
+        }
     }
 
     class FromItem { public int Start, End; public bool HasAlias; public string Alias, Table, TableLast; }
