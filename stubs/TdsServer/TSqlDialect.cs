@@ -55,8 +55,13 @@ static class TSqlDialect
     // Registers on a newly opened connection the functions and collations SQLite lacks.
     public static void Register(SqliteConnection conn)
     {
-        if (conn.DataSource != "" && conn.DataSource != ":memory:")
-            connectionString = conn.ConnectionString;
+        lock (typesLock)
+            if (conn.DataSource != "" && conn.DataSource != ":memory:" && conn.ConnectionString != connectionString)
+            {
+                connectionString = conn.ConnectionString;
+                columnTypes = null;
+                typesRead = DateTime.MinValue;
+            }
         conn.CreateCollation(Collation, (a, b) =>
             string.Compare(a.TrimEnd(' '), b.TrimEnd(' '), StringComparison.OrdinalIgnoreCase));
         conn.CreateFunction("square", (double? x) => x * x);
