@@ -710,8 +710,8 @@ static class TSqlDialect
                     int after = ty + 1;
                     if (IsOp(At(s, after), "("))
                     {
-                        if (Is(At(s, after + 1), "MAX")) { s.RemoveRange(after, 3); end -= 3; close -= 3; }
-                        else after = Match(s, after) + 1;
+                        if (Is(At(s, after + 1), "MAX")) s[after + 1].Text = "2147483647";  // SQLite takes no (max)
+                        after = Match(s, after) + 1;
                     }
                     bool identity = false;
                     for (int k = after; k < end; k++)
