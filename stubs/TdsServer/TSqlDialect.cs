@@ -245,7 +245,7 @@ static class TSqlDialect
                 else if (cur.Count > 0 && t.Kind == K.Word && StatementStarts.Contains(t.Text))
                 {
                     Tok prev = cur[cur.Count - 1];
-                    flush = !Is(prev, "ON");
+                    flush = !Is(prev, "ON") && !Is(cur[0], "ALTER");
                     if (Is(t, "SELECT") && (Is(prev, "UNION") || Is(prev, "ALL") || Is(prev, "EXCEPT") || Is(prev, "INTERSECT") ||
                         Is(prev, "AS") || ((Is(cur[0], "INSERT") || Is(cur[0], "WITH")) && !sawQuery)))
                         flush = false;
