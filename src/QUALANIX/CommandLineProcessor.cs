@@ -115,11 +115,25 @@ namespace QUALANIX
 
 			if (reportFile != null)
 			{
-				// In batch mode the report screen saves itself to the file and closes.
+				// In batch mode the report screen saves itself to the file and closes; one that
+				// finished before it could be shown has closed (and been disposed) already.
 				WDataLoadReport report = new WDataLoadReport(reportFile);
 				report.CalledFromWizard = false;
-				report.ShowDialog(global.MainWindow);
-				global.Logger.Log("Data load report written to " + reportFile);
+				try
+				{
+					if (!report.IsDisposed)
+						report.ShowDialog(global.MainWindow);
+				}
+				catch (ObjectDisposedException)
+				{
+				}
+				if (File.Exists(reportFile))
+					global.Logger.Log("Data load report written to " + reportFile);
+				else
+				{
+					global.Logger.ShowError("The data load report was not written to " + reportFile);
+					ok = false;
+				}
 			}
 			return ok;
 		}
@@ -130,11 +144,19 @@ namespace QUALANIX
 		private bool BatchReport(int wizard, string outputFile, string title)
 		{
 			global.options.BatchFilename = outputFile;
-			if (title != null)
-				global.options.ReportTitle = title;
+			// Without a title the report is named as the Additional Options screen names it.
+			global.options.ReportTitle = title != null ? title
+				: ((wizard == Wizard.BatchAreaReport) ? "Area" : "Provider") + " Report";
 
 			new Wizard(global.MainWindow, wizard);
-			return !global.WizardErrorOccurred && !global.WizardCancelled;
+			if (global.WizardErrorOccurred || global.WizardCancelled)
+				return false;
+			if (!File.Exists(outputFile))
+			{
+				global.Logger.ShowError("No report was written to " + outputFile);
+				return false;
+			}
+			return true;
 		}
 	}
 }

@@ -60,7 +60,7 @@ namespace QUALANIX
 		/// </summary>
 		private bool RunOnOwnThread(MethodInvoker call)
 		{
-			if(!tb.InvokeRequired)
+			if(!tb.InvokeRequired || !tb.IsHandleCreated)
 				return false;
 			tb.Invoke(call);
 			return true;

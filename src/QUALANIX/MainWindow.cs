@@ -151,7 +151,9 @@ namespace QUALANIX
                 }
                 else
                 {
-                    this.ExitProgram();
+                    // Deferred until the Load handler has returned, so the window is not taken
+                    // down while it is still being shown.
+                    this.BeginInvoke( new MethodInvoker( this.ExitProgram ) );
                 }
             }
         }

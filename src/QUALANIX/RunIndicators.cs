@@ -620,6 +620,12 @@ namespace QUALANIX {
         private void ShowIndicatorList(IndicatorQuery qq) {
             // Columns match this: "Task\tIndicator\t#\tRule Type\tRows\tElapsed\n";
 
+            // Called from the worker thread; the list is changed on its own thread, since under
+            // Mono a rich text box changed from another thread breaks while it paints.
+            if (IndicatorList.InvokeRequired && IndicatorList.IsHandleCreated) {
+                IndicatorList.Invoke(new MethodInvoker(delegate { ShowIndicatorList(qq); }));
+                return;
+            }
             IndicatorList.SelectionTabs = DisplayQueryTableTabs;
             if (qq != null) {
                 string exe = null;
