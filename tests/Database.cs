@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using QUALANIX;
+using Xunit;
+
+namespace QUALANIX.Tests
+{
+    /// <summary>
+    /// Starts the database stand-in (stubs/TdsServer) on a free loopback port with a new database
+    /// made from the shipped script, and points the program's connection string at it with a SQL
+    /// login, as the Program Options dialog does. The program's session log is created too.
+    /// </summary>
+    public class Database : IDisposable
+    {
+        public static readonly string Root = FindRoot();
+        public readonly int Port;
+        public readonly string ConnectionString;
+        private readonly Process server;
+        private readonly string folder;
+
+        public Database()
+        {
+            folder = Path.Combine(Path.GetTempPath(), "qualanix-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            server = Process.Start(new ProcessStartInfo("dotnet",
+                "\"" + Path.Combine(Root, "stubs/TdsServer/bin/Debug/net10.0/TdsServer.dll") + "\" --port " + Port +
+                " --db \"" + Path.Combine(folder, "qualityindicators.db") + "\" --init \"" + Path.Combine(Root, "src/Database/qualityindicators.sql") + "\"")
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            string line = server.StandardOutput.ReadLine();
+            while (line != null && !line.StartsWith("listening"))
+                line = server.StandardOutput.ReadLine();
+            if (line == null || !line.StartsWith("listening"))
+                throw new InvalidOperationException("database stand-in did not start: " + server.StandardError.ReadToEnd());
+
+            ConnectionString = "Data Source=127.0.0.1," + Port + ";Initial Catalog=qualityindicators;User ID=qi;Password=qi;";
+            global.dbSecureConnString.Clear();
+            foreach (char c in ConnectionString)
+                global.dbSecureConnString.AppendChar(c);
+            if (global.Logger == null)
+                global.Logger = new LogWindow();
+        }
+
+        /// <summary>The text of the program's session log.</summary>
+        public static string LogText
+        {
+            get { return global.Logger.Controls.OfType<RichTextBox>().First().Text; }
+        }
+
+        public void Dispose()
+        {
+            if (!server.HasExited)
+                server.Kill();
+            server.WaitForExit();
+            Directory.Delete(folder, true);
+        }
+
+        private static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "QUALANIX.slnx")))
+                dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+    }
+
+    [CollectionDefinition("Database")]
+    public class DatabaseCollection : ICollectionFixture<Database> { }
+}
