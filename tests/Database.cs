@@ -1,10 +1,12 @@
 using System;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using QUALANIX;
 using Xunit;
 
@@ -42,12 +44,28 @@ namespace QUALANIX.Tests
             if (line == null || !line.StartsWith("listening"))
                 throw new InvalidOperationException("database stand-in did not start: " + server.StandardError.ReadToEnd());
 
-            ConnectionString = "Data Source=127.0.0.1," + Port + ";Initial Catalog=qualityindicators;User ID=qi;Password=qi;";
-            global.dbSecureConnString.Clear();
-            foreach (char c in ConnectionString)
-                global.dbSecureConnString.AppendChar(c);
+            // The connection that the Program Options dialog saves: server, database, SQL login.
+            RegistryKey key = Registry.CurrentUser.CreateSubKey(global.REGISTRY_KEY);
+            key.SetValue(global.SERVER_KEY, "127.0.0.1," + Port);
+            key.SetValue(global.DATABASE_KEY, "qualityindicators");
+            key.SetValue(global.AUTHTYPE_KEY, "1");
+            key.SetValue(global.USERNAME_KEY, "qi");
+            key.SetValue(global.PASSWORD_KEY, "qi");
+            key.Close();
+            WProgramOptions.GetDsnFromRegistry();
+            ConnectionString = global.ExtractStringFromSS(global.dbSecureConnString);
             if (global.Logger == null)
                 global.Logger = new LogWindow();
+        }
+
+        /// <summary>Runs SQL on the test database and returns the first value it reads.</summary>
+        public object Sql(string sql)
+        {
+            using (SqlConnection conn = new SqlConnection(ConnectionString))
+            {
+                conn.Open();
+                return new SqlCommand(sql, conn).ExecuteScalar();
+            }
         }
 
         /// <summary>The text of the program's session log.</summary>
