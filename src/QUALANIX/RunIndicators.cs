@@ -96,10 +96,12 @@ namespace QUALANIX {
 
             // The title warns the user not to close the window, since closing stops the flagging
             // partway through.
+            OnScreen(delegate {
             this.Text = WindowTitle + " - RUNNING, Gathering information (DO NOT CLOSE)";
 
             ShowOverall.Text = "Gathering information";
             ShowOverall.Update();
+            });
             SqlConnection flagConn = null;
 
             try
@@ -108,8 +110,10 @@ namespace QUALANIX {
 
                 flagConn.Open();
                 GetIndicatorFlagQueries(flagConn);
+                OnScreen(delegate {
                 Text = WindowTitle + " - RUNNING, Gathering information (DO NOT CLOSE)";
                 Buttons.NextBtn.Enabled = false;
+                });
                 if (!debug.skipIndicatorFlagging) {
                     RunIndicatorFlags(flagConn);
                 }
@@ -119,7 +123,9 @@ namespace QUALANIX {
                 if (DialogResult == Wizard.TimeoutError || DialogResult == Wizard.ErrorResult) {
                     return;
                 }
+                OnScreen(delegate {
                 Buttons.NextBtn.Enabled = true;
+                });
 
             }
             catch (Exception e) {
@@ -148,14 +154,30 @@ namespace QUALANIX {
         /// Update the Message labels to show that all is ok.
         /// </summary>
         public void showMessage (String msg) {
+            if (InvokeRequired) { Invoke(new MethodInvoker(delegate { showMessage(msg); })); return; }
             ShowOverall.Text = msg;
             ShowOverall.Update();
         }//end ShowMessage
 
         /// <summary>
+        /// Makes a change to the screen on the screen's own thread. Run works on a worker thread,
+        /// and Mono's Windows Forms paints a control changed from another thread at once, while the
+        /// screen's thread may be painting it too.
+        /// </summary>
+        private void OnScreen(MethodInvoker change) {
+            if (InvokeRequired) {
+                Invoke(change);
+            }
+            else {
+                change();
+            }
+        }
+
+        /// <summary>
         /// called to close with an error result
         /// </summary>
         public void CloseWithError() {
+            if (InvokeRequired) { Invoke(new MethodInvoker(CloseWithError)); return; }
             DialogResult = QUALANIX.Wizard.ErrorResult;
             Close();
 
@@ -165,6 +187,7 @@ namespace QUALANIX {
         /// called to close with a timeout error
         /// </summary>
         public void CloseWithTimeoutError() {
+            if (InvokeRequired) { Invoke(new MethodInvoker(CloseWithTimeoutError)); return; }
             DialogResult = QUALANIX.Wizard.TimeoutError;
             Close();
         }
@@ -363,7 +386,9 @@ namespace QUALANIX {
            
                 int numRun = 0;
 
+                OnScreen(delegate {
                 ShowIndicator.Text = "Running first query";
+                });
 
 
                 foreach (IndicatorQuery qq in IndicatorQueries) {
@@ -371,7 +396,9 @@ namespace QUALANIX {
                         global.Logger.Log("Stopping indicator flag process because the user pressed Cancel");
                         break;
                     }
+                    OnScreen(delegate {
                     ShowTask.Text = qq.task;
+                    });
                     // Check if the task (displayCategory) has changed
                     // if so, record the elapsed time and start a new timer
                     if (qq.task != displayCategory) {
@@ -388,8 +415,10 @@ namespace QUALANIX {
 
                
 
+                    OnScreen(delegate {
                     ShowIndicator.Text = qq.ShowIndicator;
                     ShowRule.Text = qq.ShowClause;
+                    });
                     
                     
                     SqlCommand cmd = new SqlCommand(qq.text,conn);
@@ -405,7 +434,9 @@ namespace QUALANIX {
                             conn.Close();
                             RiskAdj ra = new RiskAdj();
                             ra.QINotification += new QINotificationEventHandler(RANotificationReceived);
+                            OnScreen(delegate {
                             ShowRule.Text = string.Format("{0} {1}", qq.task, qq.clauseNum);
+                            });
                             try {
                                 ra.CalculateRiskAdjustments();
                             }
@@ -479,10 +510,12 @@ namespace QUALANIX {
                     }
                     // The label turns red at the first error only; later errors leave the colour
                     // as it is.
+                    OnScreen(delegate {
                     if (numErrors == 1) {
                         ShowOverall.ForeColor = Color.Red;
                     }
                     ShowOverall.Text = done;
+                    });
 
 
                 }//end foreach indicator query...
@@ -497,6 +530,7 @@ namespace QUALANIX {
                 // Log the database size - as a reference
                 global.Logger.LogDbSize(conn, "After All Indicator Queries");
 
+                OnScreen(delegate {
                 if (numErrors == 0) {
                     ShowOverall.Text = "All " + IndicatorQueries.Count + " queries completed";
                 }
@@ -509,6 +543,7 @@ namespace QUALANIX {
 
                     ShowOverall.ForeColor = Color.Red;
                 }
+                });
 
                 double totalElapsed = 0;
                 double displayElapsedHours = 0;
@@ -537,6 +572,7 @@ namespace QUALANIX {
                     + tnow.ToShortDateString() + " " 
                     + tnow.ToShortTimeString()
                     + "\n\n");
+                OnScreen(delegate {
                 ShowTask.Text = "-";
                 ShowIndicator.Text = "-";
                 ShowRule.Text = "";
@@ -550,6 +586,7 @@ namespace QUALANIX {
                     }
                     Close();
                 }
+                });
 
             }
             catch (Exception e) {
@@ -618,6 +655,7 @@ namespace QUALANIX {
         }
 
         private void ShowIndicatorList(IndicatorQuery qq) {
+            if (InvokeRequired) { Invoke(new MethodInvoker(delegate { ShowIndicatorList(qq); })); return; }
             // Columns match this: "Task\tIndicator\t#\tRule Type\tRows\tElapsed\n";
 
             IndicatorList.SelectionTabs = DisplayQueryTableTabs;

@@ -141,7 +141,12 @@ namespace QUALANIX
 			/// </summary>
 			public static string ProgramFiles = Path.GetDirectoryName(Application.ExecutablePath) + Path.DirectorySeparatorChar;
 			public static string UserAppDataFiles = Path.GetDirectoryName(Application.UserAppDataPath) + Path.DirectorySeparatorChar;
-			public static string CommonAppDataFiles = Path.GetDirectoryName(Application.CommonAppDataPath) + Path.DirectorySeparatorChar;
+			/// <summary>
+			/// Folder of the risk-adjustment files (rawork), which ship beside the program; the
+			/// registry value COMMONAPPDATA_DIR moves it. (Application.CommonAppDataPath is a folder
+			/// under /usr/share under Mono, which only root may create.)
+			/// </summary>
+			public static string CommonAppDataFiles = ProgramFiles;
 
 			/// <summary>
 			/// Default program files directory, if APR install directory is unspecified in the registry.

@@ -416,6 +416,8 @@ static class TSqlDialect
     static void TypeHints(List<Tok> s)
     {
         int from = TopLevel(s, "FROM", 1), listEnd = from < 0 ? s.Count : from;
+        // a column alias can be named again only in ORDER BY (a table alias "dm" is no reference to "DM")
+        int order = TopLevel(s, "ORDER", listEnd);
         List<FromItem> items = null;
         int a = Is(At(s, 1), "DISTINCT") || Is(At(s, 1), "ALL") ? 2 : 1;
         while (a < listEnd)
@@ -464,10 +466,10 @@ static class TSqlDialect
             {
                 if (alias < 0)
                     s.Insert(exprEnd, new Tok(K.Quoted, "AS [::" + type + "]", " "));
-                else if (!Enumerable.Range(listEnd, s.Count - listEnd).Any(k => IsName(s[k]) && !IsOp(s[k - 1], ".") &&
+                else if (order < 0 || !Enumerable.Range(order, s.Count - order).Any(k => IsName(s[k]) && !IsOp(s[k - 1], ".") && !IsOp(At(s, k + 1), ".") &&
                     Name(s[k]).Equals(Name(s[alias]), StringComparison.OrdinalIgnoreCase)))
                     s[alias] = new Tok(K.Quoted, "[" + Name(s[alias]) + "::" + type + "]", s[alias].Pre);
-                if (alias < 0) { b++; listEnd++; if (from >= 0) from++; }
+                if (alias < 0) { b++; listEnd++; if (from >= 0) from++; if (order >= 0) order++; }
             }
             a = b + 1;
         }
