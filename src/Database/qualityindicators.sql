@@ -145,12 +145,15 @@ CREATE TABLE indicators (
 --    -4.595120 (rate 0.01) + 0.693147 female (rate 0.019802).
 --  5 PSI 21 Area: age >= 18 with principal diagnosis T81... / resident population (area_population).
 --    Expected rates from ra_base.
+--  6 IQI 26 Area: age >= 45 with a procedure code 021... / resident population (area_population).
+--    Expected rates from ra_base.
 INSERT INTO indicators (id, module, indicator_number, name, description, target, colname, summary_table, summarize_num, summarize_den, risk_adjust_discharge, risk_adjust_pop, is_composite, is_selected, is_visible, risk_adj_method, has_rates, age_min, age_max, female_only) VALUES
     (1, 'IQI', 30, 'Death after a heart procedure (example)', 'In-hospital deaths among adult discharges with a heart procedure (procedure code 021...). Written for this project.', 'Provider', 'IQI30', 'sum_provider_w_denominator', 'Y', 'Y', 'Y', 'N', 'N', 'Y', 'Y', 'mcmc', 'Y', 18, 120, 'N'),
     (2, 'PSI', 9, 'Bleeding anemia after surgery (example)', 'Adult surgical discharges with a secondary diagnosis D62... not present on admission. Written for this project.', 'Provider', 'PSI9', 'sum_provider_w_denominator', 'Y', 'Y', 'Y', 'N', 'N', 'Y', 'Y', 'mcmc', 'Y', 18, 120, 'N'),
     (3, 'PDI', 3, 'Complication of care in children (example)', 'Surgical discharges under 18 with a secondary diagnosis T81... not present on admission. Written for this project.', 'Provider', 'PDI3', 'sum_provider_w_denominator', 'Y', 'Y', 'N', 'N', 'N', 'Y', 'Y', 'obsv', 'Y', 0, 17, 'N'),
     (4, 'NQI', 1, 'Newborn infection (example)', 'Discharges aged 0 with a secondary diagnosis P36... not present on admission. Written for this project.', 'Provider', 'NQI1', 'sum_provider_w_denominator', 'Y', 'Y', 'Y', 'N', 'N', 'Y', 'Y', 'mcmc', 'Y', 0, 0, 'N'),
-    (5, 'PSI', 21, 'Admissions for a complication of care (example)', 'Adult residents admitted with a principal diagnosis T81..., per resident population. Written for this project.', 'Area', 'PSI21', 'sum_area_numerator', 'Y', 'N', 'N', 'Y', 'N', 'Y', 'Y', 'pop', 'Y', 18, 120, 'N');
+    (5, 'PSI', 21, 'Admissions for a complication of care (example)', 'Adult residents admitted with a principal diagnosis T81..., per resident population. Written for this project.', 'Area', 'PSI21', 'sum_area_numerator', 'Y', 'N', 'N', 'Y', 'N', 'Y', 'Y', 'pop', 'Y', 18, 120, 'N'),
+    (6, 'IQI', 26, 'Heart bypass procedures (example)', 'Residents aged 45 and over with a heart procedure (procedure code 021...), per resident population. Written for this project.', 'Area', 'IQI26', 'sum_area_numerator', 'Y', 'N', 'N', 'Y', 'N', 'Y', 'Y', 'pop', 'Y', 45, 120, 'N');
 
 CREATE TABLE indicator_tabs (
     level1 varchar(50) NOT NULL,
@@ -165,7 +168,8 @@ INSERT INTO indicator_tabs (level1, level2, module, indicator_number) VALUES
     ('By Module', 'Patient Safety Indicators', 'PSI', 9),
     ('By Module', 'Pediatric Quality Indicators', 'PDI', 3),
     ('By Module', 'Neonatal Quality Indicators', 'NQI', 1),
-    ('By Module', 'Patient Safety Indicators', 'PSI', 21);
+    ('By Module', 'Patient Safety Indicators', 'PSI', 21),
+    ('By Module', 'Inpatient Quality Indicators', 'IQI', 26);
 
 -- Composite measures (ids 1..4 = report_data_Provider.Composite1..4); the score is the weighted
 -- mean of the smoothed rates of the indicators in composite_weights.
@@ -215,7 +219,8 @@ INSERT INTO indicator_rates (indicator_id, module, indicator_number, has_poa, ha
     (2, 'PSI', 9, 'N', 'X', 0.1, 0.0004, 0.1, 0.0004, 0.0, 0.0),
     (3, 'PDI', 3, 'N', 'X', 0.02, 0.0001, 0.02, 0.0001, 0.0, 0.0),
     (4, 'NQI', 1, 'N', 'X', 0.01, 5e-05, 0.01, 5e-05, 0.0, 0.0),
-    (5, 'PSI', 21, 'N', 'X', 0.001, 1e-06, 0.001, 1e-06, 0.0, 0.0);
+    (5, 'PSI', 21, 'N', 'X', 0.001, 1e-06, 0.001, 1e-06, 0.0, 0.0),
+    (6, 'IQI', 26, 'N', 'X', 0.002, 1e-06, 0.002, 1e-06, 0.0, 0.0);
 
 -- Which indicator_rates variant the reports use (one row).
 CREATE TABLE ra_parameters (
@@ -280,7 +285,7 @@ INSERT INTO ra_formats (module, indicator_number, format, key_value, ra_value) V
     ('NQI', 1, 'BWHTCAT', 'OTHER', 0);
 
 -- Area risk adjustment: logit of the expected rate per sex and age category.
--- -6.906755 = logit(0.001), -6.212606 = logit(0.002).
+-- -6.906755 = logit(0.001), -6.212606 = logit(0.002), -5.517453 = logit(0.004).
 CREATE TABLE ra_base (
     sex_cat int NOT NULL,
     age_cat int NOT NULL,
@@ -297,7 +302,11 @@ INSERT INTO ra_base (sex_cat, age_cat, indicator_id, total_coef) VALUES
     (2, 1, 5, -6.906755),
     (2, 2, 5, -6.906755),
     (2, 3, 5, -6.906755),
-    (2, 4, 5, -6.212606);
+    (2, 4, 5, -6.212606),
+    (1, 3, 6, -6.212606),
+    (1, 4, 6, -5.517453),
+    (2, 3, 6, -6.212606),
+    (2, 4, 6, -5.517453);
 
 -- Area risk adjustment by poverty category (option "Use POVCAT", off by default; empty).
 CREATE TABLE ra_area_povcat (
@@ -430,10 +439,12 @@ INSERT INTO indicator_sql (sort_order, task, module, indicator_number, clause_ty
     (131, 'Indicator Flags', 'NQI', 1, 'Numerator', NULL, 'UPDATE discharge_main SET NQI1 = 1 WHERE NQI1 = 0 AND EXISTS (SELECT * FROM discharge_diagnoses dx WHERE dx.row_number = discharge_main.row_number AND dx.num > 1 AND dx.code LIKE ''P36%'' AND (dx.poa IS NULL OR dx.poa <> ''Y''))'),
     (132, 'Indicator Flags', 'NQI', 1, 'Flag', 5, 'UPDATE discharge_main SET NQI1_pal = 1 WHERE NQI1 = 0 AND EXISTS (SELECT * FROM discharge_diagnoses dx WHERE dx.row_number = discharge_main.row_number AND dx.num > 1 AND dx.code LIKE ''P36%'' AND dx.poa = ''Y'')'),
     (140, 'Indicator Flags', 'PSI', 21, 'Numerator', NULL, 'UPDATE discharge_main SET PSI21 = 1 WHERE age >= 18 AND EXISTS (SELECT * FROM discharge_diagnoses dx WHERE dx.row_number = discharge_main.row_number AND dx.num = 1 AND dx.code LIKE ''T81%'')'),
+    (150, 'Indicator Flags', 'IQI', 26, 'Numerator', NULL, 'UPDATE discharge_main SET IQI26 = 1 WHERE age >= 45 AND EXISTS (SELECT * FROM discharge_procedures pr WHERE pr.row_number = discharge_main.row_number AND pr.code LIKE ''021%'')'),
     (200, 'Risk Adjustment', NULL, NULL, 'MCMC', NULL, 'Risk adjustment: RunIndicators runs RiskAdj.CalculateRiskAdjustments() here, this text is not executed'),
     (300, 'Summaries', NULL, NULL, NULL, NULL, 'INSERT INTO sum_area_keys (id, pstco, age_cat, sex, race, race_text, year, dqtr, num_rows) SELECT MIN(row_number), pstco, age_cat, sex, race, '''', year, dqtr, COUNT(*) FROM discharge_main WHERE pstco IS NOT NULL AND year IS NOT NULL AND dqtr IS NOT NULL GROUP BY pstco, age_cat, sex, race, year, dqtr'),
     (301, 'Summaries', NULL, NULL, NULL, NULL, 'UPDATE discharge_main SET area_key_id = (SELECT ky.id FROM sum_area_keys ky WHERE ky.pstco = discharge_main.pstco AND ky.age_cat = discharge_main.age_cat AND ky.sex = discharge_main.sex AND ky.race = discharge_main.race AND ky.year = discharge_main.year AND ky.dqtr = discharge_main.dqtr)'),
     (302, 'Summaries', 'PSI', 21, NULL, NULL, 'INSERT INTO sum_area_numerator (stratifier_key_id, indicator_id, numerator) SELECT area_key_id, 5, COUNT(*) FROM discharge_main WHERE PSI21 = 1 AND area_key_id IS NOT NULL GROUP BY area_key_id'),
+    (303, 'Summaries', 'IQI', 26, NULL, NULL, 'INSERT INTO sum_area_numerator (stratifier_key_id, indicator_id, numerator) SELECT area_key_id, 6, COUNT(*) FROM discharge_main WHERE IQI26 = 1 AND area_key_id IS NOT NULL GROUP BY area_key_id'),
     (350, 'Summaries', NULL, NULL, NULL, NULL, 'INSERT INTO lookup_hospital (hospid, hospstco, name, num_discharges, user_edited, is_selected) SELECT DISTINCT dm.hospid, NULL, NULL, 0, ''N'', ''Y'' FROM discharge_main dm WHERE dm.hospid IS NOT NULL AND NOT EXISTS (SELECT * FROM lookup_hospital h WHERE h.hospid = dm.hospid)'),
     (351, 'Summaries', NULL, NULL, NULL, NULL, 'UPDATE lookup_hospital SET num_discharges = (SELECT COUNT(*) FROM discharge_main dm WHERE dm.hospid = lookup_hospital.hospid)');
 
@@ -1362,6 +1373,7 @@ CREATE TABLE discharge_main (
     IQI18 bit NULL,
     IQI19 bit NULL,
     IQI20 bit NULL,
+    IQI26 bit NULL,
     IQI30 bit NULL,
     IQI111 bit NULL,
     IQI111_pal bit NULL,
@@ -1744,7 +1756,19 @@ CREATE TABLE report_data_Area (
     PSI21_risk_adjusted_rate float NULL,
     PSI21_smoothed_rate float NULL,
     PSI21_risk_adj_ci_low float NULL,
-    PSI21_risk_adj_ci_high float NULL
+    PSI21_risk_adj_ci_high float NULL,
+    IQI26_observed_numerator float NULL,
+    IQI26_observed_denominator float NULL,
+    IQI26_observed_rate float NULL,
+    IQI26_observed_ci_low float NULL,
+    IQI26_observed_ci_high float NULL,
+    IQI26_oe_ratio float NULL,
+    IQI26_pop_rate float NULL,
+    IQI26_expected_rate float NULL,
+    IQI26_risk_adjusted_rate float NULL,
+    IQI26_smoothed_rate float NULL,
+    IQI26_risk_adj_ci_low float NULL,
+    IQI26_risk_adj_ci_high float NULL
 );
 
 -- Report with one column set per Provider indicator (colname_...) and the composites.

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+namespace QUALANIX.Tests
+{
+    /// <summary>
+    /// The Area report after a load and the flag step: the generator's own run, the viewer's CSV
+    /// export, and the run with no indicator picked.
+    /// </summary>
+    [Collection("Database")]
+    public class AreaReportTests
+    {
+        private readonly Database db;
+
+        public AreaReportTests(Database db)
+        {
+            this.db = db;
+        }
+
+        /// <summary>
+        /// The twelve discharges as a load leaves them, then the flag step: the indicator_sql rules in
+        /// their order, the risk adjustment row aside (it is no statement; the area indicators don't
+        /// use it). Area indicators PSI 21 and IQI 26 picked, 2022 as the period, County as the one
+        /// stratifier; observed and risk adjusted rates.
+        /// </summary>
+        private void LoadFlagAndChoose()
+        {
+            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
+            List<string> rules = new List<string>();
+            using (SqlConnection conn = new SqlConnection(db.ConnectionString))
+            {
+                conn.Open();
+                SqlDataReader rdr = new SqlCommand("SELECT sql FROM indicator_sql WHERE task <> 'Risk Adjustment' ORDER BY sort_order", conn).ExecuteReader();
+                while (rdr.Read())
+                    rules.Add(rdr.GetString(0));
+            }
+            foreach (string rule in rules)
+                db.Sql(rule);
+
+            db.Sql("UPDATE indicators SET is_selected = CASE WHEN target = 'Area' THEN 'Y' ELSE 'N' END");
+            db.Sql("UPDATE lookup_year_quarter SET is_selected_area = CASE WHEN year = 2022 THEN 'Y' ELSE 'N' END");
+            db.Sql("DELETE stratifier_groups WHERE group_target = 'Area'; INSERT INTO stratifier_groups (group_number, group_target, sort_order, strat_id) VALUES (1, 'Area', 0, 6)");
+
+            Options o = global.options;
+            o.CalculateObservedRates = true;
+            o.CalculateRiskAdjustedRates = true;
+            o.CalculatePopRate = true;
+            o.CalculateExpectedRates = o.CalculateSmoothedRates = o.CalculateOERatio = o.CalculateConfidenceInterval = false;
+            o.ApplyCellSuppression = false;
+            o.CalculateTotals = true;
+            o.RatesPer = 1;
+            o.ShowIndicatorsAsColumns = o.ShowIndicatorNames = false;
+            o.ShowGeoNames = true;
+            o.UseTotalPopulation = false;
+            o.ReportTitle = "Area Report";
+        }
+
+        private static void Generate()
+        {
+            global.Target = Target.Area;
+            global.BatchMode = false;
+            using (AreaReportGenerator generator = new AreaReportGenerator())
+                typeof(AreaReportGenerator).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(generator, null);
+        }
+
+        private List<string> Rows(string sql)
+        {
+            List<string> rows = new List<string>();
+            using (SqlConnection conn = new SqlConnection(db.ConnectionString))
+            {
+                conn.Open();
+                SqlDataReader rdr = new SqlCommand(sql, conn).ExecuteReader();
+                while (rdr.Read())
+                {
+                    string[] fields = new string[rdr.FieldCount];
+                    for (int i = 0; i < fields.Length; i++)
+                        fields[i] = rdr.IsDBNull(i) ? "" : rdr.GetValue(i) is double ? ((double)rdr.GetValue(i)).ToString("G6") : rdr.GetValue(i).ToString();
+                    rows.Add(String.Join("|", fields));
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// Figures by hand from the loaded file. IQI 26 (age 45+, procedure 021...): K01, K02 live in
+        /// Alder, K03, K04 in Birch; its population is age categories 3 and 4 (8 cells): Alder 8 x
+        /// 1000, Birch 8 x 2000, Cedar 8 x 500; expected rate 0.002 and 0.004 half and half = 0.003;
+        /// risk adjusted = observed / 0.003 x 0.002. PSI 21 (age 18+, principal T81...): only K05, of
+        /// Cedar; population age categories 2 to 4 (12 cells), expected rate (0.001 x 8 + 0.002 x 4) /
+        /// 12 = 1/750; risk adjusted = observed x 0.75.
+        /// </summary>
+        [Fact]
+        public void AreaReportCountsTheLoadedDischargesPerCounty()
+        {
+            LoadFlagAndChoose();
+            Generate();
+
+            Assert.Equal(new List<string> { "Area Report|Area|1|County|Y|Y" },
+                Rows("SELECT name, target, num_strats, strat_1_name, has_observed_rates, has_risk_adj_rates FROM report_list"));
+            Assert.Equal(new List<string> {
+                "IQI|26|Alder County|2|8000|0.00025|0.000166667",
+                "IQI|26|Birch County|2|16000|0.000125|8.33333E-05",
+                "IQI|26|Cedar County|0|4000|0|0",
+                "IQI|26|TOTAL|4|28000|0.000142857|9.52381E-05",
+                "PSI|21|Alder County|0|12000|0|0",
+                "PSI|21|Birch County|0|24000|0|0",
+                "PSI|21|Cedar County|1|6000|0.000166667|0.000125",
+                "PSI|21|TOTAL|1|42000|2.38095E-05|1.78571E-05" },
+                Rows("SELECT module, indicator_number, strat1, observed_numerator, observed_denominator, observed_rate, risk_adjusted_rate" +
+                    " FROM report_data ORDER BY module, indicator_number, is_total_row, sort_order"));
+        }
+    }
+}
