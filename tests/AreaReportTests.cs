@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace QUALANIX.Tests
@@ -112,6 +113,83 @@ namespace QUALANIX.Tests
                 "PSI|21|TOTAL|1|42000|2.38095E-05|1.78571E-05" },
                 Rows("SELECT module, indicator_number, strat1, observed_numerator, observed_denominator, observed_rate, risk_adjusted_rate" +
                     " FROM report_data ORDER BY module, indicator_number, is_total_row, sort_order"));
+        }
+        /// <summary>
+        /// Without risk adjustment the population still gives the denominators (it once gave 0).
+        /// </summary>
+        [Fact]
+        public void ObservedRatesAloneTakeThePopulationAsDenominator()
+        {
+            LoadFlagAndChoose();
+            global.options.CalculateRiskAdjustedRates = global.options.CalculatePopRate = false;
+            Generate();
+
+            Assert.Equal(new List<string> { "Alder County|2|8000|0.00025", "Birch County|2|16000|0.000125", "Cedar County|0|4000|0", "TOTAL|4|28000|0.000142857" },
+                Rows("SELECT strat1, observed_numerator, observed_denominator, observed_rate FROM report_data WHERE module = 'IQI' ORDER BY sort_order"));
+        }
+
+        /// <summary>
+        /// View Saved Reports opens the viewer on the saved report; its export writes the title lines,
+        /// the column names and the rows of the grid with the same figures.
+        /// </summary>
+        [Fact]
+        public void SavedReportOpensAgainAndExportsItsFigures()
+        {
+            LoadFlagAndChoose();
+            Generate();
+            global.Target = Target.Provider;
+            string file = Path.Combine(Path.GetTempPath(), "qualanix-area-" + Guid.NewGuid().ToString("N") + ".csv");
+            using (StratifiedReports viewer = new StratifiedReports())
+            {
+                System.Data.DataSet grid = (System.Data.DataSet)typeof(StratifiedReports).GetField("GridDataSet", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
+                Assert.Equal(8, grid.Tables[0].Rows.Count);
+                System.Data.DataRow cedar = grid.Tables[0].Rows[2];
+                Assert.Equal("PSI 21|Cedar County|1|6000", cedar["indicator"] + "|" + cedar["strat1"] + "|" + cedar["observed_numerator"] + "|" + cedar["observed_denominator"]);
+
+                Report report = (Report)((ComboBox)viewer.Controls.Find("ReportSelector", true)[0]).SelectedItem;
+                typeof(StratifiedReports).GetMethod("SaveReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewer, new object[] { report, file });
+            }
+            string[] lines = File.ReadAllLines(file);
+            File.Delete(file);
+
+            Assert.Equal("Area Report", lines[0]);
+            Assert.StartsWith("Area report created ", lines[1]);
+            Assert.Equal("Module,Indicator Number,County,Observed Numerator,Observed Denominator,Observed Rate,Reference Pop Rate,Risk Adjusted Rate", lines[5]);
+            List<string> rows = new List<string>();
+            for (int i = 6; i < lines.Length; i++)
+            {
+                string[] fields = lines[i].Split(',');
+                for (int f = 3; f < fields.Length; f++)
+                    fields[f] = Double.Parse(fields[f], System.Globalization.CultureInfo.InvariantCulture).ToString("G6");
+                rows.Add(String.Join("|", fields));
+            }
+            Assert.Equal(new List<string> {
+                "PSI|21|Alder County|0|12000|0|0.001|0",
+                "PSI|21|Birch County|0|24000|0|0.001|0",
+                "PSI|21|Cedar County|1|6000|0.000166667|0.001|0.000125",
+                "PSI|21|TOTAL|1|42000|2.38095E-05|0.001|1.78571E-05",
+                "IQI|26|Alder County|2|8000|0.00025|0.002|0.000166667",
+                "IQI|26|Birch County|2|16000|0.000125|0.002|8.33333E-05",
+                "IQI|26|Cedar County|0|4000|0|0.002|0",
+                "IQI|26|TOTAL|4|28000|0.000142857|0.002|9.52381E-05" }, rows);
+        }
+
+        /// <summary>
+        /// Going on with no indicator picked: the generator logs the failed read of the selected
+        /// indicators' age range and makes no report (AreaReportGenerator, "Read() is not checked").
+        /// </summary>
+        [Fact]
+        public void NoIndicatorPickedMakesNoReport()
+        {
+            LoadFlagAndChoose();
+            Generate();
+            db.Sql("UPDATE indicators SET is_selected = 'N'");
+            Generate();
+
+            Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM report_list")));
+            Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM report_data")));
+            string log = Database.LogText;
+            Assert.Contains("InvalidOperationException", log.Substring(log.LastIndexOf("Area indicators: 0")));
         }
     }
 }

@@ -538,8 +538,8 @@ namespace QUALANIX
                     Query(conn,
                         "Build population temp table",
                         " INSERT INTO area_population_temp " +
-                        " (discharge_year, pop_year, pop, stco, age_cat, sex, race) " +
-                        " SELECT " + year1 + ", " + year2 + ", " + popCol + ", pop.fips_stco, pop.age_cat, pop.sex_cat, pop.race_cat " +
+                        " (discharge_year, pop_year, pop, stco, age_cat, sex, race, pcount) " +
+                        " SELECT " + year1 + ", " + year2 + ", " + popCol + ", pop.fips_stco, pop.age_cat, pop.sex_cat, pop.race_cat, " + popCol +
                         " FROM area_population pop " +
                         " JOIN area_report_control ctl ON pop.fips_stco = ctl.stco",
                         global.options.QueryLongTimeout);
