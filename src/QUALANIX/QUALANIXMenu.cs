@@ -278,6 +278,10 @@ namespace QUALANIX
 		{
 			// Clears all borders first so only one item is ever outlined, even if a MouseLeave was
 			// missed.
+			// Under Mono a border change gives the label a new window, which reports the pointer
+			// entering and leaving again: an outlined item stays as it is, or clicks are lost.
+			if ((sender as Label).BorderStyle == BorderStyle.FixedSingle)
+				return;
 			ClearHighlighting();
 			Label label = sender as Label;
 			label.BorderStyle = BorderStyle.FixedSingle;
@@ -285,6 +289,8 @@ namespace QUALANIX
 		private void UnHighlightLabel( object sender, System.EventArgs e )
 		{
 			Label label = sender as Label;
+			if (label.ClientRectangle.Contains(label.PointToClient(Control.MousePosition)))
+				return;
 			label.BorderStyle = BorderStyle.None;
 		}
 		#endregion
