@@ -243,12 +243,19 @@ namespace QUALANIX
 			}
 			else if(item == HelpWebsite)
 			{
+				try
+				{
                 RijndaelEncryptionClass objCriptography = new RijndaelEncryptionClass();
                 // IEXP is stored encrypted in app settings and names the program started; QI_URL
                 // is passed to it as the argument.
                 string url = objCriptography.DecryptASCIIString(ConfigurationManager.AppSettings["IEXP"]).ToString();
                 string qiURL = ConfigurationManager.AppSettings["QI_URL"].ToString();
                 System.Diagnostics.Process.Start(url, qiURL);
+				}
+				catch (Exception ex)
+				{
+					global.Logger.ShowError(ex);
+				}
 			}
 			else if(item == HelpContact)
 			{
