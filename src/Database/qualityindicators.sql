@@ -750,6 +750,7 @@ INSERT INTO lookup_mdc (mdc, description) VALUES
     (5, 'Circulatory system'),
     (6, 'Digestive system'),
     (15, 'Newborns'),
+    (16, 'Blood and immunological disorders'),
     (21, 'Injuries, poisonings and toxic effects');
 
 -- Grouping before version 25 (a small subset).
@@ -782,6 +783,7 @@ INSERT INTO lookup_msdrg (ms_drg, drg, mdc) VALUES
     (291, 291, 5),
     (329, 329, 6),
     (795, 795, 15),
+    (812, 812, 16),
     (862, 862, 21);
 
 -- Hospitals (filled from the data by the summary rules and by Load Hospitals).

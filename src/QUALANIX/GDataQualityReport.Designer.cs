@@ -41,10 +41,10 @@ namespace QUALANIX
 			//Button visiblity modifications
 			this.Buttons.SaveBtn.Visible = true;
 
-			//gather the data and build the report on its own thread
-			System.Threading.Thread temp = 
-				new System.Threading.Thread(new System.Threading.ThreadStart(callreport));
-			temp.Start();
+			//gather the data and build the report once the screen is shown, on the window's own
+			//thread: under Mono a text box filled from another thread fails while it is painted.
+			//By then the derived constructors and the caller have set filename and CalledFromWizard.
+			this.Shown += delegate { callreport(); };
 		}
 
 

@@ -236,6 +236,13 @@ namespace QUALANIX
 
 		private void Write(string text)
 		{
+			// The screens log from their worker threads; under Mono a text box scrolled from another
+			// thread can hang, so the text is appended on the window's own thread.
+			if(tb.InvokeRequired)
+			{
+				tb.Invoke(new MethodInvoker(delegate { Write(text); }));
+				return;
+			}
 			tb.AppendText(text);
 			if(logfile != null)
 			{
