@@ -243,12 +243,19 @@ namespace QUALANIX
 			}
 			else if(item == HelpWebsite)
 			{
+				try
+				{
                 RijndaelEncryptionClass objCriptography = new RijndaelEncryptionClass();
                 // IEXP is stored encrypted in app settings and names the program started; QI_URL
                 // is passed to it as the argument.
                 string url = objCriptography.DecryptASCIIString(ConfigurationManager.AppSettings["IEXP"]).ToString();
                 string qiURL = ConfigurationManager.AppSettings["QI_URL"].ToString();
                 System.Diagnostics.Process.Start(url, qiURL);
+				}
+				catch (Exception ex)
+				{
+					global.Logger.ShowError(ex);
+				}
 			}
 			else if(item == HelpContact)
 			{
@@ -278,6 +285,10 @@ namespace QUALANIX
 		{
 			// Clears all borders first so only one item is ever outlined, even if a MouseLeave was
 			// missed.
+			// Under Mono a border change gives the label a new window, which reports the pointer
+			// entering and leaving again: an outlined item stays as it is, or clicks are lost.
+			if ((sender as Label).BorderStyle == BorderStyle.FixedSingle)
+				return;
 			ClearHighlighting();
 			Label label = sender as Label;
 			label.BorderStyle = BorderStyle.FixedSingle;
@@ -285,6 +296,8 @@ namespace QUALANIX
 		private void UnHighlightLabel( object sender, System.EventArgs e )
 		{
 			Label label = sender as Label;
+			if (label.ClientRectangle.Contains(label.PointToClient(Control.MousePosition)))
+				return;
 			label.BorderStyle = BorderStyle.None;
 		}
 		#endregion
