@@ -52,30 +52,15 @@ namespace QUALANIX
 			// control.
 			tb.SetBounds(0,0,this.Width,this.Height);
 		}
-
-		/// <summary>
-		/// Screens log from their worker threads, and under Mono the text box must only be touched
-		/// on its own thread (elsewhere it can hang on the display or break its text). Returns
-		/// true when the call has been run on that thread instead.
-		/// </summary>
-		private bool RunOnOwnThread(MethodInvoker call)
-		{
-			if(!tb.InvokeRequired || !tb.IsHandleCreated)
-				return false;
-			tb.Invoke(call);
-			return true;
-		}
         #region tabs
 		public void SaveTabs()
 		{
-			if(RunOnOwnThread(delegate { SaveTabs(); })) return;
 			// Only one set of tabs is held. A second SaveTabs before RestoreTabs overwrites the
 			// first.
 			savedTabs = tb.SelectionTabs;
 		}
 		public void RestoreTabs()
 		{
-			if(RunOnOwnThread(delegate { RestoreTabs(); })) return;
 			// The saved tabs are cleared after use, so a RestoreTabs with no matching SaveTabs
 			// leaves the current tabs alone.
 			if(savedTabs != null)
@@ -86,12 +71,10 @@ namespace QUALANIX
 		}
 		public void SetTabs(int[] tabs)
 		{	 
-			if(RunOnOwnThread(delegate { SetTabs(tabs); })) return;
 			tb.SelectionTabs = tabs;
 		}
 		public void TimeStamp(string message)
 		{
-			if(RunOnOwnThread(delegate { TimeStamp(message); })) return;
 			DateTime now = DateTime.Now;
 			
 			SaveTabs();
@@ -273,7 +256,6 @@ namespace QUALANIX
 
 		public void SaveRTF(string filename)
 		{
-			if(RunOnOwnThread(delegate { SaveRTF(filename); })) return;
 			this.tb.SaveFile(filename);
 		}
 
@@ -282,7 +264,6 @@ namespace QUALANIX
 		#region iAmAt, Log, ShowError, etc.
 		public void iAmAt(string message) 
 		{ 
-			if(RunOnOwnThread(delegate { iAmAt(message); })) return;
 			Control.CheckForIllegalCrossThreadCalls = false;
 			if(!debug.showIAmAts) {return;}
 
@@ -293,7 +274,6 @@ namespace QUALANIX
 		}
 		public void Log(string message) 
 		{ 
-			if(RunOnOwnThread(delegate { Log(message); })) return;
 			Control.CheckForIllegalCrossThreadCalls = false;
 			// Forces the normal font in case an earlier call left a different font selected.
 			if(tb.SelectionFont != myfont) {
@@ -303,7 +283,6 @@ namespace QUALANIX
 		}
 		public void LogWithTimeStamp(string message, DateTime started) 
 		{ 
-			if(RunOnOwnThread(delegate { LogWithTimeStamp(message, started); })) return;
 			// Font and colour are saved so only the time is styled. The message then goes out in
 			// the caller's style.
 			Font f = tb.SelectionFont;
@@ -319,7 +298,6 @@ namespace QUALANIX
 		}
 		public void LogWithTimeStamp(string message) 
 		{ 
-			if(RunOnOwnThread(delegate { LogWithTimeStamp(message); })) return;
 			Font f = tb.SelectionFont;
 			Color c = tb.SelectionColor;
 
@@ -333,14 +311,12 @@ namespace QUALANIX
 
 		public void LogHeading(string message) 
 		{ 
-			if(RunOnOwnThread(delegate { LogHeading(message); })) return;
 			this.tb.SelectionFont = this.boldFont;
 			Write("\n" + message + "\n"); 
 			this.tb.SelectionFont = myfont;
 		}
 		private void ShowQueryGuts(string query)
 		{
-			if(RunOnOwnThread(delegate { ShowQueryGuts(query); })) return;
 			this.tb.SelectionColor = System.Drawing.Color.DarkSlateBlue;
 			// Replace is case-sensitive, so only upper-case keywords get a line break. The
 			// rewritten text also goes to the log file.
@@ -355,7 +331,6 @@ namespace QUALANIX
 		}
 		public void ShowQuery(string purpose, string query) 
 		{
-			if(RunOnOwnThread(delegate { ShowQuery(purpose, query); })) return;
 			if(!debug.showEveryQuery)
 				return;
 
@@ -374,7 +349,6 @@ namespace QUALANIX
 		}
 		public void ShowError(string where, string doingwhat, Exception e) 
 		{ 
-			if(RunOnOwnThread(delegate { ShowError(where, doingwhat, e); })) return;
 			tb.SelectionColor = System.Drawing.Color.Red;
 			Write("Error in " + where + ", while doing " + doingwhat + "\n"); 
 			tb.SelectionColor = System.Drawing.Color.Black;
@@ -382,21 +356,18 @@ namespace QUALANIX
 		}
 		public void ShowError(string message) 
 		{ 
-			if(RunOnOwnThread(delegate { ShowError(message); })) return;
 			tb.SelectionColor = System.Drawing.Color.Red;
 			Write(message + "\n"); 
 			tb.SelectionColor = System.Drawing.Color.Black;
 		}
 		public void ShowWarning(string message)
 			{ 
-				if(RunOnOwnThread(delegate { ShowWarning(message); })) return;
 				tb.SelectionColor = System.Drawing.Color.Purple;
 				Write(message + "\n"); 
 				tb.SelectionColor = System.Drawing.Color.Black;
 			}
 		public void ShowError(string message, Exception e) 
 		{ 
-			if(RunOnOwnThread(delegate { ShowError(message, e); })) return;
 			tb.SelectionColor = System.Drawing.Color.Red;
 			Write("Error " + message + "\n"); 
 			tb.SelectionColor = System.Drawing.Color.Black;
@@ -410,7 +381,6 @@ namespace QUALANIX
 				// squelch it. Otherwise could get error: "Cannot access a disposed object."
 				return;
 			}
-			if(RunOnOwnThread(delegate { ShowError(e); })) return;
 			Write("\n\n");
 			tb.SelectionColor = System.Drawing.Color.Red;
 			Write( e.ToString() );
