@@ -11,9 +11,18 @@
 
 struct apr_handle { int groups; };
 
+/* The program passes Windows paths (program folder, a backslash, "gapr.ctl"): a backslash is a separator, as there. */
 static int readable(const char *path)
 {
-	FILE *f = path ? fopen(path, "r") : NULL;
+	char name[4096];
+	FILE *f;
+	size_t i;
+	if (!path || strlen(path) >= sizeof name)
+		return 0;
+	for (i = 0; path[i]; i++)
+		name[i] = path[i] == '\\' ? '/' : path[i];
+	name[i] = '\0';
+	f = fopen(name, "r");
 	if (!f)
 		return 0;
 	fclose(f);
