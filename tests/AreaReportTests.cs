@@ -23,24 +23,30 @@ namespace QUALANIX.Tests
         }
 
         /// <summary>
-        /// The twelve discharges as a load leaves them, then the flag step: the indicator_sql rules in
-        /// their order, the risk adjustment row aside (it is no statement; the area indicators don't
-        /// use it). Area indicators PSI 21 and IQI 26 picked, 2022 as the period, County as the one
-        /// stratifier; observed and risk adjusted rates.
+        /// The twelve discharges as a load leaves them, then the flag step (RunIndicators, shown and
+        /// run as the data load wizard does). Area indicators PSI 21 and IQI 26 picked, 2022 as the
+        /// period, County as the one stratifier; observed and risk adjusted rates.
         /// </summary>
         private void LoadFlagAndChoose()
         {
             db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
-            List<string> rules = new List<string>();
-            using (SqlConnection conn = new SqlConnection(db.ConnectionString))
+            if (global.Logger.IsDisposed)
+                global.Logger = new LogWindow();
+            global.CommonAppDataFiles = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            int logStart = Database.LogText.Length;
+            using (RunIndicators flags = new RunIndicators())
             {
-                conn.Open();
-                SqlDataReader rdr = new SqlCommand("SELECT sql FROM indicator_sql WHERE task <> 'Risk Adjustment' ORDER BY sort_order", conn).ExecuteReader();
-                while (rdr.Read())
-                    rules.Add(rdr.GetString(0));
+                flags.SetLoadHandler();
+                flags.Show();
+                DateTime end = DateTime.Now.AddMinutes(2);
+                while (!(Database.LogText.Substring(logStart).Contains("Completed indicator queries") && flags.Buttons.NextBtn.Enabled)
+                    && !flags.WindowClosed && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.True(flags.Buttons.NextBtn.Enabled, "the flag step did not finish");
             }
-            foreach (string rule in rules)
-                db.Sql(rule);
 
             db.Sql("UPDATE indicators SET is_selected = CASE WHEN target = 'Area' THEN 'Y' ELSE 'N' END");
             db.Sql("UPDATE lookup_year_quarter SET is_selected_area = CASE WHEN year = 2022 THEN 'Y' ELSE 'N' END");
