@@ -236,7 +236,12 @@ namespace QUALANIX
 
 		private void Write(string text)
 		{
-			tb.AppendText(text);
+			// Report and flag screens log from their worker threads. The text is appended on the
+			// window's own thread: under Mono a scroll from another thread waits on X for good.
+			if(tb.InvokeRequired)
+				tb.Invoke(new Action<string>(tb.AppendText), text);
+			else
+				tb.AppendText(text);
 			if(logfile != null)
 			{
 				logfile.Write(text);

@@ -110,10 +110,12 @@ namespace QUALANIX
 					adapter.SelectCommand.Parameters.Add("@flag", SqlDbType.Bit).Value = flagged;
 					adapter.Fill(cases);
 				}
+				// binding the cases selects the first and shows its details, so the old details go first
+				DetailsGrid.DataSource = null;
+				CaseDetailsLabel.Text = "Case Details";
 				CaseGrid.DataSource = cases;
 				ShowRowCount.Text = cases.Rows.Count + " cases shown" +
 					(cases.Rows.Count >= @global.numRowsToShowInDischargeReport ? " (the first " + @global.numRowsToShowInDischargeReport + ")" : "");
-				DetailsGrid.DataSource = null;
 			}
 			catch (SqlException ex)
 			{
