@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+namespace QUALANIX.Tests
+{
+    [Collection("Database")]
+    public class ProviderReportTests
+    {
+        private readonly Database db;
+
+        public ProviderReportTests(Database db)
+        {
+            this.db = db;
+        }
+
+        /// <summary>
+        /// The discharges after a load and the flag step (risk adjustment does not run in this branch yet, so
+        /// tests/data/flagged.sql holds what it leaves), the wizard's choices as its screens save them, then the
+        /// generator's own Run: IQI 30 (risk adjusted) and PDI 3, hospital H001 only, 2022 quarters 1 to 3,
+        /// Hospital ID as the stratifier, the PSI composite.
+        /// </summary>
+        [Fact]
+        public void ReportHasTheObservedExpectedAndRiskAdjustedRatesOfTheSelectedHospitalsAndQuarters()
+        {
+            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
+            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/flagged.sql")));
+            db.Sql("UPDATE indicators SET is_selected = CASE WHEN id IN (1, 3) THEN 'Y' ELSE 'N' END");
+            db.Sql("UPDATE lookup_hospital SET is_selected = CASE WHEN hospid = 'H001' THEN 'Y' ELSE 'N' END");
+            db.Sql("UPDATE lookup_year_quarter SET is_selected_provider = CASE WHEN year = 2022 AND dqtr < 4 THEN 'Y' ELSE 'N' END");
+            db.Sql("DELETE stratifier_groups; INSERT INTO stratifier_groups (group_number, group_target, sort_order, strat_id) VALUES (1, 'Provider', 1, 7)");
+            db.Sql("UPDATE composites SET is_selected = 'Y'");
+            global.Target = Target.Provider;
+            global.options.CalculateExpectedRates = global.options.CalculatePopRate = true;
+            global.options.CalculateRiskAdjustedRates = global.options.CalculateSmoothedRates = true;
+            global.options.RatesPer = 1;
+
+            ProviderReportGenerator generator = new ProviderReportGenerator();
+            typeof(ProviderReportGenerator).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(generator, null);
+
+            // H001, quarters 1-3: IQI 30 denominator rows 1 and 2, row 1 died; each predicted 0.095238.
+            // Risk adjusted = 0.5 / 0.095238 * 0.05 (reference rate).
+            string h001 = " FROM report_data WHERE module = 'IQI' AND indicator_number = 30 AND strat1 = 'H001'";
+            Assert.Equal(1.0, db.Sql("SELECT observed_numerator" + h001));
+            Assert.Equal(2.0, db.Sql("SELECT observed_denominator" + h001));
+            Assert.Equal(0.5, (double)db.Sql("SELECT observed_rate" + h001), 6);
+            Assert.Equal(0.095238, (double)db.Sql("SELECT expected_rate" + h001), 6);
+            Assert.Equal(0.2625, (double)db.Sql("SELECT risk_adjusted_rate" + h001), 5);
+            // H002 is not selected; PDI 3's only case (row 7) is in quarter 4, so it has an empty TOTAL row only.
+            Assert.Equal(0L, Convert.ToInt64(db.Sql("SELECT COUNT(*) FROM report_data WHERE strat1 = 'H002' OR (module = 'PDI' AND observed_denominator IS NOT NULL)")));
+            // The composite of H001 is the smoothed rate of its only selected component, IQI 30.
+            Assert.Equal((double)db.Sql("SELECT smoothed_rate" + h001),
+                (double)db.Sql("SELECT smoothed_rate FROM report_data WHERE composite_id = 1 AND strat1 = 'H001'"), 9);
+        }
+    }
+}
