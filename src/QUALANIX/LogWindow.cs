@@ -236,12 +236,14 @@ namespace QUALANIX
 
 		private void Write(string text)
 		{
-			// Report and flag screens log from their worker threads. The text is appended on the
-			// window's own thread: under Mono a scroll from another thread waits on X for good.
+			// The screens log from their worker threads; under Mono a text box scrolled from another
+			// thread can hang, so the text is appended on the window's own thread.
 			if(tb.InvokeRequired)
-				tb.Invoke(new Action<string>(tb.AppendText), text);
-			else
-				tb.AppendText(text);
+			{
+				tb.Invoke(new MethodInvoker(delegate { Write(text); }));
+				return;
+			}
+			tb.AppendText(text);
 			if(logfile != null)
 			{
 				logfile.Write(text);
