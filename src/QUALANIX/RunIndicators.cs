@@ -658,12 +658,6 @@ namespace QUALANIX {
             if (InvokeRequired) { Invoke(new MethodInvoker(delegate { ShowIndicatorList(qq); })); return; }
             // Columns match this: "Task\tIndicator\t#\tRule Type\tRows\tElapsed\n";
 
-            // Called from the worker thread; the list is changed on its own thread, since under
-            // Mono a rich text box changed from another thread breaks while it paints.
-            if (IndicatorList.InvokeRequired && IndicatorList.IsHandleCreated) {
-                IndicatorList.Invoke(new MethodInvoker(delegate { ShowIndicatorList(qq); }));
-                return;
-            }
             IndicatorList.SelectionTabs = DisplayQueryTableTabs;
             if (qq != null) {
                 string exe = null;
