@@ -13,20 +13,34 @@ namespace QUALANIX.Tests
     /// MCMC row) and the main window's Ctrl+P / Ctrl+Q runs, on the discharges a load leaves.
     /// </summary>
     [Collection("Database")]
-    public class FlagTests
+    public class FlagTests : IDisposable
     {
         private readonly Database db;
+        private readonly Form logHost;
 
         public FlagTests(Database db)
         {
             this.db = db;
             db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
-            // a main window closed by another test takes its session log with it
-            if (global.Logger.IsDisposed)
-                global.Logger = new LogWindow();
+            // the program's connection is the test database's (a main window shown by another test
+            // reads it again from the registry, which other test runs on this machine share)
+            global.dbSecureConnString.Clear();
+            foreach (char c in db.ConnectionString)
+                global.dbSecureConnString.AppendChar(c);
+            // The screens run in front of the session log, shown as in the main window, which the
+            // flag step writes to from its worker thread.
+            logHost = new Form { Size = new System.Drawing.Size(700, 400) };
+            logHost.Controls.Add(global.Logger = new LogWindow { Dock = DockStyle.Fill });
+            logHost.Show();
             // The coefficient files are built beside the program; the test host is elsewhere, so
             // the folder is set as the registry value COMMONAPPDATA_DIR would set it.
             global.CommonAppDataFiles = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+        }
+
+        public void Dispose()
+        {
+            // hidden, not closed: the session log stays for the tests that follow
+            logHost.Hide();
         }
 
         private static double Logistic(double logit)
@@ -51,6 +65,7 @@ namespace QUALANIX.Tests
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(20);
             }
+            File.AppendAllText("/tmp/jf/tlog.txt", "=====\n" + Database.LogText.Substring(logStart));
             return screen;
         }
 

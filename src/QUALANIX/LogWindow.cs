@@ -236,6 +236,12 @@ namespace QUALANIX
 
 		private void Write(string text)
 		{
+			// Workers log too; under Mono appending to a shown log from another thread draws on
+			// that thread and hangs both in the X library, so the text goes in on the log's thread.
+			if (tb.InvokeRequired) {
+				tb.Invoke(new MethodInvoker(delegate { Write(text); }));
+				return;
+			}
 			tb.AppendText(text);
 			if(logfile != null)
 			{
