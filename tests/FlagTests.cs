@@ -65,7 +65,6 @@ namespace QUALANIX.Tests
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(20);
             }
-            File.AppendAllText("/tmp/jf/tlog.txt", "=====\n" + Database.LogText.Substring(logStart));
             return screen;
         }
 
