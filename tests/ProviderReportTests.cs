@@ -16,16 +16,30 @@ namespace QUALANIX.Tests
         }
 
         /// <summary>
-        /// The discharges after a load and the flag step (risk adjustment does not run in this branch yet, so
-        /// tests/data/flagged.sql holds what it leaves), the wizard's choices as its screens save them, then the
-        /// generator's own Run: IQI 30 (risk adjusted) and PDI 3, hospital H001 only, 2022 quarters 1 to 3,
-        /// Hospital ID as the stratifier, the PSI composite.
+        /// The twelve discharges as a load leaves them, their hospital table, then the flag step's own run
+        /// (flag rules, risk adjustment, tallies).
+        /// </summary>
+        internal static void LoadAndFlag(Database db)
+        {
+            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
+            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/hospitals.sql")));
+            if (global.Logger.IsDisposed)
+                global.Logger = new LogWindow();
+            // the coefficient files are built beside the program, as the registry value COMMONAPPDATA_DIR says
+            global.CommonAppDataFiles = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            using (RunIndicators flagStep = new RunIndicators())
+                typeof(RunIndicators).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(flagStep, null);
+        }
+
+        /// <summary>
+        /// After a load and the flag step, the wizard's choices as its screens save them, then the generator's
+        /// own Run: IQI 30 (risk adjusted) and PDI 3, hospital H001 only, 2022 quarters 1 to 3, Hospital ID as
+        /// the stratifier, the PSI composite.
         /// </summary>
         [Fact]
         public void ReportHasTheObservedExpectedAndRiskAdjustedRatesOfTheSelectedHospitalsAndQuarters()
         {
-            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
-            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/flagged.sql")));
+            LoadAndFlag(db);
             db.Sql("UPDATE indicators SET is_selected = CASE WHEN id IN (1, 3) THEN 'Y' ELSE 'N' END");
             db.Sql("UPDATE lookup_hospital SET is_selected = CASE WHEN hospid = 'H001' THEN 'Y' ELSE 'N' END");
             db.Sql("UPDATE lookup_year_quarter SET is_selected_provider = CASE WHEN year = 2022 AND dqtr < 4 THEN 'Y' ELSE 'N' END");
@@ -39,8 +53,8 @@ namespace QUALANIX.Tests
             ProviderReportGenerator generator = new ProviderReportGenerator();
             typeof(ProviderReportGenerator).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(generator, null);
 
-            // H001, quarters 1-3: IQI 30 denominator rows 1 and 2, row 1 died; each predicted 0.095238.
-            // Risk adjusted = 0.5 / 0.095238 * 0.05 (reference rate).
+            // H001, quarters 1-3: IQI 30 denominator rows 1 (male, 70) and 2 (female, 55), row 1 died; each
+            // predicted 1 / (1 + exp(2.944439 - 0.693147)) = 0.095238. Risk adjusted = 0.5 / 0.095238 * 0.05.
             string h001 = " FROM report_data WHERE module = 'IQI' AND indicator_number = 30 AND strat1 = 'H001'";
             Assert.Equal(1.0, db.Sql("SELECT observed_numerator" + h001));
             Assert.Equal(2.0, db.Sql("SELECT observed_denominator" + h001));

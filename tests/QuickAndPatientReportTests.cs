@@ -8,8 +8,7 @@ using Xunit;
 namespace QUALANIX.Tests
 {
     /// <summary>
-    /// Quick Report and Patient Level Report after a load and the flag step (tests/data/flagged.sql holds what
-    /// the flag step and risk adjustment leave; risk adjustment does not run in this branch yet).
+    /// Quick Report and Patient Level Report after a load and the flag step.
     /// </summary>
     [Collection("Database")]
     public class QuickAndPatientReportTests
@@ -19,8 +18,7 @@ namespace QUALANIX.Tests
         public QuickAndPatientReportTests(Database db)
         {
             this.db = db;
-            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
-            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/flagged.sql")));
+            ProviderReportTests.LoadAndFlag(db);
         }
 
         private static T Field<T>(object form, string name)
@@ -34,19 +32,8 @@ namespace QUALANIX.Tests
         }
 
         [Fact]
-        public void QuickReportShowsTheTalliesOfTheFlagStepAndNoCountsBeforeIt()
+        public void QuickReportShowsTheTalliesOfTheFlagStepAndNoneAfterANewLoad()
         {
-            // A new load clears the tallies (WDataLoad); the flag step counts them again.
-            db.Sql("UPDATE indicators SET total_numerator = null, total_denominator = null");
-            DataTable before = (DataTable)Field<DataGridView>(new QuickReport(), "SummaryGrid").DataSource;
-            Assert.Equal(DBNull.Value, Row(before, "indicator", "IQI 30")["total_numerator"]);
-
-            RunIndicators flagStep = new RunIndicators();
-            using (var conn = new System.Data.SqlClient.SqlConnection(db.ConnectionString))
-            {
-                conn.Open();
-                typeof(RunIndicators).GetMethod("TallyIndicators", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(flagStep, new object[] { conn });
-            }
             DataTable table = (DataTable)Field<DataGridView>(new QuickReport(), "SummaryGrid").DataSource;
 
             // By hand: IQI 30 flags 1 (rows 1, 4) and 0 (row 2); PSI 21 is an area indicator with no
@@ -58,6 +45,11 @@ namespace QUALANIX.Tests
             DataRow psi21 = Row(table, "indicator", "PSI 21");
             Assert.Equal(1, Convert.ToInt32(psi21["total_numerator"]));
             Assert.Equal(DBNull.Value, psi21["rate"]);
+
+            // A new load clears the tallies (WDataLoad) until the flag step counts them again.
+            db.Sql("UPDATE indicators SET total_numerator = null, total_denominator = null");
+            DataTable cleared = (DataTable)Field<DataGridView>(new QuickReport(), "SummaryGrid").DataSource;
+            Assert.Equal(DBNull.Value, Row(cleared, "indicator", "IQI 30")["total_numerator"]);
         }
 
         [Fact]
@@ -68,10 +60,11 @@ namespace QUALANIX.Tests
             ComboBox cases = Field<ComboBox>(report, "CaseSelect");
             DataGridView grid = Field<DataGridView>(report, "CaseGrid");
 
-            // IQI 30 comes first; flagged cases are rows 1 and 4, each with its predicted probability.
+            // IQI 30: flagged cases are rows 1 and 4, each with its predicted probability.
+            indicator.SelectedIndex = indicator.FindString("IQI 30");
             DataTable flagged = (DataTable)grid.DataSource;
             Assert.Equal(new object[] { 1, 4 }, new object[] { flagged.Rows[0]["Row"], flagged.Rows[1]["Row"] });
-            Assert.Equal(0.095238, (double)flagged.Rows[1]["Predicted Probability"], 6);
+            Assert.Equal(0.095238, (double)flagged.Rows[1]["Predicted Probability"], 6);  // 66, male
 
             cases.SelectedItem = global.unflagged;
             DataTable unflagged = (DataTable)grid.DataSource;
