@@ -237,8 +237,8 @@ namespace QUALANIX
 		private void Write(string text)
 		{
 			// The screens log from their worker threads; under Mono a text box scrolled from another
-			// thread can hang, so the text is appended on the window's own thread.
-			if(tb.InvokeRequired)
+			// thread can hang, so the text is appended on the window's own thread while it has one.
+			if(tb.InvokeRequired && tb.IsHandleCreated)
 			{
 				tb.Invoke(new MethodInvoker(delegate { Write(text); }));
 				return;

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace QUALANIX.Tests
+{
+    /// <summary>
+    /// The Import Data Wizard's screens (Wizard.DataLoadScreens, from Select Input File to the Data
+    /// Load Report) on tests/data/discharges.csv: twelve discharges, K12 with the age "abc".
+    /// </summary>
+    [Collection("Database")]
+    public class DataLoadTests
+    {
+        private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly Database db;
+
+        public DataLoadTests(Database db)
+        {
+            this.db = db;
+            // the wizard runs in the main window, which reads the options and shows what is loaded
+            if (global.MainWindow == null || global.MainWindow.IsDisposed)
+                new MainWindow();
+            // as the main window does when it starts
+            global.options.GetOptionsFromDatabase();
+            global.options.SelectedInputFilename = Path.Combine(Database.Root, "tests/data/discharges.csv");
+            global.options.MappingFilename = null;
+            global.UseOptionsFileAndSkipScreens = false;
+            // the control files beside the program, named as the main window names them
+            global.AprFilename = Bin + "\\gapr.ctl";
+            global.AprMapFilename = Bin + "\\umap.ctl";
+        }
+
+        private static string ReportText(Control c)
+        {
+            if (c is RichTextBox)
+                return c.Text;
+            return string.Concat(c.Controls.Cast<Control>().Select(ReportText));
+        }
+
+        /// <summary>
+        /// Shows a screen as the wizard does, waits for its work (a file screen reads the file on a
+        /// worker thread, a report is built when shown), presses Next and returns the report text.
+        /// </summary>
+        private static string Step(QIScreen screen)
+        {
+            screen.SetLoadHandler();
+            screen.Buttons.NextBtn.Enabled = false;
+            screen.Show();
+            DateTime end = DateTime.Now.AddMinutes(2);
+            do
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            while (DateTime.Now < end && (screen is FileReaderScreen && !screen.Buttons.NextBtn.Enabled
+                || screen is GDataQualityReport && ReportText(screen) == ""));
+            string text = ReportText(screen);
+            Assert.True(screen.ValidateUserInput(), screen.GetType().Name);
+            screen.CompleteScreen();
+            screen.Close();
+            return text;
+        }
+
+        /// <summary>Runs the screens with the grouper option as given; returns the two reports.</summary>
+        private static string[] Load(bool grouper)
+        {
+            global.options.DefaultAPRDRG = grouper;
+            Step(new WSelectFile());
+            Step(new WSelectFileOptions());
+            Assert.Equal(grouper, global.CurrentMapping.Use3MGrouper);
+            Step(new WVerifyFile());
+            Step(new WDataMapper());
+            Step(new WCheckColumnsReport());
+            Step(new WPrepareCrosswalk());
+            string errors = Step(new WCheckColumnValues());
+            Step(new WCrosswalk());
+            Step(new WDataLoad());
+            // the report stops on a message box when nothing was loaded
+            Assert.True(global.options.LoadedRows > 0, "no rows loaded");
+            return new string[] { errors, Step(new WDataLoadReport()) };
+        }
+
+        [Fact]
+        public void WizardLoadsCsvAndReportsTheBadAge()
+        {
+            string[] reports = Load(false);
+
+            Assert.Matches(@"Age\s+1\s+Numeric value is not a valid number", reports[0]);
+            Assert.Matches(@"Total Rows Loaded\s+12\s+Total Rows Excluded\s+0", reports[1]);
+            Assert.Equal(12, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM discharge_main")));
+            Assert.Equal(70, Convert.ToInt32(db.Sql("SELECT age FROM discharge_main WHERE KEY_ID = 'K01'")));
+            Assert.Equal(DBNull.Value, db.Sql("SELECT age FROM discharge_main WHERE KEY_ID = 'K12'"));
+            Assert.Equal("I214", db.Sql("SELECT code FROM discharge_diagnoses d JOIN discharge_main m ON m.row_number = d.row_number WHERE KEY_ID = 'K01' AND num = 1"));
+            // the main window, under "Currently Loaded"
+            Assert.Equal(global.options.SelectedInputFilename, global.MainWindow.Controls.Find("FileLoaded", true)[0].Text);
+            Assert.Equal("12", global.MainWindow.Controls.Find("RowsLoaded", true)[0].Text);
+        }
+
+        [Fact]
+        public void GrouperFillsAprDrgSeverityAndMortality()
+        {
+            Load(true);
+
+            // The stand-in groups from its arguments: APR-DRG 1 + (sum of the principal diagnosis'
+            // characters) % 999, severity from the number of diagnoses, mortality one higher from 65.
+            Assert.Equal(new object[] { 225, 2, 3 }, new object[] {
+                Convert.ToInt32(db.Sql("SELECT apr_drg FROM discharge_main WHERE KEY_ID = 'K01'")),
+                Convert.ToInt32(db.Sql("SELECT severity FROM discharge_main WHERE KEY_ID = 'K01'")),
+                Convert.ToInt32(db.Sql("SELECT riskmort FROM discharge_main WHERE KEY_ID = 'K01'")) });
+            Assert.Equal(274, Convert.ToInt32(db.Sql("SELECT apr_drg FROM discharge_main WHERE KEY_ID = 'K02'")));
+            Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM discharge_main WHERE apr_drg IS NULL OR severity IS NULL OR riskmort IS NULL")));
+        }
+
+        [Fact]
+        public void MissingGrouperControlFileIsReportedAndTheLoadGoesOn()
+        {
+            global.AprFilename = Path.Combine(Bin, "missing", "gapr.ctl");
+            int logStart = Database.LogText.Length;
+            Load(true);
+
+            Assert.Contains("Error opening grouper: Missing or invalid APR ROT file - " + global.AprFilename, Database.LogText.Substring(logStart));
+            Assert.Equal(12, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM discharge_main")));
+            Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM discharge_main WHERE apr_drg IS NOT NULL")));
+        }
+    }
+}
