@@ -182,7 +182,8 @@ namespace QUALANIX.Tests
 
         /// <summary>
         /// Going on with no indicator picked: the generator logs the failed read of the selected
-        /// indicators' age range and makes no report (AreaReportGenerator, "Read() is not checked").
+        /// indicators' age range and makes no report (AreaReportGenerator, "Read() is not checked");
+        /// the viewer then shows no report and can be closed.
         /// </summary>
         [Fact]
         public void NoIndicatorPickedMakesNoReport()
@@ -196,6 +197,13 @@ namespace QUALANIX.Tests
             Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM report_data")));
             string log = Database.LogText;
             Assert.Contains("InvalidOperationException", log.Substring(log.LastIndexOf("Area indicators: 0")));
+
+            // the empty viewer: its grid loses the focus to the Close button
+            using (StratifiedReports viewer = new StratifiedReports())
+            {
+                DataGrid grid = (DataGrid)viewer.Controls.Find("Data", true)[0];
+                typeof(DataGrid).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { EventArgs.Empty });
+            }
         }
     }
 }

@@ -87,6 +87,12 @@ using System.Windows.Forms;
 				// Filling ReportSelector and setting its index raises ReportChanged, so the first
 				// report is also loaded and shown from here.
 				GetReports();
+				// With no report the grid has no binding, and Mono's grid ends the edit of its
+				// binding when it loses the focus (to the Close button): it gets an empty one.
+				if (ReportSelector.Items.Count == 0)
+				{
+					this.Data.SetDataBinding(new DataSet(), "");
+				}
 			}
 			catch (SqlException e)
 			{
