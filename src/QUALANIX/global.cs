@@ -117,6 +117,8 @@ namespace QUALANIX
 
 			// Data mapping globals
 			public static Mapping CurrentMapping = null;  // all data sources must use the same Mapping object on a page
+			// WorkingDirectory must stay above DefaultMappingFileDirectory, because static initializers run in textual order.
+			public static string WorkingDirectory = @"C:\QUALANIX_TestFiles";
 			/// <summary>
 			/// All data sources on a page share CurrentMapping, so replacing it affects every
 			/// source at once.
@@ -134,7 +136,6 @@ namespace QUALANIX
 			public static double DataLoadElapsedSeconds = 0;
 
 			public static string helpURL = "QI_HelpFile.chm";
-			public static string WorkingDirectory = @"C:\QUALANIX_TestFiles";
 			/// <summary>
 			/// GetDirectoryName drops the last segment of each path. The trailing separator lets a
 			/// file or folder name be appended directly, as WebFilesPath does.
