@@ -236,9 +236,10 @@ namespace QUALANIX
 
 		private void Write(string text)
 		{
-			// Workers log too; under Mono appending to a shown log from another thread draws on
-			// that thread and hangs both in the X library, so the text goes in on the log's thread.
-			if (tb.InvokeRequired) {
+			// The screens log from their worker threads; under Mono a text box scrolled from another
+			// thread can hang, so the text is appended on the window's own thread while it has one.
+			if(tb.InvokeRequired && tb.IsHandleCreated)
+			{
 				tb.Invoke(new MethodInvoker(delegate { Write(text); }));
 				return;
 			}
