@@ -10,11 +10,9 @@ namespace QUALANIX.Tests
     [Collection("Database")]
     public class HelpTests
     {
-        private readonly Database db;
-
+        // The screens read the database that the fixture starts.
         public HelpTests(Database db)
         {
-            this.db = db;
         }
 
         private static void ClickMenu(MainWindow window, string item)
@@ -28,10 +26,10 @@ namespace QUALANIX.Tests
         [Fact]
         public void HelpMenuAndHelpButtonAskTheHelpViewerAndTheWebsiteErrorIsShown()
         {
-            db.Sql("UPDATE QI_OPTIONS SET bool_val = 'Y' WHERE name = 'Skip Splash Window'");
+            // The menu's own window, not started: a second start-up in one process would prefix the
+            // program's file paths twice. Its session log is put back afterwards.
+            LogWindow log = global.Logger;
             MainWindow window = new MainWindow();
-            window.Show();
-            Application.DoEvents();
             TextWriter console = Console.Out;
             StringWriter asked = new StringWriter();
             Console.SetOut(asked);
@@ -55,8 +53,10 @@ namespace QUALANIX.Tests
             // The website's program name is kept encrypted and the stand-in decodes nothing: the
             // program says so and goes on.
             ClickMenu(window, QUALANIXMenu.HelpWebsite);
-            Assert.Contains("Decryption is not available", Database.LogText);
-            window.Close();
+            string text = Database.LogText;
+            global.Logger = log;
+            window.Dispose();
+            Assert.Contains("Decryption is not available", text);
         }
 
         [Fact]
