@@ -48,7 +48,7 @@ namespace QUALANIX.Tests
                 Assert.True(flags.Buttons.NextBtn.Enabled, "the flag step did not finish");
             }
 
-            db.Sql("UPDATE indicators SET is_selected = CASE WHEN target = 'Area' THEN 'Y' ELSE 'N' END");
+            db.Sql("UPDATE indicators SET is_selected = 'Y' WHERE target = 'Area'");
             db.Sql("UPDATE lookup_year_quarter SET is_selected_area = CASE WHEN year = 2022 THEN 'Y' ELSE 'N' END");
             db.Sql("DELETE stratifier_groups WHERE group_target = 'Area'; INSERT INTO stratifier_groups (group_number, group_target, sort_order, strat_id) VALUES (1, 'Area', 0, 6)");
 
@@ -190,7 +190,7 @@ namespace QUALANIX.Tests
         {
             LoadFlagAndChoose();
             Generate();
-            db.Sql("UPDATE indicators SET is_selected = 'N'");
+            db.Sql("UPDATE indicators SET is_selected = 'N' WHERE target = 'Area'");
             Generate();
 
             Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM report_list")));

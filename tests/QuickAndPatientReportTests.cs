@@ -68,7 +68,8 @@ namespace QUALANIX.Tests
             ComboBox cases = Field<ComboBox>(report, "CaseSelect");
             DataGridView grid = Field<DataGridView>(report, "CaseGrid");
 
-            // IQI 30 comes first; flagged cases are rows 1 and 4, each with its predicted probability.
+            // IQI 30: flagged cases are rows 1 and 4, each with its predicted probability.
+            indicator.SelectedIndex = indicator.FindString("IQI 30");
             DataTable flagged = (DataTable)grid.DataSource;
             Assert.Equal(new object[] { 1, 4 }, new object[] { flagged.Rows[0]["Row"], flagged.Rows[1]["Row"] });
             Assert.Equal(0.095238, (double)flagged.Rows[1]["Predicted Probability"], 6);
