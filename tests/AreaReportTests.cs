@@ -48,7 +48,7 @@ namespace QUALANIX.Tests
                 Assert.True(flags.Buttons.NextBtn.Enabled, "the flag step did not finish");
             }
 
-            db.Sql("UPDATE indicators SET is_selected = CASE WHEN target = 'Area' THEN 'Y' ELSE 'N' END");
+            db.Sql("UPDATE indicators SET is_selected = 'Y' WHERE target = 'Area'");
             db.Sql("UPDATE lookup_year_quarter SET is_selected_area = CASE WHEN year = 2022 THEN 'Y' ELSE 'N' END");
             db.Sql("DELETE stratifier_groups WHERE group_target = 'Area'; INSERT INTO stratifier_groups (group_number, group_target, sort_order, strat_id) VALUES (1, 'Area', 0, 6)");
 
@@ -182,20 +182,28 @@ namespace QUALANIX.Tests
 
         /// <summary>
         /// Going on with no indicator picked: the generator logs the failed read of the selected
-        /// indicators' age range and makes no report (AreaReportGenerator, "Read() is not checked").
+        /// indicators' age range and makes no report (AreaReportGenerator, "Read() is not checked");
+        /// the viewer then shows no report and can be closed.
         /// </summary>
         [Fact]
         public void NoIndicatorPickedMakesNoReport()
         {
             LoadFlagAndChoose();
             Generate();
-            db.Sql("UPDATE indicators SET is_selected = 'N'");
+            db.Sql("UPDATE indicators SET is_selected = 'N' WHERE target = 'Area'");
             Generate();
 
             Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM report_list")));
             Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM report_data")));
             string log = Database.LogText;
             Assert.Contains("InvalidOperationException", log.Substring(log.LastIndexOf("Area indicators: 0")));
+
+            // the empty viewer: its grid loses the focus to the Close button
+            using (StratifiedReports viewer = new StratifiedReports())
+            {
+                DataGrid grid = (DataGrid)viewer.Controls.Find("Data", true)[0];
+                typeof(DataGrid).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { EventArgs.Empty });
+            }
         }
     }
 }
