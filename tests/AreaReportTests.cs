@@ -23,30 +23,13 @@ namespace QUALANIX.Tests
         }
 
         /// <summary>
-        /// The twelve discharges as a load leaves them, then the flag step (RunIndicators, shown and
-        /// run as the data load wizard does). Area indicators PSI 21 and IQI 26 picked, 2022 as the
-        /// period, County as the one stratifier; observed and risk adjusted rates.
+        /// The twelve discharges as a load leaves them, then the flag step. Area indicators PSI 21 and
+        /// IQI 26 picked, 2022 as the period, County as the one stratifier; observed and risk
+        /// adjusted rates.
         /// </summary>
         private void LoadFlagAndChoose()
         {
-            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
-            if (global.Logger.IsDisposed)
-                global.Logger = new LogWindow();
-            global.CommonAppDataFiles = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            int logStart = Database.LogText.Length;
-            using (RunIndicators flags = new RunIndicators())
-            {
-                flags.SetLoadHandler();
-                flags.Show();
-                DateTime end = DateTime.Now.AddMinutes(2);
-                while (!(Database.LogText.Substring(logStart).Contains("Completed indicator queries") && flags.Buttons.NextBtn.Enabled)
-                    && !flags.WindowClosed && DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-                Assert.True(flags.Buttons.NextBtn.Enabled, "the flag step did not finish");
-            }
+            db.LoadAndFlag();
 
             db.Sql("UPDATE indicators SET is_selected = 'Y' WHERE target = 'Area'");
             db.Sql("UPDATE lookup_year_quarter SET is_selected_area = CASE WHEN year = 2022 THEN 'Y' ELSE 'N' END");

@@ -17,7 +17,6 @@ namespace QUALANIX.Tests
             this.db = db;
             if (global.Logger.IsDisposed)
                 global.Logger = new LogWindow();
-            global.CommonAppDataFiles = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
         }
 
         [Fact]

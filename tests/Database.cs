@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using QUALANIX;
@@ -56,6 +57,9 @@ namespace QUALANIX.Tests
             ConnectionString = global.ExtractStringFromSS(global.dbSecureConnString);
             if (global.Logger == null)
                 global.Logger = new LogWindow();
+            // The coefficient files are built beside the program; the test host is elsewhere, so
+            // the folder is set as the registry value COMMONAPPDATA_DIR would set it.
+            global.CommonAppDataFiles = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
         }
 
         /// <summary>Runs SQL on the test database and returns the first value it reads.</summary>
@@ -66,6 +70,20 @@ namespace QUALANIX.Tests
                 conn.Open();
                 return new SqlCommand(sql, conn).ExecuteScalar();
             }
+        }
+
+        /// <summary>
+        /// The twelve discharges as a load leaves them, their hospital table, then the flag step's own run
+        /// (flag rules, risk adjustment, tallies).
+        /// </summary>
+        public void LoadAndFlag()
+        {
+            Sql(File.ReadAllText(Path.Combine(Root, "tests/data/discharges.sql")));
+            Sql(File.ReadAllText(Path.Combine(Root, "tests/data/hospitals.sql")));
+            if (global.Logger.IsDisposed)
+                global.Logger = new LogWindow();
+            using (RunIndicators flagStep = new RunIndicators())
+                typeof(RunIndicators).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(flagStep, null);
         }
 
         /// <summary>The text of the program's session log.</summary>

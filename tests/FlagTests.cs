@@ -32,9 +32,6 @@ namespace QUALANIX.Tests
             logHost = new Form { Size = new System.Drawing.Size(700, 400) };
             logHost.Controls.Add(global.Logger = new LogWindow { Dock = DockStyle.Fill });
             logHost.Show();
-            // The coefficient files are built beside the program; the test host is elsewhere, so
-            // the folder is set as the registry value COMMONAPPDATA_DIR would set it.
-            global.CommonAppDataFiles = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
         }
 
         public void Dispose()

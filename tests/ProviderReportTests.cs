@@ -16,22 +16,6 @@ namespace QUALANIX.Tests
         }
 
         /// <summary>
-        /// The twelve discharges as a load leaves them, their hospital table, then the flag step's own run
-        /// (flag rules, risk adjustment, tallies).
-        /// </summary>
-        internal static void LoadAndFlag(Database db)
-        {
-            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/discharges.sql")));
-            db.Sql(File.ReadAllText(Path.Combine(Database.Root, "tests/data/hospitals.sql")));
-            if (global.Logger.IsDisposed)
-                global.Logger = new LogWindow();
-            // the coefficient files are built beside the program, as the registry value COMMONAPPDATA_DIR says
-            global.CommonAppDataFiles = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            using (RunIndicators flagStep = new RunIndicators())
-                typeof(RunIndicators).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(flagStep, null);
-        }
-
-        /// <summary>
         /// After a load and the flag step, the wizard's choices as its screens save them, then the generator's
         /// own Run: IQI 30 (risk adjusted) and PDI 3, hospital H001 only, 2022 quarters 1 to 3, Hospital ID as
         /// the stratifier, the PSI composite.
@@ -39,7 +23,7 @@ namespace QUALANIX.Tests
         [Fact]
         public void ReportHasTheObservedExpectedAndRiskAdjustedRatesOfTheSelectedHospitalsAndQuarters()
         {
-            LoadAndFlag(db);
+            db.LoadAndFlag();
             db.Sql("UPDATE indicators SET is_selected = CASE WHEN id IN (1, 3) THEN 'Y' ELSE 'N' END");
             db.Sql("UPDATE lookup_hospital SET is_selected = CASE WHEN hospid = 'H001' THEN 'Y' ELSE 'N' END");
             db.Sql("UPDATE lookup_year_quarter SET is_selected_provider = CASE WHEN year = 2022 AND dqtr < 4 THEN 'Y' ELSE 'N' END");

@@ -18,7 +18,7 @@ namespace QUALANIX.Tests
         public QuickAndPatientReportTests(Database db)
         {
             this.db = db;
-            ProviderReportTests.LoadAndFlag(db);
+            db.LoadAndFlag();
         }
 
         private static T Field<T>(object form, string name)
