@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -161,6 +162,33 @@ namespace QUALANIX.Tests
                 "IQI|26|Birch County|2|16000|0.000125|0.002|8.33333E-05",
                 "IQI|26|Cedar County|0|4000|0|0.002|0",
                 "IQI|26|TOTAL|4|28000|0.000142857|0.002|9.52381E-05" }, rows);
+        }
+
+        /// <summary>
+        /// Select Stratifiers: Sex dragged from the right-hand panel onto the set that holds County,
+        /// Year dragged onto it and back off; the report is then stratified by County and Sex.
+        /// </summary>
+        [Fact]
+        public void StratifierDraggedOntoTheSetStratifiesTheReport()
+        {
+            LoadFlagAndChoose();
+            global.Target = Target.Area;
+            using (WSelectStratifiers screen = new WSelectStratifiers())
+            {
+                screen.Show();
+                Control strats = screen.Controls.Find("StratsPanel", true)[0];
+                SSStratifierSet set = screen.Controls.Find("StratGroupsPanel", true)[0].Controls.OfType<SSStratifierSet>().Single();
+                Database.Drag(strats.Controls.OfType<SSStratifier>().First(s => s.Text == "Sex"), set);
+                Database.Drag(strats.Controls.OfType<SSStratifier>().First(s => s.Text == "Year"), set);
+                Database.Drag(set.Controls.OfType<SSStratifier>().First(s => s.Text == "Year"), strats);
+                Assert.Equal(new[] { "County", "Sex" }, set.GetStrats());
+                screen.CompleteScreen();
+            }
+            Generate();
+
+            Assert.Equal(new List<string> { "2|County|Sex" }, Rows("SELECT num_strats, strat_1_name, strat_2_name FROM report_list"));
+            Assert.Equal(new List<string> { "Alder County|Female|1|4000", "Alder County|Male|1|4000" },
+                Rows("SELECT strat1, strat2, observed_numerator, observed_denominator FROM report_data WHERE module = 'IQI' AND strat1 = 'Alder County' ORDER BY sort_order"));
         }
 
         /// <summary>

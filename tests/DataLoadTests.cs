@@ -41,9 +41,10 @@ namespace QUALANIX.Tests
 
         /// <summary>
         /// Shows a screen as the wizard does, waits for its work (a file screen reads the file on a
-        /// worker thread, a report is built when shown), presses Next and returns the report text.
+        /// worker thread, a report is built when shown), does what the user does there, presses Next
+        /// and returns the report text.
         /// </summary>
-        private static string Step(QIScreen screen)
+        private static string Step(QIScreen screen, Action user = null)
         {
             screen.SetLoadHandler();
             screen.Buttons.NextBtn.Enabled = false;
@@ -56,6 +57,8 @@ namespace QUALANIX.Tests
             }
             while (DateTime.Now < end && (screen is FileReaderScreen && !screen.Buttons.NextBtn.Enabled
                 || screen is GDataQualityReport && ReportText(screen) == ""));
+            if (user != null)
+                user();
             string text = ReportText(screen);
             Assert.True(screen.ValidateUserInput(), screen.GetType().Name);
             screen.CompleteScreen();
@@ -96,6 +99,28 @@ namespace QUALANIX.Tests
             // the main window, under "Currently Loaded"
             Assert.Equal(global.options.SelectedInputFilename, global.MainWindow.Controls.Find("FileLoaded", true)[0].Text);
             Assert.Equal("12", global.MainWindow.Controls.Find("RowsLoaded", true)[0].Text);
+        }
+
+        /// <summary>
+        /// Data Mapping: Age in Days dragged from the QI variables onto column 1 (KEY), which Key was
+        /// matched to; the next screen's summary shows the new mapping.
+        /// </summary>
+        [Fact]
+        public void QIVariableDraggedOntoAColumnMapsIt()
+        {
+            global.options.DefaultAPRDRG = false;
+            Step(new WSelectFile());
+            Step(new WSelectFileOptions());
+            Step(new WVerifyFile());
+            WDataMapper mapper = new WDataMapper();
+            Step(mapper, delegate {
+                DMInputColumn key = ((DMListOfInputVariablesWindow)mapper.Controls.Find("InputVars", true)[0]).Cols.First(c => c.column_number == 1);
+                Database.Drag(mapper.Controls.Find("DMQIVariable", true).First(v => v.Text == "Age in Days"), key.Controls.Find("MyBox", false)[0]);
+            });
+            string summary = Step(new WCheckColumnsReport());
+
+            Assert.Matches(@"Key\s+No Input Variable", summary);
+            Assert.Matches(@"Age in Days\s+KEY \(1\)", summary);
         }
 
         [Fact]

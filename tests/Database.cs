@@ -92,6 +92,28 @@ namespace QUALANIX.Tests
             get { return global.Logger.Controls.OfType<RichTextBox>().First().Text; }
         }
 
+        /// <summary>
+        /// A drag of a control onto another, with the events Mono's drag and drop raises in this
+        /// program: the pointer is first over the control's own panel, which takes drops too, then it
+        /// enters the target and drops. The dragged control's window has to last through the first
+        /// enter, or the drag ends there and nothing is dropped.
+        /// </summary>
+        public static void Drag(Control dragged, Control onto)
+        {
+            DataObject data = new DataObject(dragged.GetType().FullName, dragged);
+            IntPtr window = dragged.Handle;
+            Raise(dragged.Parent, "OnDragEnter", data);
+            Assert.Equal(window, dragged.Handle);
+            Raise(onto, "OnDragEnter", data);
+            Raise(onto, "OnDragDrop", data);
+        }
+
+        private static void Raise(Control c, string handler, IDataObject data)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c,
+                new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move) });
+        }
+
         public void Dispose()
         {
             if (!server.HasExited)

@@ -169,8 +169,8 @@ namespace QUALANIX
         /// <param name="e"></param>
         private void Match_DragEnter(object sender, DragEventArgs e)
         {
-            Panel p = (Panel) sender;
-            p.BorderStyle = BorderStyle.Fixed3D;
+            // Only the font shows it: under Mono a border change recreates the box's window and
+            // that of a variable dragged from it, which ends the drag.
             e.Effect = DragDropEffects.Move;
             InputVar.Font = new Font(InputVar.Font, FontStyle.Bold);
         }
@@ -183,8 +183,6 @@ namespace QUALANIX
         /// <param name="e"></param>
         private void Match_DragLeave(object sender, EventArgs e)
         {
-            Panel p = (Panel) sender;
-            p.BorderStyle = BorderStyle.FixedSingle;
             InputVar.Font = new Font(InputVar.Font, FontStyle.Regular);
         }
 

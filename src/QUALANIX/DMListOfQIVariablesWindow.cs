@@ -147,13 +147,13 @@ namespace QUALANIX
 		#region Drag and Drop
         private void Match_DragEnter(object sender, DragEventArgs e)
         {
-            Box.BorderStyle = BorderStyle.Fixed3D;
+            // No border change here: under Mono it recreates the box's window and those of the
+            // variables in it, the dragged one too, and that ends the drag.
             e.Effect = DragDropEffects.Move;
         }
 
         private void Match_DragLeave(object sender, EventArgs e)
         {
-            Box.BorderStyle = BorderStyle.FixedSingle;
         }
 
         /// <summary>

@@ -365,14 +365,14 @@ namespace QUALANIX
 		private void SPDragEnter (object sender, DragEventArgs e)
 		{
 			e.Effect = DragDropEffects.Move;
-			StratsPanel.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
+			// No border change here: under Mono it recreates the panel's window and those of the
+			// stratifiers on it, the dragged one too, and that ends the drag.
 		}
 
 
 
 		private void SPDragLeave (object sender, EventArgs e)
 		{
-			StratsPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 		}
 
 
