@@ -194,9 +194,6 @@ namespace QUALANIX
         /// <param name="e"></param>
         private void Match_DragDrop(object sender, DragEventArgs e)
         {
-            Panel p = (Panel) sender;
-            p.BorderStyle = BorderStyle.FixedSingle;
-
             try
             {
                 IDataObject tmp = e.Data;
@@ -216,7 +213,6 @@ namespace QUALANIX
 
         private void MyBox_MouseLeave(object sender, EventArgs e)
         {
-            MyBox.BorderStyle = BorderStyle.FixedSingle;
             InputVar.Font = new Font(InputVar.Font, FontStyle.Regular);
         }
 

@@ -48,7 +48,6 @@ namespace QUALANIX
 			Box.AllowDrop = true;
 			Box.DragDrop += new DragEventHandler(Match_DragDrop);
 			Box.DragEnter += new DragEventHandler(Match_DragEnter);
-			Box.DragLeave += new EventHandler(Match_DragLeave);
 
             ToolTip t = new ToolTip();
             t.SetToolTip(Box, "Select QI variables from this list.\nTo remove a mapping, just drag the QI variable back here.");
@@ -150,10 +149,6 @@ namespace QUALANIX
             // No border change here: under Mono it recreates the box's window and those of the
             // variables in it, the dragged one too, and that ends the drag.
             e.Effect = DragDropEffects.Move;
-        }
-
-        private void Match_DragLeave(object sender, EventArgs e)
-        {
         }
 
         /// <summary>

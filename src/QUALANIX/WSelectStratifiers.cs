@@ -87,7 +87,6 @@ namespace QUALANIX
 			StratsPanel.AllowDrop = true;
 			StratsPanel.DragDrop += new DragEventHandler (SPDragDrop);
 			StratsPanel.DragEnter += new DragEventHandler (SPDragEnter);
-			StratsPanel.DragLeave +=  new EventHandler (SPDragLeave);
 			StratGroupsPanel.AutoScrollPosition = new Point (0,0);
 		}
 
@@ -371,12 +370,6 @@ namespace QUALANIX
 
 
 
-		private void SPDragLeave (object sender, EventArgs e)
-		{
-		}
-
-
-
 		/// <summary>
 		/// Dropping a stratifier back on the source panel removes it from its group, if it is in
 		/// one.
@@ -397,7 +390,6 @@ namespace QUALANIX
 					oldSet.RemoveStrat(s);
 					s = null;
 				}
-				StratsPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 
 			}
 			catch (Exception ex)
