@@ -123,6 +123,26 @@ namespace QUALANIX.Tests
         }
 
         [Fact]
+        public void FlagQueryThatCannotRunClosesTheStepWithAnError()
+        {
+            // A rule with no SQL text: the command refuses it with an InvalidOperationException,
+            // not a SqlException, and the run stops there.
+            db.Sql("INSERT INTO indicator_sql (sort_order, task, module, indicator_number, clause_type, rule_id, sql) " +
+                "VALUES (105, 'Indicator Flags', 'IQI', 30, 'Exclusion', 1, '')");
+            try
+            {
+                RunIndicators screen = RunFlagStep();
+                Assert.True(screen.WindowClosed, "the flag step stayed open after its run stopped");
+                Assert.Equal(DialogResult.Abort, screen.DialogResult); // the wizard's error result
+                Assert.False(screen.Buttons.NextBtn.Enabled);
+            }
+            finally
+            {
+                db.Sql("DELETE FROM indicator_sql WHERE sort_order = 105");
+            }
+        }
+
+        [Fact]
         public void CtrlPAndCtrlQRewriteTheirIndicatorsExpectedRates()
         {
             RunFlagStep().Close();

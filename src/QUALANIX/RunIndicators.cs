@@ -337,8 +337,8 @@ namespace QUALANIX {
         /// <summary>
         /// Runs every query in order, reporting progress and timing per task. It stops early on
         /// Cancel or when the window closes. A SqlException on one query is counted and the loop
-        /// goes on. Any other exception ends the run and is logged; the form closes for a
-        /// risk-adjustment error, a timeout, or any error in batch mode.
+        /// goes on. Any other exception ends the run and is logged, and the form closes with an
+        /// error or timeout result.
         /// </summary>
         private void RunIndicatorFlags(SqlConnection conn) {
 
@@ -598,11 +598,10 @@ namespace QUALANIX {
                     CloseWithError();
                 }
                 else {
-                    // Logged; a batch run would otherwise wait on this screen for good.
+                    // Logged, and the screen closes with an error: the run stopped part-way, so
+                    // Next must not go on as if every flag were set.
                     global.Logger.ShowError(e);
-                    if (global.BatchMode) {
-                        CloseWithError();
-                    }
+                    CloseWithError();
                 }
 
  
