@@ -138,11 +138,12 @@ namespace RARates
       cmdInd = new SqlCommand(query, conn);
       cmdInd.CommandTimeout = QUALANIX.global.options.QueryFlagTimeout; 
       rdrInd = null;
-      // The connection stays open for the whole reader loop and is closed only after the last row.
+      // The connection stays open for the whole reader loop and is closed after the last row.
       conn.Open();
       try { rdrInd = cmdInd.ExecuteReader(); }
       catch (SqlException sqlEx)
       {
+        conn.Close();
         throw new Exception("IQICalcRates.IQISetModule; Get IQI" + fInd, sqlEx);
       }
 

@@ -251,6 +251,7 @@ namespace RARates
             }
             catch (SqlException e)
             {
+                conn.Close();
                 throw new Exception("PDICalcRARages.PDISetModule; Get " + indicator, e);
             }
 

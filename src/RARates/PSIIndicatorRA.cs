@@ -259,6 +259,7 @@ namespace RARates
             }
             catch (SqlException dbEx)
             {
+                conn.Close();
                 throw new Exception("PSICalcRARates.PSISetModule, Get PSIs", dbEx);
             }
             // One pass per discharge. The arrays are reused from row to row, so they must be reset
