@@ -216,5 +216,27 @@ namespace QUALANIX.Tests
                 typeof(DataGrid).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { EventArgs.Empty });
             }
         }
+
+        /// <summary>
+        /// Select Indicators with two outer tabs in a row whose inner tabs have one name: each outer
+        /// tab gets its own inner tab with its own indicator.
+        /// </summary>
+        [Fact]
+        public void IndicatorTabsWithOneInnerNameUnderTwoOuterTabs()
+        {
+            global.Target = Target.Area;
+            db.Sql("INSERT INTO indicator_tabs (level1, level2, module, indicator_number) VALUES ('Alphabetical', 'Area', 'IQI', 26), ('By Domain', 'Area', 'PSI', 21)");
+            try
+            {
+                using (WSelectIndicators screen = new WSelectIndicators())
+                    Assert.Equal(new[] { "Alphabetical: IQI 26", "By Domain: PSI 21" }, screen.MainTabControl.TabPages.OfType<OuterTab>()
+                        .Where(o => o.tabtext != "By Module").SelectMany(o => o.control.TabPages.Cast<TabPage>()
+                            .SelectMany(p => p.Controls.OfType<CheckBox>()).Select(c => o.tabtext + ": " + c.Text.Substring(0, 6))));
+            }
+            finally
+            {
+                db.Sql("DELETE indicator_tabs WHERE level1 <> 'By Module'");
+            }
+        }
     }
 }

@@ -169,7 +169,7 @@ namespace QUALANIX
 					// A new inner tab is also needed when the outer tab changes, even if level2
 					// text is the same as the previous inner tab.
 					if (curInnerTab == null || 
-						! l1.Equals(curOuterTab.tabtext) || 
+						curInnerTab.Parent != curOuterTab.control || 
 						! l2.Equals (curInnerTab.Text) )
 					{
 						curInnerTab = new InnerTab(l2, curOuterTab, this);
