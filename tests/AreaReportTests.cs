@@ -238,5 +238,31 @@ namespace QUALANIX.Tests
                 db.Sql("DELETE indicator_tabs WHERE level1 <> 'By Module'");
             }
         }
+
+        /// <summary>
+        /// Select Stratifiers saved when an insert fails (an index that takes a stratifier once per
+        /// target stands in for the constraint it breaks): Sex added to the County group is refused
+        /// at the Sex group, and the groups saved before are all still there.
+        /// </summary>
+        [Fact]
+        public void StratifierGroupsStayWhenTheirSaveFails()
+        {
+            global.Target = Target.Area;
+            db.Sql("DELETE stratifier_groups WHERE group_target = 'Area'; INSERT INTO stratifier_groups (group_number, group_target, sort_order, strat_id) VALUES (1, 'Area', 0, 6), (2, 'Area', 0, 4)");
+            db.Sql("CREATE UNIQUE INDEX test_strat_once ON stratifier_groups (group_target, strat_id)");
+            try
+            {
+                using (WSelectStratifiers screen = new WSelectStratifiers())
+                {
+                    screen.Controls.Find("StratGroupsPanel", true)[0].Controls.OfType<SSStratifierSet>().First(s => s.GetStrats()[0] == "County").AddStratifier("Sex");
+                    screen.CompleteScreen();
+                }
+            }
+            finally
+            {
+                db.Sql("DROP INDEX test_strat_once");
+            }
+            Assert.Equal(new List<string> { "1|0|6", "2|0|4" }, Rows("SELECT group_number, sort_order, strat_id FROM stratifier_groups WHERE group_target = 'Area' ORDER BY group_number, sort_order"));
+        }
     }
 }

@@ -76,13 +76,19 @@ namespace QUALANIX
 				// stays empty.
 				return;
 			}
-			GetStrats(conn);
-			// When no saved groups exist for this target, the screen starts with one empty group.
-			if (! GetStratGroups(conn))
+			try
 			{
-				AddSet();
+				GetStrats(conn);
+				// When no saved groups exist for this target, the screen starts with one empty group.
+				if (! GetStratGroups(conn))
+				{
+					AddSet();
+				}
 			}
-			conn.Close();
+			finally
+			{
+				conn.Close();
+			}
 
 			StratsPanel.AllowDrop = true;
 			StratsPanel.DragDrop += new DragEventHandler (SPDragDrop);
@@ -141,6 +147,7 @@ namespace QUALANIX
 		/// </summary>
 		public 	void GetStrats (SqlConnection conn)
 		{
+			SqlDataReader reader = null;
 			try
 			{
 				SqlCommand  command  = new SqlCommand 
@@ -149,7 +156,7 @@ namespace QUALANIX
 					" ORDER BY target, display_order", conn);
 				command.Parameters.AddWithValue("@target", target ?? "");
 
-				SqlDataReader reader = command.ExecuteReader();
+				reader = command.ExecuteReader();
 
 
 				Point pos = new Point (StratsPanelCol1, SpaceBetweenHeaderAndFirstStrat + StratsHeader.Location.Y + StratsHeader.Size.Height);
@@ -175,6 +182,11 @@ namespace QUALANIX
 			catch (SqlException e)
 			{
 				@global.Logger.ShowError(e);
+			}
+			finally
+			{
+				if (reader != null)
+					reader.Close();
 			}
 		}
 
@@ -229,8 +241,8 @@ namespace QUALANIX
 
 		/// <summary>
 		/// Replaces all groups for this target: every old row is deleted, then each non-empty set
-		/// is inserted. The delete and inserts are not in a transaction, so an error partway
-		/// through can leave the table partly written.
+		/// is inserted. The delete and inserts are in one transaction, so an error partway
+		/// through leaves the saved groups as they were.
 		/// </summary>
 		public void SaveStrats()
 		{
@@ -238,6 +250,7 @@ namespace QUALANIX
 			try
 			{
 				conn.Open();
+				new SqlCommand("BEGIN TRANSACTION", conn).ExecuteNonQuery();
 
 				// delete all groups for this target
 				SqlCommand delCommand = new SqlCommand ("DELETE STRATIFIER_GROUPS WHERE group_target = @target", conn);
@@ -284,10 +297,20 @@ namespace QUALANIX
 						}
 					}
 				}
+				new SqlCommand("COMMIT TRANSACTION", conn).ExecuteNonQuery();
 			}
 			catch (SqlException e)
 			{
 				@global.Logger.ShowError(e);
+				// Undoes the delete and the inserts written before the error; when the error has
+				// ended the transaction or the connection already, there is nothing to undo.
+				try
+				{
+					new SqlCommand("ROLLBACK TRANSACTION", conn).ExecuteNonQuery();
+				}
+				catch (Exception)
+				{
+				}
 			}
 			finally
 			{
@@ -340,7 +363,8 @@ namespace QUALANIX
 			// getting scrollbar to settle down so form doesn't jitter
 			Point newSSP;
 			newSSP = StratGroupsPanel.AutoScrollPosition;
-			saveAutoScrollPosition = new Point (newSSP.X, StratGroupsPanel.AutoScrollPosition.Y);
+			// The getter gives the scroll as negative offsets and the setter takes positive ones.
+			saveAutoScrollPosition = new Point (-newSSP.X, -StratGroupsPanel.AutoScrollPosition.Y);
 			StratGroupsPanel.AutoScrollPosition = new Point(0,0);
 
 			StratGroupsPanel.SuspendLayout();
