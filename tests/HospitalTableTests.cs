@@ -49,14 +49,19 @@ namespace QUALANIX.Tests
             Assert.Equal("Alder General", Editor(screen, "H001").HospName.Text);
             screen.Dispose();
 
-            // H001 (edited by the user, kept), H002 (a county not in lookup_county), H003 (new).
+            // H001 (edited by the user, kept), H002 (a county not in lookup_county), H003 (new), and
+            // two new ones: H004 with a lone quote in its name, H005 on the line after it.
+            string file = Path.Combine(Path.GetTempPath(), "qi_hospitals_" + Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(Database.Root, "tests/data/hospitals.csv")).TrimEnd()
+                + "\nH004, 99005, Dogwood \"Clinic\nH005, 99001, Elm Hospital\n");
             WLoadHospitals load = new WLoadHospitals();
-            ((TextBox)Member(load, "Filename")).Text = Path.Combine(Database.Root, "tests/data/hospitals.csv");
+            ((TextBox)Member(load, "Filename")).Text = file;
             ((CheckBox)Member(load, "LoadEntireFile")).Checked = true;
             typeof(WLoadHospitals).GetMethod("LoadFileButton_Click", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(load, new object[] { null, EventArgs.Empty });
-            Assert.Equal("Finished reading file.  1 updated, 1 inserted, 1 skipped", ((Label)Member(load, "StatusArea")).Text);
+            Assert.Equal("Finished reading file.  1 updated, 3 inserted, 1 skipped", ((Label)Member(load, "StatusArea")).Text);
             load.Dispose();
+            File.Delete(file);
 
             screen = new WEditHospitalTable();
             Assert.Equal("Alder General", Editor(screen, "H001").HospName.Text);
@@ -64,6 +69,7 @@ namespace QUALANIX.Tests
             Assert.Equal("Unknown", Editor(screen, "H002").CountyName.Text);
             Assert.Equal("Cedar County", Editor(screen, "H003").CountyName.Text);
             Assert.Equal("0", Editor(screen, "H003").NumDischarges.Text);
+            Assert.Equal("Elm Hospital", Editor(screen, "H005").HospName.Text);
             screen.Dispose();
         }
     }

@@ -235,6 +235,7 @@ namespace QUALANIX
 
                     lineNum++;
                     int fieldNum = 0;
+                    insideQuotes = false;
                     string token = "";
                     hospidKey = null;
                     hospstcoKey = null;
@@ -416,7 +417,11 @@ namespace QUALANIX
             }
             finally
             {
-                // The connection is closed here on success and on every caught exception.
+                // The file and the connection are closed here on success and on every caught exception.
+                if (rd != null)
+                {
+                    rd.Close();
+                }
                 if (conn != null && conn.State == ConnectionState.Open)
                 {
                     conn.Close();
