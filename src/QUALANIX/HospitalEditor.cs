@@ -44,8 +44,8 @@ namespace QUALANIX
 			Hospstco.Text = stco > 0 ? stco.ToString() : "";
 			CountyName.Text = stco > 0 ? (county != null ? county : "Unknown") : "";
 			// Stored as the number, not the text, so DataChanged compares it with the parsed
-			// value; an empty original stco of 0 still differs from the -1 an empty box parses to.
-			originalHospstco = stco;
+			// value; a code of zero or below is stored as the -1 that its empty box parses to.
+			originalHospstco = stco > 0 ? stco : -1;
 			originalName = HospName.Text;
 			NumDischarges.Text = numDischarges.ToString();
 

@@ -202,10 +202,9 @@ namespace QUALANIX
 							@global.Logger.ShowWarning("Special character(s) removed from Hospital Name: " + fixed_name);
 						}
 
-						// The ID and name bound here are the cleaned strings written by
-						// HasSpecialChar's out parameters, not the raw text. Both were reassigned
-						// just above for this row.
-						p2.Value = cfixed;
+						// The name bound here is the cleaned string written by HasSpecialChar's out
+						// parameter. The ID is the stored one, so that the WHERE clause finds its row.
+						p2.Value = he.Hospid.Text;
 						p1.Value = (fixed_name == null ? DBNull.Value : (object)fixed_name);
 						// County codes of zero or below, including the -1 that marks a NULL county
 						// on load, are saved as NULL rather than as a number.
