@@ -633,11 +633,10 @@ namespace QUALANIX
         public void SaveFileOptionsToDatabase()
         {
             global.Logger.Log("saving file options to database");
+            SqlConnection conn = new SqlConnection( global.ExtractStringFromSS( global.dbSecureConnString ));
             try
             {
-                SqlConnection conn = new SqlConnection( global.ExtractStringFromSS( global.dbSecureConnString ));
-                // The connection is closed only on success. When a SqlException occurs, it is left
-                // for the garbage collector.
+                // The connection is closed on success and, in the finally block, after a SqlException.
                 conn.Open();
 
                 InsertOrUpdateBoolOption(conn, Options.SkipSpashParm, SkipSplash);
@@ -661,6 +660,10 @@ namespace QUALANIX
             {
                 global.Logger.ShowError(ex);
             }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         /// <summary>
@@ -668,9 +671,9 @@ namespace QUALANIX
         /// </summary> 
         public void SaveProgramOptions()
         {
+            SqlConnection conn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
             try
             {
-                SqlConnection conn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
                 // All options are saved over one connection. A SqlException from an int or bigint
                 // helper stops the remaining saves in this method.
                 conn.Open();
@@ -704,6 +707,10 @@ namespace QUALANIX
             catch (SqlException ex)
             {
                 global.Logger.ShowError(ex);
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -743,9 +750,9 @@ namespace QUALANIX
         /// </summary>
         public void SaveReportingOptionsToDatabase()
         {
+            SqlConnection conn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
             try
             {
-                SqlConnection conn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
                 conn.Open();
 
                 InsertOrUpdateBoolOption(conn, Options.SkipSpashParm, SkipSplash);
@@ -790,15 +797,19 @@ namespace QUALANIX
             {
                 global.Logger.ShowError(ex);
             }
+            finally
+            {
+                conn.Close();
+            }
 
         }
 
 
         public void SaveWebReportOptionsToDatabase()
         {
+            SqlConnection conn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
             try
             {
-                SqlConnection conn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
                 conn.Open();
 
                 InsertOrUpdateBoolOption(conn, WebMakeRootParm, WebMakeRoot);
@@ -819,6 +830,10 @@ namespace QUALANIX
             catch (SqlException ex)
             {
                 global.Logger.ShowError(ex);
+            }
+            finally
+            {
+                conn.Close();
             }
 
         }
