@@ -197,7 +197,7 @@ namespace QUALANIX
 			// Now open the new log
 			try
 			{
-				Directory.CreateDirectory(Path.GetDirectoryName(global.LogFilename));
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(global.LogFilename)));
 				// Appends, so a file under the size limit keeps its earlier runs.
 				logfile = File.AppendText(global.LogFilename);
 				Log("\n\nStarting log file at " + DateTime.Now.ToString() );
@@ -291,7 +291,7 @@ namespace QUALANIX
 
 			this.tb.SelectionColor = this.timestampColor;
 			this.tb.SelectionFont = this.timestampFont;
-			Write( System.DateTime.Now.ToLongTimeString());
+			Write( System.DateTime.Now.ToLongTimeString() + " (" + timeSpent + "s)");
 			this.tb.SelectionColor = c;
 			this.tb.SelectionFont = f;
 			Write("\t" + message + "\n"); 
@@ -465,6 +465,7 @@ namespace QUALANIX
 				{
 					components.Dispose();
 				}
+				StopSavingToFile();
 			}
 			base.Dispose( disposing );
 		}

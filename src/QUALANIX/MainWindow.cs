@@ -203,9 +203,10 @@ namespace QUALANIX
         /// </summary>
         public void GetLocationsFromRegistry()
         {
+            RegistryKey key = null;
             try
             {
-                RegistryKey key = Registry.CurrentUser.OpenSubKey( global.REGISTRY_KEY );
+                key = Registry.CurrentUser.OpenSubKey( global.REGISTRY_KEY );
                 if ( key == null )
                 {
                     key = Registry.LocalMachine.OpenSubKey( global.REGISTRY_KEY );
@@ -241,6 +242,11 @@ namespace QUALANIX
             catch ( Exception ex )
             {
                 global.Logger.ShowError( ex );
+            }
+            finally
+            {
+                if ( key != null )
+                    key.Close();
             }
         }
 
@@ -400,8 +406,9 @@ namespace QUALANIX
 
         public void ShowReportsThread()
         {
+            // No owner: the main window belongs to the UI thread, not to this one.
             StratifiedReports sr = new StratifiedReports();
-            sr.ShowDialog( this );
+            sr.ShowDialog();
         }
 
         /// <summary>

@@ -203,6 +203,7 @@ namespace QUALANIX
             {
                 QuickReport quickReportWindow = new QuickReport();
                 DialogResult aDialogResult = quickReportWindow.ShowDialog((MainWindow)this.Parent);
+                quickReportWindow.Dispose();
             }
             else if (item == EditHospitals)
             {
@@ -223,6 +224,7 @@ namespace QUALANIX
                 dataLoadWindow.Buttons.CancelBtn.Text = "Close";
                 ((MainWindow)this.Parent).LoadDataLoadReport(); //update the data with whatever may have changed (ie a new hospital table)
                 DialogResult aDialogResult = dataLoadWindow.ShowDialog((MainWindow)this.Parent);
+                dataLoadWindow.Dispose();
             }
 			else if(item == ElsavexTemp)
 			{
@@ -232,6 +234,7 @@ namespace QUALANIX
             {
                 PatientReporting patientReporting = new PatientReporting();
                 DialogResult aDialogResult = patientReporting.ShowDialog((MainWindow)this.Parent);
+                patientReporting.Dispose();
             }
             else if(item == Exit)
             {

@@ -250,6 +250,7 @@ namespace QUALANIX
 			catch (Exception E)
 			{
 				global.Logger.ShowError("Wizard", E);
+				global.WizardErrorOccurred = true;
 				return;
 			}
 			finally
