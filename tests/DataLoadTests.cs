@@ -149,5 +149,18 @@ namespace QUALANIX.Tests
             Assert.Equal(12, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM discharge_main")));
             Assert.Equal(0, Convert.ToInt32(db.Sql("SELECT COUNT(*) FROM discharge_main WHERE apr_drg IS NOT NULL")));
         }
+
+        /// <summary>
+        /// The Data Errors Report on a summary row (no column) that has no row count, which the
+        /// table allows as it does for a column's row.
+        /// </summary>
+        [Fact]
+        public void SummaryRowWithoutACountIsReported()
+        {
+            db.Sql("DELETE FROM dataset_column_errors; INSERT INTO dataset_column_errors (target_column, pass, severity, num_rows, message) VALUES (NULL, "
+                + global.DataValidationPass + ", 2, NULL, 'Input file has no header row')");
+
+            Assert.Contains("Input file has no header row", Step(new WCheckColumnValues()));
+        }
     }
 }

@@ -324,7 +324,7 @@ namespace QUALANIX
                 using(System.Data.SqlClient.SqlDataReader dtrv2 = cmd2.ExecuteReader()) {
                     while(dtrv2.Read()) {
                         int severity = dtrv2.GetInt16(0);
-                        string name = dtrv2.GetString(1) + "\t" + dtrv2.GetInt32(2).ToString("n0") + "\n";
+                        string name = dtrv2.GetString(1) + "\t" + (dtrv2.IsDBNull(2) ? "" : dtrv2.GetInt32(2).ToString("n0")) + "\n";
                         switch(severity) {
                             case 1: //error
                                 Err(name);
