@@ -66,7 +66,10 @@ namespace QUALANIX.Tests
             return text;
         }
 
-        /// <summary>Runs the screens with the grouper option as given; returns the two reports.</summary>
+        /// <summary>
+        /// Runs the screens with the grouper option as given; returns the two reports and the
+        /// Data Mapping Quick Check.
+        /// </summary>
         private static string[] Load(bool grouper)
         {
             global.options.DefaultAPRDRG = grouper;
@@ -75,14 +78,14 @@ namespace QUALANIX.Tests
             Assert.Equal(grouper, global.CurrentMapping.Use3MGrouper);
             Step(new WVerifyFile());
             Step(new WDataMapper());
-            Step(new WCheckColumnsReport());
+            string summary = Step(new WCheckColumnsReport());
             Step(new WPrepareCrosswalk());
             string errors = Step(new WCheckColumnValues());
             Step(new WCrosswalk());
             Step(new WDataLoad());
             // the report stops on a message box when nothing was loaded
             Assert.True(global.options.LoadedRows > 0, "no rows loaded");
-            return new string[] { errors, Step(new WDataLoadReport()) };
+            return new string[] { errors, Step(new WDataLoadReport()), summary };
         }
 
         [Fact]
@@ -126,7 +129,8 @@ namespace QUALANIX.Tests
         [Fact]
         public void GrouperFillsAprDrgSeverityAndMortality()
         {
-            Load(true);
+            // the Quick Check counts the required variables that its list and Next go by
+            Assert.Matches(@"Unmapped Required QI Variables:\s+0\n", Load(true)[2]);
 
             // The stand-in groups from its arguments: APR-DRG 1 + (sum of the principal diagnosis'
             // characters) % 999, severity from the number of diagnoses, mortality one higher from 65.

@@ -59,14 +59,8 @@ namespace QUALANIX
 				// Count number required that were not found.
 				String cmdptr = "SELECT COUNT(*) FROM dataset_columns dc WHERE NOT EXISTS(SELECT * FROM stage_columns sc " + 
 					" WHERE sc.target_column = dc.target_column) ";
-				if (@global.CurrentMapping.Use3MGrouper)
-				{
-					cmdptr += " AND aprdrg_required = 'Y'";
-				}
-				else
-				{
-					cmdptr += " AND is_required = 'Y'";
-				}
+				// is_required, the flag that the list below (and so Next) and the load use, with the grouper too
+				cmdptr += " AND is_required = 'Y'";
 				comm = new SqlCommand(cmdptr, conn);
   				numTReq = (int) comm.ExecuteScalar();
 				
