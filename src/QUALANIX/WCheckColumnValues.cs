@@ -18,14 +18,15 @@ namespace QUALANIX
 		}
 
         /// <summary>
-        /// The connection is only closed on the normal path. If one of the report sections throws a
-        /// SqlException, it is reported and the connection is left open.
+        /// A SqlException from one of the report sections is reported; the connection is closed
+        /// either way.
         /// </summary>
         override protected void ShowReport()
         {
+            SqlConnection conn = null;
             try
             {
-                SqlConnection conn = new SqlConnection(@global.ExtractStringFromSS(@global.dbSecureConnString));
+                conn = new SqlConnection(@global.ExtractStringFromSS(@global.dbSecureConnString));
                 conn.Open();
 
                 Section("Data Errors Report");
@@ -42,13 +43,15 @@ namespace QUALANIX
                 PageCaption("The following statistics describe the data within your file.  Your QI dataset may be different if rows are excluded during the data load.",75);
 
                 ShowAllColumns(conn, false, @global.DataValidationPass);
-
-                if (conn != null && conn.State == System.Data.ConnectionState.Open)
-                    conn.Close();
             }
             catch (System.Data.SqlClient.SqlException e)
             {
                 @global.Logger.ShowError((Exception)e);
+            }
+            finally
+            {
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
+                    conn.Close();
             }
         }
 	}

@@ -22,10 +22,11 @@ namespace QUALANIX
 		{
 			SqlCommand comm;
 			SqlDataReader dr = null;
+			SqlConnection conn = null;
 
 			try{
 				// Get variables from stage database to extract other data from
-				SqlConnection conn = new SqlConnection(QUALANIX.@global.ExtractStringFromSS (QUALANIX.@global.dbSecureConnString));
+				conn = new SqlConnection(QUALANIX.@global.ExtractStringFromSS (QUALANIX.@global.dbSecureConnString));
 				conn.Open();
 				
 				// These are tab stops for the two-column summary lines that follow.
@@ -154,15 +155,17 @@ namespace QUALANIX
 						+ "Please click Back and correct the errors " 
 						+ " in the Data Mapper screen.");
 				}
-				// The connection is only closed on success. After a SqlException it is left open.
-				if (conn != null && conn.State == ConnectionState.Open) {
-					conn.Close();
-				}
 			}			
 			catch(System.Data.SqlClient.SqlException sqlEx)
 			{
 				// Only SqlException is caught here. Any other exception leaves this method.
 				QUALANIX.@global.Logger.ShowError(sqlEx);   
+			}
+			finally
+			{
+				if (conn != null && conn.State == ConnectionState.Open) {
+					conn.Close();
+				}
 			}
 		}
 	
