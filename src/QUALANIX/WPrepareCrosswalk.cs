@@ -59,6 +59,9 @@ namespace QUALANIX
             try
             {
                 rowsRead++;
+                // A short row is padded with missing values, so the key and DRG columns can be indexed.
+                if (vals.Length < columns.Length)
+                    Array.Resize(ref vals, columns.Length);
 
 
                 // This check runs before the trim below, so a blank or whitespace-only DRG value
@@ -141,8 +144,8 @@ namespace QUALANIX
                         if (col.qiDataType == "INTEGER" && !col.IsNull && !col.IsNotInteger)
                         {
                             // Above grouper version 24 the DRG value is checked against
-                            // msdrgColumn's limits and counted on msdrgColumn; the messages name
-                            // col but show msdrgColumn.myNum.
+                            // msdrgColumn's limits; a value above is counted on msdrgColumn, one
+                            // below on col. The messages name col but show msdrgColumn.myNum.
                             if (col.databaseColumn == "drg" && grouperver > 24)
                             {
                                 if (col.myNum > msdrgColumn.maxAllowedValue)
@@ -153,7 +156,7 @@ namespace QUALANIX
                                 }
                                 if (col.myNum < msdrgColumn.minAllowedValue)
                                 {
-                                    msdrgColumn.Null_Due_To_Int_Value_Less_Than_Min++;
+                                    col.Null_Due_To_Int_Value_Less_Than_Min++;
                                     LogDataError(col, "Number value less than the minimum allowed. (" + msdrgColumn.minAllowedValue + ")" + (msdrgColumn.setNullsToZero ? " Set to zero. " : " Changed to missing"), msdrgColumn.myNum.ToString());
 
                                 }
@@ -305,7 +308,7 @@ namespace QUALANIX
 
                 // Only checked when both columns parsed to positive integers; a zero or missing
                 // value in either skips it.
-                if (AgeColumn != null && AgeDayColumn != null && !AgeDayColumn.IsNull && !AgeColumn.IsNull && AgeColumn.myNum > 0 && AgeDayColumn.myNum > 0)
+                if (AgeColumn != null && AgeDayColumn != null && !AgeDayColumn.IsNull && !AgeColumn.IsNull && !AgeDayColumn.IsNotInteger && !AgeColumn.IsNotInteger && AgeColumn.myNum > 0 && AgeDayColumn.myNum > 0)
                 {
                     AgeDayColumn.Both_Age_And_Ageday_Nonzero++;
                     LogDataError(AgeDayColumn, "Age in Days has a value even though Age is non zero.", "(Age = " + AgeColumn.myNum + ", Age in Days = " + AgeDayColumn.myNum + ")");
