@@ -83,9 +83,6 @@ namespace QUALANIX
             TitleLabel.Text = "Loading Discharge Data";
             this.Text = "Load Data";
 
-            // The loaded-row count is cleared when the screen is created.
-            global.options.LoadedRows = 0; // reset number of loaded rows
-
             // The grouper is used only when it is enabled globally and the current mapping asks
             // for it.
             UseAPRDRG = global.AprEnabled && global.CurrentMapping.Use3MGrouper;
