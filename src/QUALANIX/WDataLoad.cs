@@ -658,7 +658,7 @@ namespace QUALANIX
             if ((validDrgver) && (vals[drgverColumnNum] != null) && (drgColumnNum >= 0))
             {
                 // if vals[drgver] >= 25 then the drg code is an MS-DRG
-                if (validMdc && !mdcList.Contains(Convert.ToString(mdc)))
+                if (mdcColumnNum >= 0 && (!validMdc || !mdcList.Contains(Convert.ToString(mdc))))
                 {
                     //Don't overwrite valid mdc's so user mdc's that may be legal under some drg schemes will still be loaded
                     vals[mdcColumnNum] = Convert_drgToMDC(vals[drgColumnNum], drgver.ToString()); // using drg get MDC
