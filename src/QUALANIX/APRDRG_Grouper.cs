@@ -686,8 +686,6 @@ namespace QUALANIX
 			}
 			catch (Exception e)
 			{
-				@global.Logger.ShowError(e);
-				
 				// Only the first 20 exceptions are reported through this counted branch, after
 				// which one notice is shown.
 				if (numExceptions > 0)

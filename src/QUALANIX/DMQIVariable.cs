@@ -114,8 +114,8 @@ namespace QUALANIX
       // well as in MouseUp.
       if (e.Action == DragAction.Cancel || e.Action == DragAction.Drop)
         UnHighlight();
-      // The desktop-bounds check runs only when the sender is a Panel.
-      Panel p = sender as Panel;
+      // The sender is this label; the check is against the bounds of the form it is on.
+      Control p = sender as Control;
       if (p != null)
       {
         //This is a drag event, get the top level form

@@ -500,9 +500,8 @@ namespace QUALANIX
 		{
 			String result = "Row Counts for each # of Columns\n\n";
 			result += "\tColumns\tRows\tFirst Row\n";
-			// The loop stops before MAXCOLS, so rows clamped to exactly MAXCOLS columns are left
-			// out of this listing.
-			for (int i  = 0; i < global.MAXCOLS; i++)
+			// Rows with more than MAXCOLS columns were clamped to MAXCOLS, so they are listed there.
+			for (int i  = 0; i <= global.MAXCOLS; i++)
 				if (rowsWithColCount[i] > 0)
 					result += "\t" + i + "\t" + rowsWithColCount[i] + "\t" + firstRowWithColCount[i] + "\n";
 			return result;
