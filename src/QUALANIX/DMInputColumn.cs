@@ -108,9 +108,11 @@ namespace QUALANIX
             // assemble tooltip text
             string tip = ((text != null) ? "Drag the QI variable matching the input variable \"" + text + "\" here." : "Drag the QI variable in column " + column_number + " here.");
 
-            ToolTip t1 = new ToolTip();
+            // The tips go in components, so they are disposed with the column.
+            components = new System.ComponentModel.Container();
+            ToolTip t1 = new ToolTip(components);
             t1.SetToolTip(MyBox, tip);
-            ToolTip t2 = new ToolTip();
+            ToolTip t2 = new ToolTip(components);
             t2.SetToolTip(InputVar, tip);
         }
 

@@ -69,6 +69,7 @@ namespace QUALANIX
       tip.ShowAlways= true;
       tip.SetToolTip(this, tipText);
       tip.InitialDelay=200;
+      Disposed += delegate { tip.Dispose(); };
     }
     public void MatchTo(DMInputColumn inp)
     {
