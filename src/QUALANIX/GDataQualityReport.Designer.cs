@@ -11,13 +11,13 @@ namespace QUALANIX
         private System.ComponentModel.IContainer components = null;
 		protected System.Windows.Forms.RichTextBox ReportBox;
 
-		// Data load results fonts, colors
-		private System.Drawing.Font SectionFont = new System.Drawing.Font("Microsoft Sans Serif", 12, System.Drawing.FontStyle.Bold);
-		private System.Drawing.Font FieldHeadingFont = new System.Drawing.Font("Microsoft Sans Serif", 10, System.Drawing.FontStyle.Bold);
-		private System.Drawing.Font DataFont = new System.Drawing.Font("Microsoft Sans Serif", 10);
-		private System.Drawing.Font BoldDataFont = new System.Drawing.Font("Microsoft Sans Serif", 10, System.Drawing.FontStyle.Bold);
-		private System.Drawing.Font FixedFont = new System.Drawing.Font("Courier New", 10);
-		private System.Drawing.Font TableHeadingFont = new System.Drawing.Font("Microsoft Sans Serif", 10, System.Drawing.FontStyle.Bold);
+		// Data load results fonts (one set for every report screen), colors
+		private static System.Drawing.Font SectionFont = new System.Drawing.Font("Microsoft Sans Serif", 12, System.Drawing.FontStyle.Bold);
+		private static System.Drawing.Font FieldHeadingFont = new System.Drawing.Font("Microsoft Sans Serif", 10, System.Drawing.FontStyle.Bold);
+		private static System.Drawing.Font DataFont = new System.Drawing.Font("Microsoft Sans Serif", 10);
+		private static System.Drawing.Font BoldDataFont = new System.Drawing.Font("Microsoft Sans Serif", 10, System.Drawing.FontStyle.Bold);
+		private static System.Drawing.Font FixedFont = new System.Drawing.Font("Courier New", 10);
+		private static System.Drawing.Font TableHeadingFont = new System.Drawing.Font("Microsoft Sans Serif", 10, System.Drawing.FontStyle.Bold);
 		protected System.Drawing.Color SectionColor = System.Drawing.Color.Black;
 		private System.Drawing.Color FieldHeadingColor = System.Drawing.Color.Brown;
 		private System.Drawing.Color DataColor = System.Drawing.Color.Black;
@@ -25,8 +25,8 @@ namespace QUALANIX
 		private System.Drawing.Color ErrorColor = System.Drawing.Color.Red;
 		private System.Drawing.Color WarningColor = System.Drawing.Color.Green;
 		private System.Drawing.Color PageCaptionColor = System.Drawing.Color.Navy;
-		private System.Drawing.Font PageCaptionFont = new System.Drawing.Font("Microsoft Sans Serif", 11, System.Drawing.FontStyle.Italic);
-		private System.Drawing.Font PageCaptionDetailFont = new System.Drawing.Font("Microsoft Sans Serif", 10);
+		private static System.Drawing.Font PageCaptionFont = new System.Drawing.Font("Microsoft Sans Serif", 11, System.Drawing.FontStyle.Italic);
+		private static System.Drawing.Font PageCaptionDetailFont = new System.Drawing.Font("Microsoft Sans Serif", 10);
 
 		protected string DefaultFilename = "qi";
 
