@@ -22,10 +22,11 @@ namespace QUALANIX
 		{
 			SqlCommand comm;
 			SqlDataReader dr = null;
+			SqlConnection conn = null;
 
 			try{
 				// Get variables from stage database to extract other data from
-				SqlConnection conn = new SqlConnection(QUALANIX.@global.ExtractStringFromSS (QUALANIX.@global.dbSecureConnString));
+				conn = new SqlConnection(QUALANIX.@global.ExtractStringFromSS (QUALANIX.@global.dbSecureConnString));
 				conn.Open();
 				
 				// These are tab stops for the two-column summary lines that follow.
@@ -59,14 +60,8 @@ namespace QUALANIX
 				// Count number required that were not found.
 				String cmdptr = "SELECT COUNT(*) FROM dataset_columns dc WHERE NOT EXISTS(SELECT * FROM stage_columns sc " + 
 					" WHERE sc.target_column = dc.target_column) ";
-				if (@global.CurrentMapping.Use3MGrouper)
-				{
-					cmdptr += " AND aprdrg_required = 'Y'";
-				}
-				else
-				{
-					cmdptr += " AND is_required = 'Y'";
-				}
+				// is_required, the flag that the list below (and so Next) and the load use, with the grouper too
+				cmdptr += " AND is_required = 'Y'";
 				comm = new SqlCommand(cmdptr, conn);
   				numTReq = (int) comm.ExecuteScalar();
 				
@@ -160,15 +155,17 @@ namespace QUALANIX
 						+ "Please click Back and correct the errors " 
 						+ " in the Data Mapper screen.");
 				}
-				// The connection is only closed on success. After a SqlException it is left open.
-				if (conn != null && conn.State == ConnectionState.Open) {
-					conn.Close();
-				}
 			}			
 			catch(System.Data.SqlClient.SqlException sqlEx)
 			{
 				// Only SqlException is caught here. Any other exception leaves this method.
 				QUALANIX.@global.Logger.ShowError(sqlEx);   
+			}
+			finally
+			{
+				if (conn != null && conn.State == ConnectionState.Open) {
+					conn.Close();
+				}
 			}
 		}
 	

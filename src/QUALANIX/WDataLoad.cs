@@ -83,9 +83,6 @@ namespace QUALANIX
             TitleLabel.Text = "Loading Discharge Data";
             this.Text = "Load Data";
 
-            // The loaded-row count is cleared when the screen is created.
-            global.options.LoadedRows = 0; // reset number of loaded rows
-
             // The grouper is used only when it is enabled globally and the current mapping asks
             // for it.
             UseAPRDRG = global.AprEnabled && global.CurrentMapping.Use3MGrouper;
@@ -661,7 +658,7 @@ namespace QUALANIX
             if ((validDrgver) && (vals[drgverColumnNum] != null) && (drgColumnNum >= 0))
             {
                 // if vals[drgver] >= 25 then the drg code is an MS-DRG
-                if (validMdc && !mdcList.Contains(Convert.ToString(mdc)))
+                if (mdcColumnNum >= 0 && (!validMdc || !mdcList.Contains(Convert.ToString(mdc))))
                 {
                     //Don't overwrite valid mdc's so user mdc's that may be legal under some drg schemes will still be loaded
                     vals[mdcColumnNum] = Convert_drgToMDC(vals[drgColumnNum], drgver.ToString()); // using drg get MDC
