@@ -126,6 +126,28 @@ namespace QUALANIX.Tests
             Assert.Matches(@"Age in Days\s+KEY \(1\)", summary);
         }
 
+        /// <summary>
+        /// With the grouper, Sex (which the grouper needs) left without a column: the Quick Check's
+        /// list holds it as required, as its count does, so Next is blocked.
+        /// </summary>
+        [Fact]
+        public void GrouperVariableLeftUnmappedIsRequired()
+        {
+            global.options.DefaultAPRDRG = true;
+            Step(new WSelectFile());
+            Step(new WSelectFileOptions());
+            Step(new WVerifyFile());
+            WDataMapper mapper = new WDataMapper();
+            Step(mapper, delegate {
+                DMInputColumn sex = ((DMListOfInputVariablesWindow)mapper.Controls.Find("InputVars", true)[0]).Cols.First(c => c.column_number == 4);
+                Database.Drag(mapper.Controls.Find("DMQIVariable", true).First(v => v.Text == "Age in Days"), sex.Controls.Find("MyBox", false)[0]);
+            });
+            string summary = Step(new WCheckColumnsReport());
+
+            Assert.Matches(@"Unmapped Required QI Variables:\s+1\n", summary);
+            Assert.Matches(@"Sex\s+No Input Variable\s+No analysis can be performed", summary);
+        }
+
         [Fact]
         public void GrouperFillsAprDrgSeverityAndMortality()
         {

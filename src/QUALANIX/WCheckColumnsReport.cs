@@ -60,8 +60,14 @@ namespace QUALANIX
 				// Count number required that were not found.
 				String cmdptr = "SELECT COUNT(*) FROM dataset_columns dc WHERE NOT EXISTS(SELECT * FROM stage_columns sc " + 
 					" WHERE sc.target_column = dc.target_column) ";
-				// is_required, the flag that the list below (and so Next) and the load use, with the grouper too
-				cmdptr += " AND is_required = 'Y'";
+				if (@global.CurrentMapping.Use3MGrouper)
+				{
+					cmdptr += " AND aprdrg_required = 'Y'";
+				}
+				else
+				{
+					cmdptr += " AND is_required = 'Y'";
+				}
 				comm = new SqlCommand(cmdptr, conn);
   				numTReq = (int) comm.ExecuteScalar();
 				
@@ -100,7 +106,7 @@ namespace QUALANIX
 				// The column indexes commented here are the ones the reader loop below relies on.
 				cmd = "SELECT  " + 				// Columns
 					"ds.target_column, " +		// 0
-					"ds.is_required, " +		//1
+					(@global.CurrentMapping.Use3MGrouper ? "ds.aprdrg_required, " : "ds.is_required, ") +		//1, as counted above
 					"sc.column_heading, " + 	//2
 					"sc.column_number,  " +		// 3
 					"ds.target_type, " +		// 4
