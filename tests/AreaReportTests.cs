@@ -119,6 +119,22 @@ namespace QUALANIX.Tests
         }
 
         /// <summary>
+        /// Risk adjustment by poverty category, whose table has no coefficients: PSI 21's population
+        /// rows match none, and still give its denominators (they gave 0).
+        /// </summary>
+        [Fact]
+        public void RowsWithoutCoefficientsKeepTheirPopulation()
+        {
+            LoadFlagAndChoose();
+            global.options.UsePovcatRiskAdjustment = true;
+            try { Generate(); }
+            finally { global.options.UsePovcatRiskAdjustment = false; }
+
+            Assert.Equal(new List<string> { "Alder County|0|12000|0", "Birch County|0|24000|0", "Cedar County|1|6000|0.000166667", "TOTAL|1|42000|2.38095E-05" },
+                Rows("SELECT strat1, observed_numerator, observed_denominator, observed_rate FROM report_data WHERE module = 'PSI' ORDER BY sort_order"));
+        }
+
+        /// <summary>
         /// View Saved Reports opens the viewer on the saved report; its export writes the title lines,
         /// the column names and the rows of the grid with the same figures.
         /// </summary>

@@ -608,9 +608,10 @@ namespace QUALANIX
                             // Risk Adjust Population
                             ShowStatus.Text = "Risk Adjustment";
                             // Resets the fields for each indicator, because area_population_temp
-                            // is shared across the whole indicator loop.
+                            // is shared across the whole indicator loop. A row that no coefficient
+                            // matches keeps its population as pcount.
                             Query(conn, "Risk adjust clear",
-                                "UPDATE area_population_temp SET expected_rate = null, expected_dse = null, pcount = null ");
+                                "UPDATE area_population_temp SET expected_rate = null, expected_dse = null, pcount = pop ");
                             // The poverty-category model is not used for IQI indicators. Counties
                             // with no pov_cat are matched as category 0.
                             if (global.options.UsePovcatRiskAdjustment && indicator.module != "IQI")
