@@ -135,6 +135,29 @@ namespace QUALANIX.Tests
         }
 
         /// <summary>
+        /// Quarter as the one stratifier, with confidence intervals. IQI 26 expects 84 cases a year
+        /// (0.002 x 14000 + 0.004 x 14000), so 21 a quarter on the 28000 residents: 0.00075; quarters 1
+        /// and 2 have 2 cases each, O/E 2 / 21. The TOTAL row, 84 expected of 112000, has the year's risk
+        /// adjusted rate 4 / 84 x 0.002 and interval high, + 1.96 x 0.002 x sqrt(83.72) / 84, as by County
+        /// (83.72 = 0.002 x 0.998 x 14000 + 0.004 x 0.996 x 14000).
+        /// </summary>
+        [Fact]
+        public void QuarterRowsExpectAQuarterOfTheYear()
+        {
+            LoadFlagAndChoose();
+            db.Sql("UPDATE stratifier_groups SET strat_id = 2 WHERE group_target = 'Area'");
+            global.options.CalculateConfidenceInterval = true;
+            Generate();
+
+            Assert.Equal(new List<string> {
+                "1|2|21|0.00075|0.0952381", "2|2|21|0.00075|0.0952381", "3|0|21|0.00075|0", "4|0|21|0.00075|0",
+                "TOTAL|4|84|0.00075|9.52381E-05|0.000522232" },
+                Rows("SELECT strat1, observed_numerator, expected_numerator, expected_rate, risk_adjusted_rate" +
+                    ", CASE WHEN is_total_row = 'Y' THEN risk_adj_ci_high END FROM report_data WHERE module = 'IQI' ORDER BY sort_order")
+                .ConvertAll(r => r.TrimEnd('|')));
+        }
+
+        /// <summary>
         /// View Saved Reports opens the viewer on the saved report; its export writes the title lines,
         /// the column names and the rows of the grid with the same figures.
         /// </summary>

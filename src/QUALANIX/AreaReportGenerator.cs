@@ -124,6 +124,7 @@ namespace QUALANIX
                 // pcount, not pop.
                 var populationTotal = "Round(Sum(1.0 * pop * COALESCE(fract.pop_fraction, 1.0)),0) AS denominator, "
                     + " Sum(1.0 * pcount * expected_rate * COALESCE(fract.pop_fraction, 1.0)) AS expected_numerator" ;
+                string populationDse = "SUM(expected_dse * COALESCE(fract.pop_fraction, 1))";
 
                 string dischargeStrats = "";
                 string dischargeJoins = "";
@@ -178,10 +179,12 @@ namespace QUALANIX
                             populationStrats += ", lookup_quarter.name ";
                             // With Quarter selected each row is one quarter, so the yearly
                             // population is divided by 4: a summed population of 10,000 gives a
-                            // denominator of 2,500 per quarter. Here the expected numerator is
+                            // denominator of 2,500 per quarter, and so are the yearly expected
+                            // numerator and its squared error. Here the expected numerator is
                             // weighted by pop rather than pcount.
                             populationTotal = "Round(Sum(pop * COALESCE(fract.pop_fraction, 1.0)), 0)/4.0 AS denominator, "
-                                + " Sum(1.0 * pop * expected_rate * COALESCE(fract.pop_fraction, 1.0)) AS expected_numerator ";
+                                + " Sum(1.0 * pop * expected_rate * COALESCE(fract.pop_fraction, 1.0))/4.0 AS expected_numerator ";
+                            populationDse += "/4.0";
                             break;
                         case "Five Year Age Group":
                             populationJoins += " JOIN lookup_age_cat ON lookup_age_cat.id = area_population_temp.age_cat ";
@@ -689,7 +692,7 @@ namespace QUALANIX
                                     " population,  expected_numerator, expected_dse, pcount)" +
                                     " SELECT " + reportId + ", " + (haveStratifiers ? populationStrats + ", " : "") +
                                     populationTotal+
-                                        ", SUM(expected_dse * COALESCE(fract.pop_fraction, 1))," +
+                                        ", " + populationDse + "," +
                                     " Round(Sum(1.0 * pcount * COALESCE(fract.pop_fraction, 1.0)),0) AS PCOUNT" +
                                     " FROM area_population_temp " +
                                     " JOIN lookup_age_cat age " +

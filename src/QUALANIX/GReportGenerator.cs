@@ -369,50 +369,32 @@ namespace QUALANIX
 		}
 
 		/// <summary>
-		/// allStrats keeps SetupHeader's trailing ", " form. "Quarter, " means the single
-		/// stratifier is Quarter. In that case expected_rate on area total rows is divided by 4
-		/// instead of being clamped. Example: 0.08 becomes 0.02. Other columns are clamped to the
-		/// range 0 to 1. Provider expected values are sums over discharges, so they need no
-		/// annualizing.
+		/// The column is clamped to the range 0 to 1. An area report by quarter needs no division
+		/// here: its expected numerators are already per quarter (AreaReportGenerator), and
+		/// provider expected values are sums over discharges.
 		/// </summary>
 		protected void TruncateRate(SqlConnection conn, int reportId, string colname)
 		{
 			string query;
 			SqlCommand command;
 
-			// Only rows with a positive expected_rate are divided. Zero and null rows are left
-			// alone.
-			if ((allStrats == "Quarter, ") && (colname == "expected_rate") && (@global.Target == Target.Area))
-			{
-				query = "UPDATE report_data SET " + colname + " = " + colname + "/4.0 " +
-					"WHERE report_id = " + reportId + " AND " + colname + " > 0 AND is_total_row = 'Y'";
+			Spin();
+			query = "UPDATE report_data SET " + colname + " = 0  " +
+			"WHERE report_id = " + reportId + " AND " + colname + " < 0";
 
-				command = new SqlCommand(query, conn);
-				int n = command.ExecuteNonQuery();
-				if (n > 0)
-					@global.Logger.Log("Annualized expected_rate for " + n + " rows");
-			}
-			else
-			{
-				Spin();
-				query = "UPDATE report_data SET " + colname + " = 0  " +
-				"WHERE report_id = " + reportId + " AND " + colname + " < 0";
+			command = new SqlCommand(query, conn);
+			int n = command.ExecuteNonQuery();
+			if (n > 0)
+				@global.Logger.Log("Adjusted " + colname + " = 0 for " + n + " rows");
 
-				command = new SqlCommand(query, conn);
-				int n = command.ExecuteNonQuery();
-				if (n > 0)
-					@global.Logger.Log("Adjusted " + colname + " = 0 for " + n + " rows");
+			Spin();
+			query = "UPDATE report_data SET " + colname + " = 1 " +
+				" WHERE report_id = " + reportId + " AND " + colname + "> 1";
 
-				Spin();
-				query = "UPDATE report_data SET " + colname + " = 1 " +
-					" WHERE report_id = " + reportId + " AND " + colname + "> 1";
-
-				command = new SqlCommand(query, conn);
-				n = command.ExecuteNonQuery();
-				if (n > 0)
-					@global.Logger.Log("Adjusted " + colname + " = 1 for " + n + " rows");
-
-			}
+			command = new SqlCommand(query, conn);
+			n = command.ExecuteNonQuery();
+			if (n > 0)
+				@global.Logger.Log("Adjusted " + colname + " = 1 for " + n + " rows");
 		}
 
 		/// <summary>
@@ -458,8 +440,7 @@ namespace QUALANIX
 
 		/// <summary>
 		/// Risk-adjusted rate and its upper CI bound use the conditional clamp, since they follow
-		/// the O/E scale on stratified rows. All other columns are clamped or annualized
-		/// unconditionally.
+		/// the O/E scale on stratified rows. All other columns are clamped unconditionally.
 		/// </summary>
 		protected void CalcTruncateRates(SqlConnection conn, int reportId)
 		{
