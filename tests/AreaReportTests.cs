@@ -158,6 +158,25 @@ namespace QUALANIX.Tests
         }
 
         /// <summary>
+        /// Confidence intervals with expected rates only, no observed or risk adjusted rates: the
+        /// interval step has nothing to compute, and no SQL error is logged (it ran an UPDATE with
+        /// no SET list).
+        /// </summary>
+        [Fact]
+        public void IntervalsWithExpectedRatesAloneLogNoError()
+        {
+            LoadFlagAndChoose();
+            Options o = global.options;
+            o.CalculateObservedRates = o.CalculateRiskAdjustedRates = false;
+            o.CalculateExpectedRates = o.CalculateConfidenceInterval = true;
+            Generate();
+
+            string log = Database.LogText;
+            Assert.DoesNotContain("Exception", log.Substring(log.LastIndexOf("Area indicators")));
+            Assert.Equal("0.003", Rows("SELECT expected_rate FROM report_data WHERE module = 'IQI' AND is_total_row = 'Y'")[0]);
+        }
+
+        /// <summary>
         /// View Saved Reports opens the viewer on the saved report; its export writes the title lines,
         /// the column names and the rows of the grid with the same figures.
         /// </summary>

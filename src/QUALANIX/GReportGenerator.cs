@@ -797,7 +797,7 @@ namespace QUALANIX
 		}
 
 		/// <summary>
-		/// Returns without work unless at least one of the risk-adjusted, expected or observed
+		/// Returns without work unless at least one of the risk-adjusted or observed
 		/// options is on. The z multiplier is 90% only when exactly 90 is chosen; every other value
 		/// uses 95%.
 		/// </summary>
@@ -811,10 +811,9 @@ namespace QUALANIX
 			int n;
 
 			bool calcRiskAdj = @global.options.CalculateRiskAdjustedRates;
-			bool calcExpected = @global.options.CalculateExpectedRates;
 			bool calcObserved = @global.options.CalculateObservedRates;
 
-			if (!(calcRiskAdj || calcExpected || calcObserved))
+			if (!(calcRiskAdj || calcObserved))
 				return;
 
             double confInterval = @global.options.ConfidenceIntervalPercent == 90
@@ -894,8 +893,7 @@ namespace QUALANIX
 				}
 
 				// The SET list is assembled from whichever parts are enabled. A comma is inserted
-				// only when both parts are present. With only expected rates enabled, the list is
-				// empty.
+				// only when both parts are present.
 				str = "UPDATE report_data SET ";
 
 				if (calcObserved)
