@@ -51,5 +51,42 @@ namespace QUALANIX.Tests
             Assert.Equal((double)db.Sql("SELECT smoothed_rate" + h001),
                 (double)db.Sql("SELECT smoothed_rate FROM report_data WHERE composite_id = 1 AND strat1 = 'H001'"), 9);
         }
+
+        /// <summary>
+        /// The first test's choices, IQI 30 alone, then its own Run.
+        /// </summary>
+        private void Generate(params int[] stratIds)
+        {
+            db.LoadAndFlag();
+            db.Sql("UPDATE indicators SET is_selected = CASE WHEN id = 1 THEN 'Y' ELSE 'N' END");
+            db.Sql("UPDATE lookup_hospital SET is_selected = CASE WHEN hospid = 'H001' THEN 'Y' ELSE 'N' END");
+            db.Sql("UPDATE lookup_year_quarter SET is_selected_provider = CASE WHEN year = 2022 AND dqtr < 4 THEN 'Y' ELSE 'N' END");
+            db.Sql("DELETE stratifier_groups WHERE group_target = 'Provider'");
+            for (int i = 0; i < stratIds.Length; i++)
+                db.Sql("INSERT INTO stratifier_groups (group_number, group_target, sort_order, strat_id) VALUES (1, 'Provider', " + i + ", " + stratIds[i] + ")");
+            db.Sql("UPDATE composites SET is_selected = 'Y'");
+            global.Target = Target.Provider;
+            Options o = global.options;
+            o.CalculateObservedRates = o.CalculatePopRate = o.CalculateRiskAdjustedRates = o.CalculateSmoothedRates = o.CalculateTotals = true;
+            o.CalculateExpectedRates = o.CalculateOERatio = o.ApplyCellSuppression = false;
+            o.RatesPer = 1;
+            typeof(ProviderReportGenerator).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new ProviderReportGenerator(), null);
+        }
+
+        /// <summary>
+        /// IQI 30 taken as an observed-method indicator, by Hospital ID and Sex, with intervals: the TOTAL
+        /// row (H001: 1 death of 2, each expected 0.095238) is smoothed with the observed standard error
+        /// sqrt(0.5 x 0.5 / 2): w = 1 / (1 + 0.125), risk adjusted 0.2625, so 0.2625 w + 0.05 (1 - w).
+        /// </summary>
+        [Fact]
+        public void FinerStrataSmoothTheObservedMethodTotal()
+        {
+            db.Sql("UPDATE indicators SET risk_adj_method = 'obsv' WHERE id = 1");
+            global.options.CalculateConfidenceInterval = true;
+            try { Generate(7, 4); }
+            finally { db.Sql("UPDATE indicators SET risk_adj_method = 'mcmc' WHERE id = 1"); }
+
+            Assert.Equal(0.238889, (double)db.Sql("SELECT smoothed_rate FROM report_data WHERE module = 'IQI' AND is_total_row = 'Y'"), 6);
+        }
     }
 }

@@ -715,14 +715,14 @@ namespace QUALANIX
 						ShowStatus.Text = "Calculating Smoothed Rates ";
 						Query(conn, query);
 
-						query = " UPDATE report_data SET " +
-							" smoothed_rate = pop_rate +  " +
-							" signal / (signal + SQUARE((pop_rate / expected_rate) * ( 1.0 / observed_denominator) * SQRT(expected_dse))) * (risk_adjusted_rate - pop_rate) " +
+						query = " UPDATE report_data " +
+							" SET smoothed_rate = (risk_adjusted_rate * ( 1.0 / (1.0 + square(observed_se)))) +" +
+							" (1.0 -  1.0 / (1.0 + square(observed_se))) * pop_rate " +
 							" FROM report_data " +
 							" JOIN indicators ind On report_data.module = ind.module and report_data.indicator_number = ind.indicator_number " +
 							" WHERE report_id = " + reportId +
 							" AND observed_denominator <> 0 AND expected_rate <> 0 AND expected_dse <> 0 " +
-							" AND ind.risk_adj_method != 'mcmc' AND ind.risk_adj_method != 'obsv' AND is_total_row = 'Y' ";
+							" And ind.risk_adj_method = 'obsv' AND is_total_row = 'Y' ";
 
 						ShowStatus.Text = "Calculating Smoothed Rates ";
 						Query(conn, query);
