@@ -77,9 +77,11 @@ namespace QUALANIX.Tests
         /// IQI 30 taken as an observed-method indicator, by Hospital ID and Sex, with intervals: the TOTAL
         /// row (H001: 1 death of 2, each expected 0.095238) is smoothed with the observed standard error
         /// sqrt(0.5 x 0.5 / 2): w = 1 / (1 + 0.125), risk adjusted 0.2625, so 0.2625 w + 0.05 (1 - w).
+        /// The male row keeps its O/E ratio 1 / 0.095238 = 10.5 and its interval high above it, 10.5 + 1.96
+        /// x sqrt(0.095238 x 0.904762) / 0.095238 (it was cut to 1).
         /// </summary>
         [Fact]
-        public void FinerStrataSmoothTheObservedMethodTotal()
+        public void FinerStrataSmoothTheObservedMethodTotalAndKeepTheirIntervals()
         {
             db.Sql("UPDATE indicators SET risk_adj_method = 'obsv' WHERE id = 1");
             global.options.CalculateConfidenceInterval = true;
@@ -87,6 +89,7 @@ namespace QUALANIX.Tests
             finally { db.Sql("UPDATE indicators SET risk_adj_method = 'mcmc' WHERE id = 1"); }
 
             Assert.Equal(0.238889, (double)db.Sql("SELECT smoothed_rate FROM report_data WHERE module = 'IQI' AND is_total_row = 'Y'"), 6);
+            Assert.Equal(16.5411, (double)db.Sql("SELECT risk_adj_ci_high FROM report_data WHERE module = 'IQI' AND is_total_row = 'N' AND observed_numerator = 1"), 4);
         }
     }
 }

@@ -830,13 +830,11 @@ namespace QUALANIX
 					{
 						// Risk-adjusted SE = sqrt(expected_dse) / denominator * pop / expected.
 						// Example: dse 16, denominator 400, pop 0.01, expected 0.02 gives 0.005.
-						// These SE updates have no report_id filter, so they touch every row in
-						// report_data.
 						str = "UPDATE report_data " +
 							" SET expected_se = SQRT(expected_dse) / observed_denominator " +
 							" * pop_rate / expected_rate " +
 							" FROM report_data " +
-							" WHERE expected_dse IS NOT NULL AND observed_denominator > 0 AND expected_rate > 0 ";
+							" WHERE expected_dse IS NOT NULL AND observed_denominator > 0 AND expected_rate > 0 AND report_id = " + reportId;
 
 						command = new SqlCommand(str, conn);
 						n = command.ExecuteNonQuery();
@@ -849,7 +847,7 @@ namespace QUALANIX
 							"  rd " +
 							"  Join indicators ind ON ind.module = rd.module AND ind.indicator_number = rd.indicator_number" +
 							" WHERE  risk_adj_method = 'obsv' " +
-							" AND observed_denominator > 0 AND expected_rate > 0 ";
+							" AND observed_denominator > 0 AND expected_rate > 0 AND rd.report_id = " + reportId;
 
 						command = new SqlCommand(str, conn);
 						n = command.ExecuteNonQuery();
@@ -863,7 +861,7 @@ namespace QUALANIX
 							" Else SQRT(expected_dse) / observed_denominator * 1.0 / expected_rate " +
 							" End " +
 							" FROM report_data " +
-							" WHERE expected_dse IS NOT NULL AND observed_denominator > 0 AND expected_rate > 0 ";
+							" WHERE expected_dse IS NOT NULL AND observed_denominator > 0 AND expected_rate > 0 AND report_id = " + reportId;
 
 						command = new SqlCommand(str, conn);
 						n = command.ExecuteNonQuery();
@@ -874,7 +872,7 @@ namespace QUALANIX
 							"  Join indicators ind ON ind.module = rd.module AND ind.indicator_number = rd.indicator_number" +
 							" WHERE  risk_adj_method = 'obsv' " +
 							" AND observed_denominator > 0 AND expected_rate > 0 " +
-							" AND is_total_row = 'Y' ";
+							" AND is_total_row = 'Y' AND rd.report_id = " + reportId;
 
 						command = new SqlCommand(str, conn);
 						n = command.ExecuteNonQuery();
@@ -921,14 +919,16 @@ namespace QUALANIX
 
 				if (calcObserved)
 				{
-					str += " UPDATE report_data SET observed_ci_low = 0 WHERE observed_ci_low < 0 " +
-						" UPDATE report_data SET observed_ci_high = 1 WHERE observed_ci_high > 1 ";
+					str += " UPDATE report_data SET observed_ci_low = 0 WHERE observed_ci_low < 0 AND report_id = " + reportId +
+						" UPDATE report_data SET observed_ci_high = 1 WHERE observed_ci_high > 1 AND report_id = " + reportId;
 				}
 
 				if (calcRiskAdj)
 				{
-					str += " UPDATE report_data SET risk_adj_ci_low = 0 WHERE risk_adj_ci_low < 0 " +
-						" UPDATE report_data SET risk_adj_ci_high = 1 WHERE risk_adj_ci_high > 1 ";
+					// As in TruncateRateConditional, the bare O/E ratio of a finer stratum may exceed 1.
+					str += " UPDATE report_data SET risk_adj_ci_low = 0 WHERE risk_adj_ci_low < 0 AND report_id = " + reportId +
+						" UPDATE report_data SET risk_adj_ci_high = 1 WHERE risk_adj_ci_high > 1 AND report_id = " + reportId +
+						((allStrats == "County, ") || (allStrats == "Hospital ID, ") || (allStrats == "") ? "" : " AND is_total_row = 'Y'");
 				}
 
 				command = new SqlCommand(str, conn);
