@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace QUALANIX.Tests
@@ -90,6 +92,34 @@ namespace QUALANIX.Tests
 
             Assert.Equal(0.238889, (double)db.Sql("SELECT smoothed_rate FROM report_data WHERE module = 'IQI' AND is_total_row = 'Y'"), 6);
             Assert.Equal(16.5411, (double)db.Sql("SELECT risk_adj_ci_high FROM report_data WHERE module = 'IQI' AND is_total_row = 'N' AND observed_numerator = 1"), 4);
+        }
+
+        /// <summary>
+        /// The report with indicators as columns, exported with SAS names: a heading for the composite
+        /// column, and none for the O/E ratio, which the report does not have.
+        /// </summary>
+        [Fact]
+        public void WideExportHasAHeadingForEachColumn()
+        {
+            global.options.CalculateConfidenceInterval = false;
+            global.options.ShowIndicatorsAsColumns = debug.UseSASHeadersOnOutput = true;
+            string file = Path.Combine(Path.GetTempPath(), "qualanix-wide-" + Guid.NewGuid().ToString("N") + ".csv");
+            try
+            {
+                Generate(7);
+                using (StratifiedReports viewer = new StratifiedReports())
+                {
+                    Report report = (Report)((ComboBox)viewer.Controls.Find("ReportSelector", true)[0]).SelectedItem;
+                    typeof(StratifiedReports).GetMethod("SaveReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewer, new object[] { report, file });
+                }
+            }
+            finally { global.options.ShowIndicatorsAsColumns = debug.UseSASHeadersOnOutput = false; }
+            string[] lines = File.ReadAllLines(file).SkipWhile(l => !l.StartsWith("Hospital ID")).ToArray();
+            File.Delete(file);
+
+            Assert.Equal("Hospital ID,Composite1,TPIQ30,PPIQ30,OPIQ30,ZRPPIQ30,RPIQ30,SPIQ30", lines[0]);
+            Assert.StartsWith("H001,", lines[1]);
+            Assert.Equal(8, lines[1].Split(',').Length);
         }
     }
 }

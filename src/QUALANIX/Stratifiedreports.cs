@@ -1318,6 +1318,7 @@ using System.Windows.Forms;
 					// before its first entry.
 					columns = columns + "Composite" + dr[0].ToString() + ",";
 					header = header + dr[1].ToString() + ",";
+					sasHeader = sasHeader + "Composite" + dr[0].ToString() + ",";
 				}
 				dr.Close();
 
@@ -1376,7 +1377,7 @@ using System.Windows.Forms;
 						}
 					}
 
-					if (Ind.hasRates)
+					if (Ind.hasRates && rep.hasOERatio)
 					{
 						if (Ind.riskAdjustPop || Ind.riskAdjustDischarge)
 						{
@@ -1386,7 +1387,7 @@ using System.Windows.Forms;
 						}
 					}
 
-					if (Ind.hasRates)
+					if (Ind.hasRates && rep.hasPopRates)
 					{
 						if (Ind.riskAdjustPop || Ind.riskAdjustDischarge)
 						{
