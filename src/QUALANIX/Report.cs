@@ -87,7 +87,7 @@ namespace QUALANIX
         /// <returns></returns>
         public string stratCols(string prefix)
         {
-            // The prefix argument is never used; the alias is always "s.", so numStrats 2 gives
+            // The prefix goes before each column: prefix "s." and numStrats 2 give
             // "s.strat1, s.strat2".
             if (numStrats < 1)
             {
@@ -95,10 +95,10 @@ namespace QUALANIX
             }
 
             // Compound string containing all of the strats the report is stratified by.
-            string strat_cols = "s.strat1";
+            string strat_cols = prefix + "strat1";
             for (int i = 2; i <= numStrats; i++)
             {
-                strat_cols = strat_cols + ", s.strat" + i;
+                strat_cols = strat_cols + ", " + prefix + "strat" + i;
             }
             return strat_cols;
         }
