@@ -535,7 +535,7 @@ namespace QUALANIX
                     // not 1. For example, 2.0 gives "pop_<year> * 2".
                     if (factor != 1)
                     {
-                        popCol = popCol + (" * " + factor);
+                        popCol = popCol + (" * " + factor.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
 
                     Query(conn,

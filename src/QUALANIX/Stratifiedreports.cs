@@ -142,12 +142,12 @@ using System.Windows.Forms;
 			this.ReportButtons.CancelBtn.Click += new EventHandler(this.CloseBtn_Click);
 		#endregion
 
-			// With no reports, the screen is asked to close, and the batch run continues to the
-			// checks below.
+			// With no reports, the screen is asked to close, and nothing is saved.
 			if (this.ReportSelector.Items.Count == 0)
 			{
 				@global.Logger.Log("There are no reports");
 				this.CloseBtn_Click(null, null);
+				return;
 			}
 
 			if (@global.options.BatchFilename == null)
@@ -1682,10 +1682,10 @@ using System.Windows.Forms;
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			// The connection reference is dropped here but not disposed. Each method closes its
-			// own use, through the finally blocks or its own Close calls.
+			// The connection that the report switches and exports leave open is disposed here.
 			if (conn != null)
 			{
+				conn.Dispose();
 				conn = null;
 			}
 
