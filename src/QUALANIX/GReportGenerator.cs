@@ -369,50 +369,32 @@ namespace QUALANIX
 		}
 
 		/// <summary>
-		/// allStrats keeps SetupHeader's trailing ", " form. "Quarter, " means the single
-		/// stratifier is Quarter. In that case expected_rate on area total rows is divided by 4
-		/// instead of being clamped. Example: 0.08 becomes 0.02. Other columns are clamped to the
-		/// range 0 to 1. Provider expected values are sums over discharges, so they need no
-		/// annualizing.
+		/// The column is clamped to the range 0 to 1. An area report by quarter needs no division
+		/// here: its expected numerators are already per quarter (AreaReportGenerator), and
+		/// provider expected values are sums over discharges.
 		/// </summary>
 		protected void TruncateRate(SqlConnection conn, int reportId, string colname)
 		{
 			string query;
 			SqlCommand command;
 
-			// Only rows with a positive expected_rate are divided. Zero and null rows are left
-			// alone.
-			if ((allStrats == "Quarter, ") && (colname == "expected_rate") && (@global.Target == Target.Area))
-			{
-				query = "UPDATE report_data SET " + colname + " = " + colname + "/4.0 " +
-					"WHERE report_id = " + reportId + " AND " + colname + " > 0 AND is_total_row = 'Y'";
+			Spin();
+			query = "UPDATE report_data SET " + colname + " = 0  " +
+			"WHERE report_id = " + reportId + " AND " + colname + " < 0";
 
-				command = new SqlCommand(query, conn);
-				int n = command.ExecuteNonQuery();
-				if (n > 0)
-					@global.Logger.Log("Annualized expected_rate for " + n + " rows");
-			}
-			else
-			{
-				Spin();
-				query = "UPDATE report_data SET " + colname + " = 0  " +
-				"WHERE report_id = " + reportId + " AND " + colname + " < 0";
+			command = new SqlCommand(query, conn);
+			int n = command.ExecuteNonQuery();
+			if (n > 0)
+				@global.Logger.Log("Adjusted " + colname + " = 0 for " + n + " rows");
 
-				command = new SqlCommand(query, conn);
-				int n = command.ExecuteNonQuery();
-				if (n > 0)
-					@global.Logger.Log("Adjusted " + colname + " = 0 for " + n + " rows");
+			Spin();
+			query = "UPDATE report_data SET " + colname + " = 1 " +
+				" WHERE report_id = " + reportId + " AND " + colname + "> 1";
 
-				Spin();
-				query = "UPDATE report_data SET " + colname + " = 1 " +
-					" WHERE report_id = " + reportId + " AND " + colname + "> 1";
-
-				command = new SqlCommand(query, conn);
-				n = command.ExecuteNonQuery();
-				if (n > 0)
-					@global.Logger.Log("Adjusted " + colname + " = 1 for " + n + " rows");
-
-			}
+			command = new SqlCommand(query, conn);
+			n = command.ExecuteNonQuery();
+			if (n > 0)
+				@global.Logger.Log("Adjusted " + colname + " = 1 for " + n + " rows");
 		}
 
 		/// <summary>
@@ -458,8 +440,7 @@ namespace QUALANIX
 
 		/// <summary>
 		/// Risk-adjusted rate and its upper CI bound use the conditional clamp, since they follow
-		/// the O/E scale on stratified rows. All other columns are clamped or annualized
-		/// unconditionally.
+		/// the O/E scale on stratified rows. All other columns are clamped unconditionally.
 		/// </summary>
 		protected void CalcTruncateRates(SqlConnection conn, int reportId)
 		{
@@ -734,14 +715,14 @@ namespace QUALANIX
 						ShowStatus.Text = "Calculating Smoothed Rates ";
 						Query(conn, query);
 
-						query = " UPDATE report_data SET " +
-							" smoothed_rate = pop_rate +  " +
-							" signal / (signal + SQUARE((pop_rate / expected_rate) * ( 1.0 / observed_denominator) * SQRT(expected_dse))) * (risk_adjusted_rate - pop_rate) " +
+						query = " UPDATE report_data " +
+							" SET smoothed_rate = (risk_adjusted_rate * ( 1.0 / (1.0 + square(observed_se)))) +" +
+							" (1.0 -  1.0 / (1.0 + square(observed_se))) * pop_rate " +
 							" FROM report_data " +
 							" JOIN indicators ind On report_data.module = ind.module and report_data.indicator_number = ind.indicator_number " +
 							" WHERE report_id = " + reportId +
 							" AND observed_denominator <> 0 AND expected_rate <> 0 AND expected_dse <> 0 " +
-							" AND ind.risk_adj_method != 'mcmc' AND ind.risk_adj_method != 'obsv' AND is_total_row = 'Y' ";
+							" And ind.risk_adj_method = 'obsv' AND is_total_row = 'Y' ";
 
 						ShowStatus.Text = "Calculating Smoothed Rates ";
 						Query(conn, query);
@@ -816,7 +797,7 @@ namespace QUALANIX
 		}
 
 		/// <summary>
-		/// Returns without work unless at least one of the risk-adjusted, expected or observed
+		/// Returns without work unless at least one of the risk-adjusted or observed
 		/// options is on. The z multiplier is 90% only when exactly 90 is chosen; every other value
 		/// uses 95%.
 		/// </summary>
@@ -830,10 +811,9 @@ namespace QUALANIX
 			int n;
 
 			bool calcRiskAdj = @global.options.CalculateRiskAdjustedRates;
-			bool calcExpected = @global.options.CalculateExpectedRates;
 			bool calcObserved = @global.options.CalculateObservedRates;
 
-			if (!(calcRiskAdj || calcExpected || calcObserved))
+			if (!(calcRiskAdj || calcObserved))
 				return;
 
             double confInterval = @global.options.ConfidenceIntervalPercent == 90
@@ -850,13 +830,11 @@ namespace QUALANIX
 					{
 						// Risk-adjusted SE = sqrt(expected_dse) / denominator * pop / expected.
 						// Example: dse 16, denominator 400, pop 0.01, expected 0.02 gives 0.005.
-						// These SE updates have no report_id filter, so they touch every row in
-						// report_data.
 						str = "UPDATE report_data " +
 							" SET expected_se = SQRT(expected_dse) / observed_denominator " +
 							" * pop_rate / expected_rate " +
 							" FROM report_data " +
-							" WHERE expected_dse IS NOT NULL AND observed_denominator > 0 AND expected_rate > 0 ";
+							" WHERE expected_dse IS NOT NULL AND observed_denominator > 0 AND expected_rate > 0 AND report_id = " + reportId;
 
 						command = new SqlCommand(str, conn);
 						n = command.ExecuteNonQuery();
@@ -869,7 +847,7 @@ namespace QUALANIX
 							"  rd " +
 							"  Join indicators ind ON ind.module = rd.module AND ind.indicator_number = rd.indicator_number" +
 							" WHERE  risk_adj_method = 'obsv' " +
-							" AND observed_denominator > 0 AND expected_rate > 0 ";
+							" AND observed_denominator > 0 AND expected_rate > 0 AND rd.report_id = " + reportId;
 
 						command = new SqlCommand(str, conn);
 						n = command.ExecuteNonQuery();
@@ -883,7 +861,7 @@ namespace QUALANIX
 							" Else SQRT(expected_dse) / observed_denominator * 1.0 / expected_rate " +
 							" End " +
 							" FROM report_data " +
-							" WHERE expected_dse IS NOT NULL AND observed_denominator > 0 AND expected_rate > 0 ";
+							" WHERE expected_dse IS NOT NULL AND observed_denominator > 0 AND expected_rate > 0 AND report_id = " + reportId;
 
 						command = new SqlCommand(str, conn);
 						n = command.ExecuteNonQuery();
@@ -894,7 +872,7 @@ namespace QUALANIX
 							"  Join indicators ind ON ind.module = rd.module AND ind.indicator_number = rd.indicator_number" +
 							" WHERE  risk_adj_method = 'obsv' " +
 							" AND observed_denominator > 0 AND expected_rate > 0 " +
-							" AND is_total_row = 'Y' ";
+							" AND is_total_row = 'Y' AND rd.report_id = " + reportId;
 
 						command = new SqlCommand(str, conn);
 						n = command.ExecuteNonQuery();
@@ -913,8 +891,7 @@ namespace QUALANIX
 				}
 
 				// The SET list is assembled from whichever parts are enabled. A comma is inserted
-				// only when both parts are present. With only expected rates enabled, the list is
-				// empty.
+				// only when both parts are present.
 				str = "UPDATE report_data SET ";
 
 				if (calcObserved)
@@ -942,14 +919,16 @@ namespace QUALANIX
 
 				if (calcObserved)
 				{
-					str += " UPDATE report_data SET observed_ci_low = 0 WHERE observed_ci_low < 0 " +
-						" UPDATE report_data SET observed_ci_high = 1 WHERE observed_ci_high > 1 ";
+					str += " UPDATE report_data SET observed_ci_low = 0 WHERE observed_ci_low < 0 AND report_id = " + reportId +
+						" UPDATE report_data SET observed_ci_high = 1 WHERE observed_ci_high > 1 AND report_id = " + reportId;
 				}
 
 				if (calcRiskAdj)
 				{
-					str += " UPDATE report_data SET risk_adj_ci_low = 0 WHERE risk_adj_ci_low < 0 " +
-						" UPDATE report_data SET risk_adj_ci_high = 1 WHERE risk_adj_ci_high > 1 ";
+					// As in TruncateRateConditional, the bare O/E ratio of a finer stratum may exceed 1.
+					str += " UPDATE report_data SET risk_adj_ci_low = 0 WHERE risk_adj_ci_low < 0 AND report_id = " + reportId +
+						" UPDATE report_data SET risk_adj_ci_high = 1 WHERE risk_adj_ci_high > 1 AND report_id = " + reportId +
+						((allStrats == "County, ") || (allStrats == "Hospital ID, ") || (allStrats == "") ? "" : " AND is_total_row = 'Y'");
 				}
 
 				command = new SqlCommand(str, conn);
