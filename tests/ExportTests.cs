@@ -87,6 +87,29 @@ namespace QUALANIX.Tests
         }
 
         [Fact]
+        public void PoaFlagsExportedWithoutDischargeDataStayUnderTheirHeadings()
+        {
+            // K02's present-on-admission flag for IQI 8
+            db.Sql("UPDATE discharge_main SET IQI8_pal = CASE WHEN row_number = 2 THEN 1 END");
+            global.options.ExportPOAFlags = true;
+            global.options.ExportDischargeData = global.options.ExportProcsAndDiags = global.options.ExportIndicatorFlags = false;
+            global.options.ExportComorbidities = global.options.ExportExpectedRates = global.options.ExportPatientId = false;
+            global.options.ExportTempFlags = false;
+            string file = Path.Combine(folder, "poa.csv");
+
+            WSaveData screen = new WSaveData(file);
+            screen.Show();
+            PumpUntil(() => screen.DialogResult == DialogResult.Yes);
+            Assert.Equal(DialogResult.Yes, screen.DialogResult);
+
+            string[] lines = File.ReadAllLines(file);
+            string[] heading = lines[0].Split(',');
+            Assert.Equal(13, lines.Length);
+            Assert.All(lines, l => Assert.Equal(heading.Length, l.Split(',').Length));
+            Assert.Equal("1", lines[2].Split(',')[Array.FindIndex(heading, h => h.Trim() == "IQI8_POA")]);
+        }
+
+        [Fact]
         public void SavedMappingLoadsBackAndMapsTheFileAgain()
         {
             // the mapping and crosswalk of a load of discharges.csv, as the mapping screens leave them

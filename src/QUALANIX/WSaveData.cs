@@ -918,7 +918,9 @@ namespace QUALANIX
 
                         if (global.options.ExportDischargeData
                             || global.options.ExportPatientId
-                            || global.options.ExportTempFlags)
+                            || global.options.ExportTempFlags
+                            || global.options.ExportPOAFlags
+                            || saveOnlySampledCases)
                         {
                             // This reads ordinals 5 through 4 + mainColumnHeadings. For example,
                             // with a sample id and 3 discharge columns, mainColumnHeadings is 4
@@ -992,14 +994,12 @@ namespace QUALANIX
                                 dataOut += ",,";
                         }
 
-                        if (global.options.ExportIndicatorFlags || global.options.ExportPOAFlags)
+                        if (global.options.ExportIndicatorFlags)
                         {
                             for (int i = 0; i < indicatorCount; i++)
                             {
                                 // Indicator ordinals follow the main columns. For example, with
-                                // mainColumnHeadings 4, indicator i is at ordinal 9 + i. This loop
-                                // also runs when only POA flags are chosen, and it reads those
-                                // ordinals then.
+                                // mainColumnHeadings 4, indicator i is at ordinal 9 + i.
                                 if (!mainRdr.IsDBNull(mainColumnHeadings + mainFieldStart + 1 + i))
                                 {
                                     //Gets the bool value in the indicator column.
