@@ -58,9 +58,16 @@ namespace QUALANIX.Tests
             string file = Path.Combine(folder, "export.csv");
 
             WSaveData screen = new WSaveData(file);
+            // the export runs on a worker thread; what it shows is changed on the screen's thread
+            System.Threading.Thread screenThread = System.Threading.Thread.CurrentThread;
+            bool shownOffThread = false;
+            screen.Controls.Find("DataSaved", true)[0].TextChanged += delegate {
+                shownOffThread |= System.Threading.Thread.CurrentThread != screenThread;
+            };
             screen.Show();
             PumpUntil(() => screen.DialogResult == DialogResult.Yes);
             Assert.Equal(DialogResult.Yes, screen.DialogResult);
+            Assert.False(shownOffThread);
 
             string[] lines = File.ReadAllLines(file);
             Assert.Equal(13, lines.Length);

@@ -265,6 +265,20 @@ namespace QUALANIX
             t.Start();
         }//end run save
 
+        /// <summary>
+        /// Makes a change to the screen on the screen's own thread, since SaveQIDFile runs on the
+        /// worker thread that RunSave starts. InvokeRequired is not asked: Mono raises Load, where
+        /// the worker starts, before the form knows its thread, and answers false until then. Once
+        /// the form is closed there is no window to invoke on, and the change is made here.
+        /// </summary>
+        private void OnScreen(MethodInvoker change)
+        {
+            if (IsHandleCreated)
+                EndInvoke(BeginInvoke(change));
+            else
+                change();
+        }
+
         //Prompts to get a filename for the QI file to save 
         private void BrowseBtn_Click(object sender, System.EventArgs e)
         {
@@ -414,12 +428,12 @@ namespace QUALANIX
 
             try
             {
-                DataSaved.Text = "Saving file...";
+                OnScreen(delegate { DataSaved.Text = "Saving file..."; });
 
                 if (saveOnlySampledCases)
                     global.Logger.Log("Only saving cases selected by the Sampling Tool.");
 
-                Buttons.NextBtn.Enabled = false;
+                OnScreen(delegate { Buttons.NextBtn.Enabled = false; });
 
                 // Set up all the connections.
                 mainConn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
@@ -1083,18 +1097,19 @@ namespace QUALANIX
                         // The counter is updated before the test, so the label refreshes at
                         // records 1, 501, 1001 and so on.
                         if ((++fileLine % 500) == 1)
-                            DataSaved.Text = "Saving QI Data  (" + fileLine + " records written)";
+                            OnScreen(delegate { DataSaved.Text = "Saving QI Data  (" + fileLine + " records written)"; });
                     } //end while mainRdr.Read()
 
                     //*** Closes everything ***//
                     if (!CancelPressed)
                     {
-                        DataSaved.Text = "Saved " + fileLine + " records to '" + filename + "'";
+                        OnScreen(delegate { DataSaved.Text = "Saved " + fileLine + " records to '" + filename + "'"; });
                         global.Logger.Log("Saved " + fileLine + " records to '" + filename + "'");
                     }
                     else if (fileLine > 0)
                     {
                         global.Logger.Log("Cancel button pressed, deleting partially written file: " + filename);
+                        wr.Close();
                         System.IO.File.Delete(filename);
                     }
                 }//end try for writing the actual data step
@@ -1131,6 +1146,7 @@ namespace QUALANIX
                     wr = null;
                 }
                 
+                OnScreen(delegate {
                 if(!this.CalledFromWizard)
                 {
                     Buttons.CancelBtn.Text = "Close";
@@ -1146,28 +1162,35 @@ namespace QUALANIX
                 }
 
                 Buttons.NextBtn.Enabled = true;
+                });
             }//end try for outermost() writing file
             catch (System.IO.IOException e)
             {
                 global.Logger.ShowError("IO Error Saving file " + filename + ": " +
                                           e.Message);
+                OnScreen(delegate {
                 DataSaved.Text = "Error Saving file:  " + e.Message;
                 DataSaved.ForeColor = System.Drawing.Color.Red;
+                });
             }
             catch (System.Data.SqlClient.SqlException e)
             {
                     global.Logger.ShowError("SQL Error Saving file " + filename + ": " +
                                             e.Message);
+                    OnScreen(delegate {
                     DataSaved.Text = "Error Saving file:  " + e.Message;
                     DataSaved.ForeColor = System.Drawing.Color.Red;
+                    });
             }
             catch (System.Exception e)
             {
                     global.Logger.ShowError("Error Saving file " + filename + ": " +
                                           e.Message);
+                    OnScreen(delegate {
                     DataSaved.Text = "Error Saving file:  " + e.Message;
                     DataSaved.ForeColor = Color.Red;
                     Buttons.NextBtn.ForeColor = Color.Red;
+                    });
             }
             finally
             {
