@@ -148,10 +148,12 @@ namespace QUALANIX
             catch (SqlException SQLSe)
             {
                 global.Logger.ShowError("SQL exception error in SQL Command: " + (comm != null ? comm.CommandText : ""), SQLSe);
+                DialogResult = Wizard.ErrorResult;
             }
             catch (Exception EXe)
             {
                 global.Logger.ShowError("Error in SQL Command: " + (comm != null ? comm.CommandText : ""), EXe);
+                DialogResult = Wizard.ErrorResult;
             }
             finally
             {
