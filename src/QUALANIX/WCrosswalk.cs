@@ -270,6 +270,7 @@ namespace QUALANIX
             catch (SqlException SQLSe)
             {
                 global.Logger.ShowError(SQLSe);
+                throw;
             }
             catch (BadImageFormatException BIFe)
             {
