@@ -91,13 +91,13 @@ namespace QUALANIX
             }
 
             // Get extended properties for XLS and XLSX file types
-            if (fileInfo.Name.EndsWith(".xls"))
+            if (fileInfo.Name.ToLower().EndsWith(".xls"))
             {
                 // Xls file type - we have to tell it its an excel 8.0 type file and the first record is not a header
                 connectionString = connectionString + "Data Source=" + global.options.SelectedInputFilename +
                 ";Extended Properties=\"Excel 8.0;IMEX=1;HDR=NO;\"";
             }
-            else if (fileInfo.Name.EndsWith(".xlsx"))
+            else if (fileInfo.Name.ToLower().EndsWith(".xlsx"))
             {
                 // Xlsx file type - we have to tell it its an excel 12.0 type file and the first record is not a header
                 connectionString = connectionString + "Data Source=" + global.options.SelectedInputFilename +
@@ -202,13 +202,13 @@ namespace QUALANIX
             }
 
             // Get extended properties for XLS and XLSX file types
-            if (fileInfo.Name.EndsWith(".xls"))
+            if (fileInfo.Name.ToLower().EndsWith(".xls"))
             {
                 // Xls file type - we have to tell it its an excel 8.0 type file and the first record is not a header
                 connectionString = connectionString + "Data Source=" + global.options.SelectedInputFilename +
                 ";Extended Properties=\"Excel 8.0;IMEX=1;HDR=NO;\"";
             }
-            else if (fileInfo.Name.EndsWith(".xlsx"))
+            else if (fileInfo.Name.ToLower().EndsWith(".xlsx"))
             {
                 // Xlsx file type - we have to tell it its an excel 12.0 type file and the first record is not a header
                 connectionString = connectionString + "Data Source=" + global.options.SelectedInputFilename +

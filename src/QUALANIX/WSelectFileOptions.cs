@@ -420,11 +420,9 @@ namespace QUALANIX
       {
         // MICROSOFT.JET.OLEDB.4.0 is for Access2003.   Use Microsoft.ACE.OLEDB.12.0 for Access2007,Excle2007
         string sConnection = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + fn;
-        // These suffix checks are case sensitive, so only lower-case ".xls" and ".xlsx" add the
-        // Excel properties.
-        if (fn.EndsWith(".xls"))
+        if (fn.ToLower().EndsWith(".xls"))
           sConnection += ";Extended Properties=Excel 8.0;";
-        else if (fn.EndsWith(".xlsx"))
+        else if (fn.ToLower().EndsWith(".xlsx"))
           sConnection += ";Extended Properties=Excel 12.0;";
 
         myConnection = new OleDbConnection(sConnection);
@@ -443,7 +441,7 @@ namespace QUALANIX
           string tablename = row["TABLE_NAME"].ToString();
           // Every worksheet name is listed for Excel; for Access, tables starting with "MSys" are
           // left out of the list.
-          if ((fn.EndsWith(".xls")) || (fn.EndsWith(".xlsx")))
+          if ((fn.ToLower().EndsWith(".xls")) || (fn.ToLower().EndsWith(".xlsx")))
           {
             this.TableSelector.Items.Add(tablename);
           }
