@@ -635,6 +635,7 @@ namespace QUALANIX
 		{
 			// Errors are only reported, so on failure the lookups can stay null and a later
 			// Convert_drgToMDC call would fail on them.
+			SqlDataReader sdr = null;
 			try
 			{
 				cmsdrg_To_mdc = new Conversion();
@@ -652,7 +653,7 @@ namespace QUALANIX
 
 				SqlCommand Bsql = new SqlCommand(Asql, conn);
 				Bsql.CommandTimeout = global.options.QueryShortTimeout;
-				SqlDataReader sdr = Bsql.ExecuteReader();
+				sdr = Bsql.ExecuteReader();
 
 				while (sdr.Read())
 				{
@@ -689,10 +690,16 @@ namespace QUALANIX
 			{
 				global.Logger.ShowError(er);
 			}
+			finally
+			{
+				if (sdr != null)
+					sdr.Close();
+			}
 		}
 
 		protected Boolean GetColumnsFromDatabase(SqlConnection conn)
 		{
+			SqlDataReader sdr = null;
 			try
 			{
 				ArrayList cols = new ArrayList();
@@ -708,7 +715,7 @@ namespace QUALANIX
   ORDER BY sc.column_number";
 				SqlCommand sqlC = new SqlCommand(sql, conn);
 				sqlC.CommandTimeout = global.options.QueryShortTimeout;
-				SqlDataReader sdr = sqlC.ExecuteReader();
+				sdr = sqlC.ExecuteReader();
 				while (sdr.Read())
 				{
 					Column column = new Column();
@@ -917,6 +924,11 @@ namespace QUALANIX
 			{
 				global.Logger.ShowError(er);
 				return false;
+			}
+			finally
+			{
+				if (sdr != null)
+					sdr.Close();
 			}
 		} // GetColumnsFromDatabase
 	} // class FileReaderScreen

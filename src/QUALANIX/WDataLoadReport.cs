@@ -54,8 +54,9 @@ namespace QUALANIX {
         /// </summary>
         protected override void ShowReport() {
 
+            SqlConnection loadConn = null;
             try {
-                SqlConnection loadConn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
+                loadConn = new SqlConnection(global.ExtractStringFromSS(global.dbSecureConnString));
                 loadConn.Open();
 
                 Section("Data Load Summary");
@@ -95,6 +96,10 @@ namespace QUALANIX {
             }
             catch (SqlException e) {
                 global.Logger.ShowError(e);
+            }
+            finally {
+                if (loadConn != null)
+                    loadConn.Close();
             }
         }
         #endregion

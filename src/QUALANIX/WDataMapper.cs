@@ -92,8 +92,12 @@ namespace QUALANIX
 				
 			} catch (System.Data.SqlClient.SqlException ex) {
 				QUALANIX.@global.Logger.ShowError (ex);
+				conn.Close();
+				throw;
 			} catch (System.Exception ex) {
 				QUALANIX.@global.Logger.ShowError (ex);
+				conn.Close();
+				throw;
 			}
 			finally {
 				// Always call Close when done reading.
