@@ -58,9 +58,16 @@ namespace QUALANIX.Tests
             string file = Path.Combine(folder, "export.csv");
 
             WSaveData screen = new WSaveData(file);
+            // the export runs on a worker thread; what it shows is changed on the screen's thread
+            System.Threading.Thread screenThread = System.Threading.Thread.CurrentThread;
+            bool shownOffThread = false;
+            screen.Controls.Find("DataSaved", true)[0].TextChanged += delegate {
+                shownOffThread |= System.Threading.Thread.CurrentThread != screenThread;
+            };
             screen.Show();
             PumpUntil(() => screen.DialogResult == DialogResult.Yes);
             Assert.Equal(DialogResult.Yes, screen.DialogResult);
+            Assert.False(shownOffThread);
 
             string[] lines = File.ReadAllLines(file);
             Assert.Equal(13, lines.Length);
@@ -84,6 +91,29 @@ namespace QUALANIX.Tests
             // K12's age of "abc" was loaded as missing
             Assert.Equal("", lines[12].Split(',')[Array.IndexOf(heading, "Age")]);
             Assert.Contains("Saved 12 records to '" + file + "'", Database.LogText);
+        }
+
+        [Fact]
+        public void PoaFlagsExportedWithoutDischargeDataStayUnderTheirHeadings()
+        {
+            // K02's present-on-admission flag for IQI 8
+            db.Sql("UPDATE discharge_main SET IQI8_pal = CASE WHEN row_number = 2 THEN 1 END");
+            global.options.ExportPOAFlags = true;
+            global.options.ExportDischargeData = global.options.ExportProcsAndDiags = global.options.ExportIndicatorFlags = false;
+            global.options.ExportComorbidities = global.options.ExportExpectedRates = global.options.ExportPatientId = false;
+            global.options.ExportTempFlags = false;
+            string file = Path.Combine(folder, "poa.csv");
+
+            WSaveData screen = new WSaveData(file);
+            screen.Show();
+            PumpUntil(() => screen.DialogResult == DialogResult.Yes);
+            Assert.Equal(DialogResult.Yes, screen.DialogResult);
+
+            string[] lines = File.ReadAllLines(file);
+            string[] heading = lines[0].Split(',');
+            Assert.Equal(13, lines.Length);
+            Assert.All(lines, l => Assert.Equal(heading.Length, l.Split(',').Length));
+            Assert.Equal("1", lines[2].Split(',')[Array.FindIndex(heading, h => h.Trim() == "IQI8_POA")]);
         }
 
         [Fact]
