@@ -35,7 +35,7 @@ namespace QUALANIX
         {
             string msVersion = string.Empty;
             // Starts a hidden Excel instance only to read its version string, so Excel must be
-            // installed or this call throws; the instance is not quit here.
+            // installed or this call throws; the instance is quit once the version is read.
             Microsoft.Office.Interop.Excel.Application T = new Microsoft.Office.Interop.Excel.Application();
             T.Visible = false;
             // Only these three version strings are recognised; any other installed version falls
@@ -55,6 +55,7 @@ namespace QUALANIX
                     msVersion = "Not supported";
                     break;
             }
+            T.Quit();
             T = null;
 
             return msVersion;

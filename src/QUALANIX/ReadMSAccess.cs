@@ -42,6 +42,7 @@ namespace QUALANIX
                     msVersion = "Not supported";
                     break;
             }
+            T.Quit();
             T = null;
 
             return msVersion;

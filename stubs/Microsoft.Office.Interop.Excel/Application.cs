@@ -10,5 +10,10 @@ namespace Microsoft.Office.Interop.Excel
         {
             get { return "0.0"; }
         }
+
+        // No process was started, so there is nothing to end.
+        public void Quit()
+        {
+        }
     }
 }
