@@ -75,6 +75,7 @@ namespace QUALANIX
 		}
 		public void TimeStamp(string message)
 		{
+			if(OnOtherThread(delegate { TimeStamp(message); })) return;
 			DateTime now = DateTime.Now;
 			
 			SaveTabs();
@@ -234,6 +235,19 @@ namespace QUALANIX
 		}
 		#endregion
 
+		/// <summary>
+		/// A call from another thread is made again on the window's own thread, since under Mono
+		/// the font and colour of a text box set from another thread can fail as its text can
+		/// (see Write). Returns true when it was.
+		/// </summary>
+		private bool OnOtherThread(MethodInvoker call)
+		{
+			if(!tb.InvokeRequired || !tb.IsHandleCreated)
+				return false;
+			tb.Invoke(call);
+			return true;
+		}
+
 		private void Write(string text)
 		{
 			// The screens log from their worker threads; under Mono a text box scrolled from another
@@ -264,6 +278,7 @@ namespace QUALANIX
 		#region iAmAt, Log, ShowError, etc.
 		public void iAmAt(string message) 
 		{ 
+			if(OnOtherThread(delegate { iAmAt(message); })) return;
 			Control.CheckForIllegalCrossThreadCalls = false;
 			if(!debug.showIAmAts) {return;}
 
@@ -274,6 +289,7 @@ namespace QUALANIX
 		}
 		public void Log(string message) 
 		{ 
+			if(OnOtherThread(delegate { Log(message); })) return;
 			Control.CheckForIllegalCrossThreadCalls = false;
 			// Forces the normal font in case an earlier call left a different font selected.
 			if(tb.SelectionFont != myfont) {
@@ -283,6 +299,7 @@ namespace QUALANIX
 		}
 		public void LogWithTimeStamp(string message, DateTime started) 
 		{ 
+			if(OnOtherThread(delegate { LogWithTimeStamp(message, started); })) return;
 			// Font and colour are saved so only the time is styled. The message then goes out in
 			// the caller's style.
 			Font f = tb.SelectionFont;
@@ -298,6 +315,7 @@ namespace QUALANIX
 		}
 		public void LogWithTimeStamp(string message) 
 		{ 
+			if(OnOtherThread(delegate { LogWithTimeStamp(message); })) return;
 			Font f = tb.SelectionFont;
 			Color c = tb.SelectionColor;
 
@@ -311,12 +329,14 @@ namespace QUALANIX
 
 		public void LogHeading(string message) 
 		{ 
+			if(OnOtherThread(delegate { LogHeading(message); })) return;
 			this.tb.SelectionFont = this.boldFont;
 			Write("\n" + message + "\n"); 
 			this.tb.SelectionFont = myfont;
 		}
 		private void ShowQueryGuts(string query)
 		{
+			if(OnOtherThread(delegate { ShowQueryGuts(query); })) return;
 			this.tb.SelectionColor = System.Drawing.Color.DarkSlateBlue;
 			// Replace is case-sensitive, so only upper-case keywords get a line break. The
 			// rewritten text also goes to the log file.
@@ -331,6 +351,7 @@ namespace QUALANIX
 		}
 		public void ShowQuery(string purpose, string query) 
 		{
+			if(OnOtherThread(delegate { ShowQuery(purpose, query); })) return;
 			if(!debug.showEveryQuery)
 				return;
 
@@ -349,6 +370,7 @@ namespace QUALANIX
 		}
 		public void ShowError(string where, string doingwhat, Exception e) 
 		{ 
+			if(OnOtherThread(delegate { ShowError(where, doingwhat, e); })) return;
 			tb.SelectionColor = System.Drawing.Color.Red;
 			Write("Error in " + where + ", while doing " + doingwhat + "\n"); 
 			tb.SelectionColor = System.Drawing.Color.Black;
@@ -356,18 +378,21 @@ namespace QUALANIX
 		}
 		public void ShowError(string message) 
 		{ 
+			if(OnOtherThread(delegate { ShowError(message); })) return;
 			tb.SelectionColor = System.Drawing.Color.Red;
 			Write(message + "\n"); 
 			tb.SelectionColor = System.Drawing.Color.Black;
 		}
 		public void ShowWarning(string message)
 			{ 
+				if(OnOtherThread(delegate { ShowWarning(message); })) return;
 				tb.SelectionColor = System.Drawing.Color.Purple;
 				Write(message + "\n"); 
 				tb.SelectionColor = System.Drawing.Color.Black;
 			}
 		public void ShowError(string message, Exception e) 
 		{ 
+			if(OnOtherThread(delegate { ShowError(message, e); })) return;
 			tb.SelectionColor = System.Drawing.Color.Red;
 			Write("Error " + message + "\n"); 
 			tb.SelectionColor = System.Drawing.Color.Black;
@@ -376,6 +401,7 @@ namespace QUALANIX
 		}
 		public void ShowError(Exception e) 
 		{ 
+			if(OnOtherThread(delegate { ShowError(e); })) return;
 			if(this.Disposing || this.tb.Disposing) {
 				// The window is gone -- nothing to write to, and nothing to do about it. So just
 				// squelch it. Otherwise could get error: "Cannot access a disposed object."

@@ -162,10 +162,11 @@ namespace QUALANIX {
         /// <summary>
         /// Makes a change to the screen on the screen's own thread. Run works on a worker thread,
         /// and Mono's Windows Forms paints a control changed from another thread at once, while the
-        /// screen's thread may be painting it too.
+        /// screen's thread may be painting it too. Once a batch run has closed the screen there is
+        /// no window to invoke on, and the change is made here.
         /// </summary>
         private void OnScreen(MethodInvoker change) {
-            if (InvokeRequired) {
+            if (InvokeRequired && IsHandleCreated) {
                 Invoke(change);
             }
             else {
