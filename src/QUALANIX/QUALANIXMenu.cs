@@ -209,11 +209,13 @@ namespace QUALANIX
             {
                 WEditHospitalTable editHospitalsWindow = new WEditHospitalTable();
                 DialogResult aDialogResult = editHospitalsWindow.ShowDialog((MainWindow)this.Parent);
+                editHospitalsWindow.Dispose();
             }
             else if (item == OptionsWindow)
             {
                 WProgramOptions optionsDialog = new WProgramOptions();
                 DialogResult aDialogResult = optionsDialog.ShowDialog((MainWindow)this.Parent);
+                optionsDialog.Dispose();
             }
             else if (item == DataLoadReport)
             {
