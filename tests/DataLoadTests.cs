@@ -105,22 +105,31 @@ namespace QUALANIX.Tests
         }
 
         /// <summary>
-        /// Data Mapping: Age in Days dragged from the QI variables onto column 1 (KEY), which Key was
-        /// matched to; the next screen's summary shows the new mapping.
+        /// Runs the screens to the Data Mapping Quick Check, with Age in Days dragged from the QI
+        /// variables onto the given column on the Data Mapping screen; returns the Quick Check.
         /// </summary>
-        [Fact]
-        public void QIVariableDraggedOntoAColumnMapsIt()
+        private static string DragAgeInDaysOnto(int column, bool grouper)
         {
-            global.options.DefaultAPRDRG = false;
+            global.options.DefaultAPRDRG = grouper;
             Step(new WSelectFile());
             Step(new WSelectFileOptions());
             Step(new WVerifyFile());
             WDataMapper mapper = new WDataMapper();
             Step(mapper, delegate {
-                DMInputColumn key = ((DMListOfInputVariablesWindow)mapper.Controls.Find("InputVars", true)[0]).Cols.First(c => c.column_number == 1);
-                Database.Drag(mapper.Controls.Find("DMQIVariable", true).First(v => v.Text == "Age in Days"), key.Controls.Find("MyBox", false)[0]);
+                DMInputColumn target = ((DMListOfInputVariablesWindow)mapper.Controls.Find("InputVars", true)[0]).Cols.First(c => c.column_number == column);
+                Database.Drag(mapper.Controls.Find("DMQIVariable", true).First(v => v.Text == "Age in Days"), target.Controls.Find("MyBox", false)[0]);
             });
-            string summary = Step(new WCheckColumnsReport());
+            return Step(new WCheckColumnsReport());
+        }
+
+        /// <summary>
+        /// Data Mapping: Age in Days dragged onto column 1 (KEY), which Key was matched to; the next
+        /// screen's summary shows the new mapping.
+        /// </summary>
+        [Fact]
+        public void QIVariableDraggedOntoAColumnMapsIt()
+        {
+            string summary = DragAgeInDaysOnto(1, false);
 
             Assert.Matches(@"Key\s+No Input Variable", summary);
             Assert.Matches(@"Age in Days\s+KEY \(1\)", summary);
@@ -133,16 +142,7 @@ namespace QUALANIX.Tests
         [Fact]
         public void GrouperVariableLeftUnmappedIsRequired()
         {
-            global.options.DefaultAPRDRG = true;
-            Step(new WSelectFile());
-            Step(new WSelectFileOptions());
-            Step(new WVerifyFile());
-            WDataMapper mapper = new WDataMapper();
-            Step(mapper, delegate {
-                DMInputColumn sex = ((DMListOfInputVariablesWindow)mapper.Controls.Find("InputVars", true)[0]).Cols.First(c => c.column_number == 4);
-                Database.Drag(mapper.Controls.Find("DMQIVariable", true).First(v => v.Text == "Age in Days"), sex.Controls.Find("MyBox", false)[0]);
-            });
-            string summary = Step(new WCheckColumnsReport());
+            string summary = DragAgeInDaysOnto(4, true);
 
             Assert.Matches(@"Unmapped Required QI Variables:\s+1\n", summary);
             Assert.Matches(@"Sex\s+No Input Variable\s+No analysis can be performed", summary);
