@@ -252,11 +252,7 @@ namespace QUALANIX
 		{
 			// The screens log from their worker threads; under Mono a text box scrolled from another
 			// thread can hang, so the text is appended on the window's own thread while it has one.
-			if(tb.InvokeRequired && tb.IsHandleCreated)
-			{
-				tb.Invoke(new MethodInvoker(delegate { Write(text); }));
-				return;
-			}
+			if(OnOtherThread(delegate { Write(text); })) return;
 			tb.AppendText(text);
 			if(logfile != null)
 			{
@@ -278,9 +274,9 @@ namespace QUALANIX
 		#region iAmAt, Log, ShowError, etc.
 		public void iAmAt(string message) 
 		{ 
-			if(OnOtherThread(delegate { iAmAt(message); })) return;
 			Control.CheckForIllegalCrossThreadCalls = false;
 			if(!debug.showIAmAts) {return;}
+			if(OnOtherThread(delegate { iAmAt(message); })) return;
 
 			Color c = tb.SelectionColor;
 			this.tb.SelectionColor = this.iAmAtColor;
@@ -351,9 +347,9 @@ namespace QUALANIX
 		}
 		public void ShowQuery(string purpose, string query) 
 		{
-			if(OnOtherThread(delegate { ShowQuery(purpose, query); })) return;
 			if(!debug.showEveryQuery)
 				return;
+			if(OnOtherThread(delegate { ShowQuery(purpose, query); })) return;
 
 			this.tb.SelectionColor = System.Drawing.Color.DarkOliveGreen;
 			Write("-- Query for " + purpose + "\n"); 
