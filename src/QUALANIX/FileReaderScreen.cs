@@ -680,7 +680,6 @@ namespace QUALANIX
 					if (!sdr.IsDBNull(0))
 						mdcList.Add(sdr["mdc"].ToString());
 				}
-				sdr.Close();
 			}
 			catch (SqlException er)
 			{

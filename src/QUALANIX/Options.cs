@@ -636,7 +636,7 @@ namespace QUALANIX
             SqlConnection conn = new SqlConnection( global.ExtractStringFromSS( global.dbSecureConnString ));
             try
             {
-                // The connection is closed on success and, in the finally block, after a SqlException.
+                // The connection is closed in the finally block, after a SqlException too.
                 conn.Open();
 
                 InsertOrUpdateBoolOption(conn, Options.SkipSpashParm, SkipSplash);
@@ -654,7 +654,6 @@ namespace QUALANIX
                 InsertOrUpdateBoolOption(conn, MappingFileSelectedParm, global.DataMappingIsPredefined);
                 InsertOrUpdateBoolOption(conn, UseMappingAndSkipToLoadParm, global.UseOptionsFileAndSkipScreens);
 
-                conn.Close();
             }
             catch (SqlException ex)
             {
@@ -702,7 +701,6 @@ namespace QUALANIX
                 InsertOrUpdateBigIntOption(conn, Options.PModSeed1Param, Seed1);
                 InsertOrUpdateBigIntOption(conn, Options.PModSeed2Param, Seed2);
      
-                conn.Close();
             }
             catch (SqlException ex)
             {
@@ -790,8 +788,6 @@ namespace QUALANIX
 
 
 
-                conn.Close();
-
             }
             catch (SqlException ex)
             {
@@ -825,7 +821,6 @@ namespace QUALANIX
                 InsertOrUpdateStringOption(conn, WebImageDirParm, WebImageDir);
                 InsertOrUpdateStringOption(conn, WebHospitalFilesDirParm, WebHospitalFilesDir);
 
-                conn.Close();
             }
             catch (SqlException ex)
             {

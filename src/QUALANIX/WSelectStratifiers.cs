@@ -177,7 +177,6 @@ namespace QUALANIX
 					// SqlException handler does not catch.
 					AllStrats.Add (s.Text, s);
 				} 
-				reader.Close();
 			}
 			catch (SqlException e)
 			{
