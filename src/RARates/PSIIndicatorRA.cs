@@ -97,7 +97,7 @@ namespace RARates
             query = "Select * from ra_formats where module = @module";
             try
             {
-                dtRA = SqlHelper.ExecuteDataset((SqlConnection)conn, CommandType.Text, query, new SqlParameter("@module", module)).Tables[0];
+                dtRA = SqlHelper.ExecuteDataset(conn, CommandType.Text, query, new SqlParameter("@module", module)).Tables[0];
             }
             catch (SqlException dbEx)
             {
@@ -129,7 +129,7 @@ namespace RARates
                 " indic.indicator_number = " + indicator_number;
             try
             {
-                SqlHelper.ExecuteNonQuery((SqlConnection)conn, CommandType.Text, query, new SqlParameter("@module", module));
+                SqlHelper.ExecuteNonQuery(conn, CommandType.Text, query, new SqlParameter("@module", module));
             }
             catch (SqlException dbEx)
             {
@@ -281,12 +281,12 @@ namespace RARates
                 }
                 // KEY is the discharge row_number; it is passed to CalculateDischargeExpected as
                 // the discharge key.
-                KEY = (string)rdrInd["KEY"].ToString();
-                HOSPID = (string)rdrInd["HOSPID"].ToString();
+                KEY = rdrInd["KEY"].ToString();
+                HOSPID = rdrInd["HOSPID"].ToString();
                 // POPCAT and AGECAT both come from lookup_age's age_cat_id. POPCAT is parsed as a
                 // number for the branches, and AGECAT is kept as text.
                 POPCAT = Int32.Parse(rdrInd["POPCAT"].ToString());
-                AGECAT = (string)rdrInd["AGECAT"].ToString();
+                AGECAT = rdrInd["AGECAT"].ToString();
                 SEXCAT = Int32.Parse(rdrInd["SEXCAT"].ToString());
                 PAYCAT = Int32.Parse(rdrInd["PAYCAT"].ToString());
                 RACECAT = Int32.Parse(rdrInd["RACECAT"].ToString());
