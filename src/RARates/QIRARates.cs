@@ -152,87 +152,80 @@ namespace RARates
 
         protected void CalculateDischargeExpected(string rowNumber)
         {
-            string[] aa;
-            string[] aaR;
-            string da;
-            string outFileName;
-            string inFileName;
+            string[] poaFields;
+            string[] noPoaFields;
+            string noPoaIntercept;
+            string noPoaFileName;
+            string poaFileName;
             double XZBETA = 0.0;
             double ZZBETA = 0.0;
             int columnno = 2;
 
-            outFileName = string.Format("{0}QI50_{1}_{2:00}_NOPOA.csv", raDefFolder, module, indicator_number);       
-            inFileName = string.Format("{0}QI50_{1}_{2:00}_POA.csv", raDefFolder, module, indicator_number);       
+            noPoaFileName = string.Format("{0}QI50_{1}_{2:00}_NOPOA.csv", raDefFolder, module, indicator_number);       
+            poaFileName = string.Format("{0}QI50_{1}_{2:00}_POA.csv", raDefFolder, module, indicator_number);       
 
-            // OUTFILEAN points at the POA file and INFILEAN at the NOPOA file; only their
-            // existence is checked here.
-            FileInfo OUTFILEAN = new FileInfo(inFileName);
-            FileInfo INFILEAN = new FileInfo(outFileName);
+            // Only the existence of the two files is checked here.
+            FileInfo poaFile = new FileInfo(poaFileName);
+            FileInfo noPoaFile = new FileInfo(noPoaFileName);
 
             // Both coefficient files must exist for this indicator; if either is missing the
             // method returns and no discharge_expected row is written for this discharge.
-            if (!OUTFILEAN.Exists || !INFILEAN.Exists) return;
+            if (!poaFile.Exists || !noPoaFile.Exists) return;
 
-            StreamReader AAread = new StreamReader(inFileName);
-            string AAline = AAread.ReadLine();
-            string AAlines = AAline;
+            StreamReader poaReader = new StreamReader(poaFileName);
+            string poaLine = poaReader.ReadLine();
             // The first line of each coefficient file carries the intercept in the third column
             // (index 2), which seeds the linear predictor before the covariate terms are added.
-            aa = AAlines.Split(new string[] { "," }, StringSplitOptions.None);
-            string da1 = aa[columnno];
+            poaFields = poaLine.Split(new string[] { "," }, StringSplitOptions.None);
+            string poaIntercept = poaFields[columnno];
             double temp;
-            if (!double.TryParse(da1, out temp)) throw new InvalidOperationException(string.Format("Can't parse \"{0}\" as Double , input file :{1}", da1, inFileName));
+            if (!double.TryParse(poaIntercept, out temp)) throw new InvalidOperationException(string.Format("Can't parse \"{0}\" as Double , input file :{1}", poaIntercept, poaFileName));
 
             XZBETA = temp;
 
-            StreamReader AARread = new StreamReader(outFileName);
-            string AARline = AARread.ReadLine();
-            string AARlines = AARline;
-            aaR = AARlines.Split(new string[] { "," }, StringSplitOptions.None);
-            da = aaR[columnno];
-            if (!double.TryParse(da, out temp)) throw new InvalidOperationException(string.Format("Can't parse \"{0}\" as Double , input file :{1}", da, outFileName));
+            StreamReader noPoaReader = new StreamReader(noPoaFileName);
+            string noPoaLine = noPoaReader.ReadLine();
+            noPoaFields = noPoaLine.Split(new string[] { "," }, StringSplitOptions.None);
+            noPoaIntercept = noPoaFields[columnno];
+            if (!double.TryParse(noPoaIntercept, out temp)) throw new InvalidOperationException(string.Format("Can't parse \"{0}\" as Double , input file :{1}", noPoaIntercept, noPoaFileName));
 
             ZZBETA = temp;
-            AAline = AAread.ReadLine();
-            AARline = AARread.ReadLine();
+            poaLine = poaReader.ReadLine();
+            noPoaLine = noPoaReader.ReadLine();
             // Coefficient lines are numbered from 1 because ZCV and XCV are read from index 1 up
             // to Z and X, so index 0 of those arrays is never used.
             int lineNumber = 1;
             // The loop ends at the end of the shorter file, so extra lines in the longer one are
             // ignored. Only the Z bound is checked when NOPOA is set, and only the X bound
             // otherwise.
-            while ((AAline != null) && (AARline != null))
+            while ((poaLine != null) && (noPoaLine != null))
             {
                 if (NOPOA && lineNumber > Z)
-                    throw new InvalidOperationException(string.Format("number of coefficients in file {0} is more than expected , expected :{1}", outFileName, Z));
+                    throw new InvalidOperationException(string.Format("number of coefficients in file {0} is more than expected , expected :{1}", noPoaFileName, Z));
                 if (!NOPOA && lineNumber > X)
-                    throw new InvalidOperationException(string.Format("number of coefficients in file {0} is more than expected , expected :{1}", inFileName, X));
+                    throw new InvalidOperationException(string.Format("number of coefficients in file {0} is more than expected , expected :{1}", poaFileName, X));
 
-                string AAlinesnew = AAline;
-
-                aa = AAlinesnew.Split(new string[] { "," }, StringSplitOptions.None);
-                string XEBETAstr = aa[columnno];
+                poaFields = poaLine.Split(new string[] { "," }, StringSplitOptions.None);
+                string XEBETAstr = poaFields[columnno];
                 double XEBETA;
-                if (!double.TryParse(XEBETAstr, out XEBETA)) throw new InvalidOperationException(string.Format("Can't parse \"{0}\" as Double , input file :{1}", XEBETAstr, inFileName));
+                if (!double.TryParse(XEBETAstr, out XEBETA)) throw new InvalidOperationException(string.Format("Can't parse \"{0}\" as Double , input file :{1}", XEBETAstr, poaFileName));
 
-                string AARlinenew = AARline;
+                noPoaFields = noPoaLine.Split(new string[] { "," }, StringSplitOptions.None);
+                string ZEBETAstr = noPoaFields[columnno];
+                double ZEBETA = 0;
+                if (!double.TryParse(ZEBETAstr, out ZEBETA)) throw new InvalidOperationException(string.Format("Can't parse \"{0}\" as Double , input file :{1}", ZEBETAstr, noPoaFileName));
 
-                string[] aaR1 = AARlinenew.Split(new string[] { "," }, StringSplitOptions.None);
-                string ZZZRstr = aaR1[columnno];
-                double ZZZR = 0;
-                if (!double.TryParse(ZZZRstr, out ZZZR)) throw new InvalidOperationException(string.Format("Can't parse \"{0}\" as Double , input file :{1}", ZZZRstr, outFileName));
-
-                ZZBETA = ZZBETA + ZCV[lineNumber] * ZZZR;
+                ZZBETA = ZZBETA + ZCV[lineNumber] * ZEBETA;
                 // A missing XCV value counts as 0 and adds nothing to XZBETA.
                 XZBETA = XZBETA + (XCV[lineNumber].HasValue?XCV[lineNumber].Value:0) * XEBETA;
-                AAline = AAread.ReadLine();
-                AARline = AARread.ReadLine();
+                poaLine = poaReader.ReadLine();
+                noPoaLine = noPoaReader.ReadLine();
                 lineNumber++;
             }
             // One pair of readers is opened per discharge, so they are closed here rather than
             // left to the garbage collector.
-            AAread.Close();
-            AARread.Close();
+            poaReader.Close();
+            noPoaReader.Close();
 
             string query = @" Select ind.id as indicator_id , ind.indicator_number, irt.intercept_term, irt.pop_rate, irt.intercept_term_wopoa, irt.pop_rate_wopoa 
                                      From indicators ind 
