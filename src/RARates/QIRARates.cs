@@ -325,12 +325,12 @@ namespace RARates
         {
             // The argument name is the prefix from GetSASMOD plus the two- or three-digit fInd,
             // for example PIQ plus 08 gives PIQ08.
-            string queryInd = GetSASMOD() + fInd;
+            string predictionName = GetSASMOD() + fInd;
             Process AHRQsas = new Process();
             AHRQsas.StartInfo.FileName = raPrediction;
             // The path is wrapped in quotes so a folder containing spaces reaches the tool as one
             // argument.
-            AHRQsas.StartInfo.Arguments = '"' + raDefFolder + "Prediction_" + queryInd + ".xml" + '"';
+            AHRQsas.StartInfo.Arguments = '"' + raDefFolder + "Prediction_" + predictionName + ".xml" + '"';
             int returnVal;
 
             try
@@ -344,10 +344,10 @@ namespace RARates
                 // code's message sits in the inner exception.
                 if (returnVal != 0)
                 {
-                    throw new Exception("QUALANIXPrediction returned an error of " + returnVal + " for " + queryInd + ".  The latest Prediction Module may not be loaded - otherewise, please contact QUALANIX Quality Indicators Support at support@helpdesk.example");
+                    throw new Exception("QUALANIXPrediction returned an error of " + returnVal + " for " + predictionName + ".  The latest Prediction Module may not be loaded - otherewise, please contact QUALANIX Quality Indicators Support at support@helpdesk.example");
                 }
             }
-            catch (Exception ex) { throw new Exception("QUALANIXPrediction " + queryInd, ex); }
+            catch (Exception ex) { throw new Exception("QUALANIXPrediction " + predictionName, ex); }
             finally { AHRQsas.Close(); }
         }       
 
@@ -501,7 +501,7 @@ namespace RARates
 
         public void ReadRA()
         {
-            string query = "";
+            string predictionName = "";
             string lineNew;
             string[] s;
 
@@ -560,9 +560,9 @@ namespace RARates
                 // The prediction file name joins the module prefix and fInd, for example
                 // GEE_PIQ08_IndividualPredictions.csv, and must match what the prediction tool
                 // writes into raWorkFolder.
-                query = GetSASMOD() + fInd;
+                predictionName = GetSASMOD() + fInd;
 
-                string rawFile = raWorkFolder + "GEE_" + query + "_IndividualPredictions.csv";
+                string rawFile = raWorkFolder + "GEE_" + predictionName + "_IndividualPredictions.csv";
                 
                 double rateUnadj;
                 double rateUnadjWOPOA;
@@ -580,15 +580,15 @@ namespace RARates
                 yp1PrimeUnadj = 1;
                 yp1PrimeUnadjWOPOA = 0.0;      
 
-                FileInfo fiIND3M = new FileInfo(rawFile);
+                FileInfo fiPredictions = new FileInfo(rawFile);
 
-                if (fiIND3M.Exists)
+                if (fiPredictions.Exists)
                 {
-                    StreamReader MVRead = new StreamReader(rawFile);
+                    StreamReader predictionReader = new StreamReader(rawFile);
                     // The first line is a header and is discarded; an empty file leaves lineNew
                     // null and the loop never runs.
-                    lineNew = MVRead.ReadLine();
-                    lineNew = MVRead.ReadLine();
+                    lineNew = predictionReader.ReadLine();
+                    lineNew = predictionReader.ReadLine();
 
                     while (lineNew != null)
                     {
@@ -637,10 +637,10 @@ namespace RARates
                             catch (SqlException f) { throw new Exception(module + "CalcRARates.ReadRA; " + cmd.CommandText, f); }
                         }
 
-                        lineNew = MVRead.ReadLine();
+                        lineNew = predictionReader.ReadLine();
                     }
 
-                    MVRead.Close();
+                    predictionReader.Close();
                 }
             }
 
