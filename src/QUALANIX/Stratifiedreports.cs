@@ -75,7 +75,7 @@ using System.Windows.Forms;
 				this.Data.HeaderFont = new Font(this.Font.FontFamily, this.Font.Size * 2);
 				// The connection is created here but opened by each method as it is needed. The
 				// finally block below closes it once loading finishes.
-				conn = new SqlConnection((String)@global.ExtractStringFromSS(@global.dbSecureConnString));
+				conn = new SqlConnection(@global.ExtractStringFromSS(@global.dbSecureConnString));
 
 				// The precision becomes part of an "N" format string in NewFloatCol. Values
 				// outside 0 to 15 are reset to 6.
@@ -211,7 +211,7 @@ using System.Windows.Forms;
 
 				try
 				{
-					conn = new SqlConnection((String)@global.ExtractStringFromSS(@global.dbSecureConnString));
+					conn = new SqlConnection(@global.ExtractStringFromSS(@global.dbSecureConnString));
 					conn.Open();
 					string sql =
 						"Select count(*) from report_data where strat4 is not null or strat5 is not null " +
