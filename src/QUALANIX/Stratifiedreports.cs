@@ -218,13 +218,13 @@ using System.Windows.Forms;
 						" or strat6 is not null or strat7 is not null " +
 						" or strat8 is not null or strat9 is not null " +
 						" or strat10 is not null";
-					int Cols;
+					int rowsUsingStrats4To10;
 					SqlCommand cmd;
 					cmd = new SqlCommand(sql, conn);
-					Cols = (int)cmd.ExecuteScalar();
+					rowsUsingStrats4To10 = (int)cmd.ExecuteScalar();
 					// When the count of rows using strat4 to strat10 exceeds 3, the Composites
 					// button is disabled. Otherwise it is enabled.
-					if (Cols > 3)
+					if (rowsUsingStrats4To10 > 3)
 					{
 						this.ReportButtons.ExportSelected.Enabled = false;
 					}
