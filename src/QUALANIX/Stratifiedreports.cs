@@ -75,7 +75,7 @@ using System.Windows.Forms;
 				this.Data.HeaderFont = new Font(this.Font.FontFamily, this.Font.Size * 2);
 				// The connection is created here but opened by each method as it is needed. The
 				// finally block below closes it once loading finishes.
-				conn = new SqlConnection((String)@global.ExtractStringFromSS(@global.dbSecureConnString));
+				conn = new SqlConnection(@global.ExtractStringFromSS(@global.dbSecureConnString));
 
 				// The precision becomes part of an "N" format string in NewFloatCol. Values
 				// outside 0 to 15 are reset to 6.
@@ -211,20 +211,20 @@ using System.Windows.Forms;
 
 				try
 				{
-					conn = new SqlConnection((String)@global.ExtractStringFromSS(@global.dbSecureConnString));
+					conn = new SqlConnection(@global.ExtractStringFromSS(@global.dbSecureConnString));
 					conn.Open();
 					string sql =
 						"Select count(*) from report_data where strat4 is not null or strat5 is not null " +
 						" or strat6 is not null or strat7 is not null " +
 						" or strat8 is not null or strat9 is not null " +
 						" or strat10 is not null";
-					int Cols;
+					int rowsUsingStrats4To10;
 					SqlCommand cmd;
 					cmd = new SqlCommand(sql, conn);
-					Cols = (int)cmd.ExecuteScalar();
+					rowsUsingStrats4To10 = (int)cmd.ExecuteScalar();
 					// When the count of rows using strat4 to strat10 exceeds 3, the Composites
 					// button is disabled. Otherwise it is enabled.
-					if (Cols > 3)
+					if (rowsUsingStrats4To10 > 3)
 					{
 						this.ReportButtons.ExportSelected.Enabled = false;
 					}
