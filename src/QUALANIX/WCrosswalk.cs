@@ -127,7 +127,7 @@ namespace QUALANIX
                     {
                         // Ids of -100 and below mean no choice was made; these rows are left at
                         // the null set by the first update.
-                        if (v.MatchedValueId() > -100)
+                        if (v.MatchedValueId() > VMInputVal.NoChoice)
                         {
                             if (v.inputValue == null)
                             {
