@@ -422,7 +422,7 @@ namespace QUALANIX
             }
             catch (System.Data.SqlClient.SqlException e)
             {
-                @global.Logger.ShowError((Exception)e);
+                @global.Logger.ShowError(e);
                 Success = false;
             }
             return Success;
@@ -614,7 +614,7 @@ namespace QUALANIX
             }
             catch (System.Data.SqlClient.SqlException e)
             {
-                @global.Logger.ShowError((Exception)e);
+                @global.Logger.ShowError(e);
             }
         }
 
@@ -649,7 +649,7 @@ namespace QUALANIX
             }
             catch (System.Data.SqlClient.SqlException e)
             {
-                @global.Logger.ShowError((Exception)e);
+                @global.Logger.ShowError(e);
             }
             Status1.Text = "Scanning File";
         }
