@@ -198,10 +198,9 @@ namespace QUALANIX
         {
             try
             {
-                IDataObject tmp = e.Data;
                 // A missing or wrong-typed payload gives null, and the null then throws in
                 // SetQIMatch, which the catch below logs.
-                DMQIVariable taq = tmp.GetData("QUALANIX.DMQIVariable") as DMQIVariable;
+                DMQIVariable taq = e.Data.GetData("QUALANIX.DMQIVariable") as DMQIVariable;
                 SetQIMatch(taq);
 
                 // Make sure the qi variable screen is up to date

@@ -160,8 +160,7 @@ namespace QUALANIX
         {
             try
             {
-                IDataObject tmp = e.Data;
-                DMQIVariable taq = tmp.GetData("QUALANIX.DMQIVariable") as DMQIVariable;
+                DMQIVariable taq = e.Data.GetData("QUALANIX.DMQIVariable") as DMQIVariable;
                 // The list is redrawn only when UnMatch reports that a match was really removed.
                 if (taq.UnMatch()) { ShowVars(); }
             }
