@@ -200,11 +200,11 @@ namespace QUALANIX
             {
                 // A missing or wrong-typed payload gives null, and the null then throws in
                 // SetQIMatch, which the catch below logs.
-                DMQIVariable taq = e.Data.GetData("QUALANIX.DMQIVariable") as DMQIVariable;
-                SetQIMatch(taq);
+                DMQIVariable droppedVar = e.Data.GetData("QUALANIX.DMQIVariable") as DMQIVariable;
+                SetQIMatch(droppedVar);
 
                 // Make sure the qi variable screen is up to date
-                taq.Vars.ShowVars();
+                droppedVar.Vars.ShowVars();
             }
             catch(Exception ex)
             {

@@ -160,9 +160,9 @@ namespace QUALANIX
         {
             try
             {
-                DMQIVariable taq = e.Data.GetData("QUALANIX.DMQIVariable") as DMQIVariable;
+                DMQIVariable droppedVar = e.Data.GetData("QUALANIX.DMQIVariable") as DMQIVariable;
                 // The list is redrawn only when UnMatch reports that a match was really removed.
-                if (taq.UnMatch()) { ShowVars(); }
+                if (droppedVar.UnMatch()) { ShowVars(); }
             }
             catch(Exception ex)
             {
