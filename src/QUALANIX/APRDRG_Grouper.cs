@@ -165,23 +165,23 @@ namespace QUALANIX
 
 			numExceptions = 20;
 			// these match the array above.
-			errMessages[(int)0] = "OK, DRG assigned";			// value 0
-			errMessages[(int)20] = "Record is not in QUALANIX limited subset for Grouper";
-			errMessages[(int)1] = "Diagnosis code cannot be used as principal diagnosis (Grouper)"; //2
-			errMessages[(int)2] = "Record does not meet criteria for any DRG (Grouper)";   //4
-			errMessages[(int)3] = "Invalid age in years or admission age in days (Grouper)"; //6
-			errMessages[(int)4] = "Invalid sex (Grouper)";	//8
-			errMessages[(int)5] = "Invalid discharge status (Grouper)";  //10
-			errMessages[(int)6] = "Invalid birth weight for Age in Days Discharge 8-14 (Grouper)";  //12
-			errMessages[(int)9] = "Invalid discharge age in days (Grouper)";  //14
-			errMessages[(int)11] = "Invalid principal diagnosis (Grouper)"; //18 or error 
-			errMessages[(int)12] = "Gestational age/birth weight conflict (Grouper)"; //20
-			errMessages[(int)20] = "Record is not in QUALANIX limited subset (Grouper)"; //22
-			errMessages[(int)50] = "Record not initialized (Grouper)"; //24 some times here..50
-			errMessages[(int)51] = "Invalid APR-DRG grouper family" ; //28
-			errMessages[(int)52] = "Cannot open APR-DRG grouper tables" ; //30
-			errMessages[(int)53] = "Invalid or unsupported grouper version, or version table missing "; //32
-			errMessages[(int)54] =  "Incomplete or corrupted APR-DRG Grouper version table"; //34
+			errMessages[0] = "OK, DRG assigned";			// value 0
+			errMessages[20] = "Record is not in QUALANIX limited subset for Grouper";
+			errMessages[1] = "Diagnosis code cannot be used as principal diagnosis (Grouper)"; //2
+			errMessages[2] = "Record does not meet criteria for any DRG (Grouper)";   //4
+			errMessages[3] = "Invalid age in years or admission age in days (Grouper)"; //6
+			errMessages[4] = "Invalid sex (Grouper)";	//8
+			errMessages[5] = "Invalid discharge status (Grouper)";  //10
+			errMessages[6] = "Invalid birth weight for Age in Days Discharge 8-14 (Grouper)";  //12
+			errMessages[9] = "Invalid discharge age in days (Grouper)";  //14
+			errMessages[11] = "Invalid principal diagnosis (Grouper)"; //18 or error 
+			errMessages[12] = "Gestational age/birth weight conflict (Grouper)"; //20
+			errMessages[20] = "Record is not in QUALANIX limited subset (Grouper)"; //22
+			errMessages[50] = "Record not initialized (Grouper)"; //24 some times here..50
+			errMessages[51] = "Invalid APR-DRG grouper family" ; //28
+			errMessages[52] = "Cannot open APR-DRG grouper tables" ; //30
+			errMessages[53] = "Invalid or unsupported grouper version, or version table missing "; //32
+			errMessages[54] =  "Incomplete or corrupted APR-DRG Grouper version table"; //34
 
 
 			// Valid return codes 0..98 index this array, and GetErrorTotals skips index 0, the
