@@ -259,7 +259,7 @@ namespace QUALANIX
 
                 while (reader.Read())
                 {
-                    string varType = reader.GetString(0);
+                    string optionName = reader.GetString(0);
                     
                     // The query upper-cases bool_val, so a stored 'y' or 'Y' both read as true; a
                     // null or any other value reads as false, which silently turns an option off
@@ -275,10 +275,10 @@ namespace QUALANIX
 
                     // Only the first character of string_val is kept, and ',' is used when the
                     // string is null or empty. For example, a stored "\t;" gives a tab separator.
-                    char lastChar = ',';
+                    char firstChar = ',';
                     if ((stringVal != null) && (stringVal.Length > 0))
                     {
-                        lastChar = stringVal[0];
+                        firstChar = stringVal[0];
                     }
 
                     // Records every option name found in the table. The InsertOrUpdate helpers
@@ -287,7 +287,7 @@ namespace QUALANIX
                     // SqlException handler does not catch.
                     CurrentDatabaseSettings.Add(reader.GetString(0), reader.GetString(0));
 
-                    switch (varType)
+                    switch (optionName)
                     {
                         case Options.FirstRunParm:
                             FirstRun = boolVal;
@@ -351,7 +351,7 @@ namespace QUALANIX
                             BirthWeightOption = intVal;
                             break;
                         case TextSeparatorParm:
-                            TextSeparator = lastChar;
+                            TextSeparator = firstChar;
                             break;
 
                         case QueryFlagTimeoutParm:
