@@ -83,7 +83,7 @@ namespace QUALANIX
         public const string SkipWizardDataLoadWelcomeParm = "Skip Wizard Welcome Page";
         public const string SkipWizardReportWelcomeParm = "Skip Report Welcome";
 
-        private const string MaxStageColumns = "Number of Columns in Stage Table";
+        private const string MaxStageColumnsParm = "Number of Columns in Stage Table";
 
         private const string FastReadabilityCheckParm = "Fast Readability Check";
         private const string FastReadabilityRowsParm = "Fast Readability Number of Rows";
@@ -300,7 +300,7 @@ namespace QUALANIX
                             break;
                         // This sets a process-wide value, not a field of this object, so reading
                         // options also changes load behaviour elsewhere.
-                        case MaxStageColumns:   //The only global variable required to load stuff
+                        case MaxStageColumnsParm:   //The only global variable required to load stuff
                             global.MAXCOLS = intVal;
                             break;
 
