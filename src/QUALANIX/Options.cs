@@ -160,9 +160,9 @@ namespace QUALANIX
         /// <summary>
         /// Timeouts are in seconds if used as SqlCommand.CommandTimeout. 43200 seconds is 12 hours.
         /// </summary>
-        public int QueryFlagTimeout = 43200;
-        public int QueryShortTimeout = 60;
-        public int QueryLongTimeout = 600;
+        public int QueryFlagTimeout = global.DefaultQueryFlagTimeout;
+        public int QueryShortTimeout = global.DefaultQueryShortTimeout;
+        public int QueryLongTimeout = global.DefaultQueryLongTimeout;
 
         public bool ShowQueriesToLog = false;
 
