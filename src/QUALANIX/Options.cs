@@ -870,7 +870,7 @@ namespace QUALANIX
                 {
                     // Only "bool" is handled, and other types are ignored. Only the exact
                     // lowercase string "true" gives true, so "True" is saved as false.
-                    InsertOrUpdateBoolOption(conn, varName, (varValue == "true" ? 1: 0) == 1);
+                    InsertOrUpdateBoolOption(conn, varName, varValue == "true");
                 }
 
                 conn.Close();
