@@ -481,7 +481,6 @@ namespace QUALANIX {
                         qq.finish = DateTime.Now;
                         TimeSpan elapsed = qq.finish - qq.start;
                         double inSeconds = Math.Round(elapsed.TotalSeconds,1);
-                        double inMinutes = Math.Floor(elapsed.TotalMinutes);
                         qq.elapsed = String.Format("{0:0.0}", inSeconds);
 
                         String displayExclusion = null;
