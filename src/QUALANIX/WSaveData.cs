@@ -659,7 +659,7 @@ namespace QUALANIX
                     global.Logger.Log("Max number of diagnoses = " + maxDiagnosisCount);
 
                     // *** add diagnosis code columns to headers
-                    string poaWd = "";
+                    string poaHeadings = "";
                     // The headings are all DXn first and then all POAn, giving, for example,
                     // DX1,DX2,DX3,POA1,POA2,POA3. The row writer builds diagnoses and the
                     // poaSection separately and appends poaSection last to match this.
@@ -667,9 +667,9 @@ namespace QUALANIX
                     {
                         columnHeadings += ",DX" + i;
                         if (global.options.ExportPOA)
-                            poaWd += ",POA" + i;
+                            poaHeadings += ",POA" + i;
                     }
-                    columnHeadings += poaWd;
+                    columnHeadings += poaHeadings;
 
                     // *** add procedure and date columns to headers
                     for (int i = 1; i <= maxProcedureCount; i++)
