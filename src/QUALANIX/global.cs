@@ -214,13 +214,12 @@ namespace QUALANIX
             // enable apr version if setting is true
             AprEnabled = System.Configuration.ConfigurationManager.AppSettings["UseGrouper"].ToString() == "true";
             
-			// ssTmpConnString is the same SecureString object as dbSecureConnString, so appending
-			// here fills the shared connection string that isPOAMapped opens.
-			SecureString ssTmpConnString = dbSecureConnString;
+			// Appending here fills dbSecureConnString, the shared connection string that
+			// isPOAMapped opens.
 			string tmpConnString = "Data Source=(local);Initial Catalog=qualityindicators;Integrated Security=SSPI;";
 			foreach (char c in tmpConnString)
 			{
-				ssTmpConnString.AppendChar(c);
+				dbSecureConnString.AppendChar(c);
 			}
 
             ReleaseDate = "";
