@@ -209,7 +209,7 @@ namespace QUALANIX
 		/// a missing key gives null, and the ToString call then throws, which fails initialization
 		/// of the whole class.
 		/// </summary>
-		static @global()
+		static global()
 		{
             // enable apr version if setting is true
             AprEnabled = System.Configuration.ConfigurationManager.AppSettings["UseGrouper"].ToString() == "true";
