@@ -83,7 +83,7 @@ namespace QUALANIX
         public const string SkipWizardDataLoadWelcomeParm = "Skip Wizard Welcome Page";
         public const string SkipWizardReportWelcomeParm = "Skip Report Welcome";
 
-        private const string MaxStageColumns = "Number of Columns in Stage Table";
+        private const string MaxStageColumnsParm = "Number of Columns in Stage Table";
 
         private const string FastReadabilityCheckParm = "Fast Readability Check";
         private const string FastReadabilityRowsParm = "Fast Readability Number of Rows";
@@ -160,9 +160,9 @@ namespace QUALANIX
         /// <summary>
         /// Timeouts are in seconds if used as SqlCommand.CommandTimeout. 43200 seconds is 12 hours.
         /// </summary>
-        public int QueryFlagTimeout = 43200;
-        public int QueryShortTimeout = 60;
-        public int QueryLongTimeout = 600;
+        public int QueryFlagTimeout = global.DefaultQueryFlagTimeout;
+        public int QueryShortTimeout = global.DefaultQueryShortTimeout;
+        public int QueryLongTimeout = global.DefaultQueryLongTimeout;
 
         public bool ShowQueriesToLog = false;
 
@@ -259,7 +259,7 @@ namespace QUALANIX
 
                 while (reader.Read())
                 {
-                    string varType = reader.GetString(0);
+                    string optionName = reader.GetString(0);
                     
                     // The query upper-cases bool_val, so a stored 'y' or 'Y' both read as true; a
                     // null or any other value reads as false, which silently turns an option off
@@ -275,10 +275,10 @@ namespace QUALANIX
 
                     // Only the first character of string_val is kept, and ',' is used when the
                     // string is null or empty. For example, a stored "\t;" gives a tab separator.
-                    char lastChar = ',';
+                    char firstChar = ',';
                     if ((stringVal != null) && (stringVal.Length > 0))
                     {
-                        lastChar = stringVal[0];
+                        firstChar = stringVal[0];
                     }
 
                     // Records every option name found in the table. The InsertOrUpdate helpers
@@ -287,7 +287,7 @@ namespace QUALANIX
                     // SqlException handler does not catch.
                     CurrentDatabaseSettings.Add(reader.GetString(0), reader.GetString(0));
 
-                    switch (varType)
+                    switch (optionName)
                     {
                         case Options.FirstRunParm:
                             FirstRun = boolVal;
@@ -300,7 +300,7 @@ namespace QUALANIX
                             break;
                         // This sets a process-wide value, not a field of this object, so reading
                         // options also changes load behaviour elsewhere.
-                        case MaxStageColumns:   //The only global variable required to load stuff
+                        case MaxStageColumnsParm:   //The only global variable required to load stuff
                             global.MAXCOLS = intVal;
                             break;
 
@@ -351,7 +351,7 @@ namespace QUALANIX
                             BirthWeightOption = intVal;
                             break;
                         case TextSeparatorParm:
-                            TextSeparator = lastChar;
+                            TextSeparator = firstChar;
                             break;
 
                         case QueryFlagTimeoutParm:
@@ -870,7 +870,7 @@ namespace QUALANIX
                 {
                     // Only "bool" is handled, and other types are ignored. Only the exact
                     // lowercase string "true" gives true, so "True" is saved as false.
-                    InsertOrUpdateBoolOption(conn, varName, (varValue == "true" ? 1: 0) == 1);
+                    InsertOrUpdateBoolOption(conn, varName, varValue == "true");
                 }
 
                 conn.Close();
