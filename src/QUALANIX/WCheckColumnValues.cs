@@ -46,7 +46,7 @@ namespace QUALANIX
             }
             catch (System.Data.SqlClient.SqlException e)
             {
-                @global.Logger.ShowError((Exception)e);
+                @global.Logger.ShowError(e);
             }
             finally
             {

@@ -234,7 +234,7 @@ namespace QUALANIX
 				}
 
 			}
-			catch(SqlException e) { global.Logger.ShowError("Automatch columns", (Exception) e); }
+			catch(SqlException e) { global.Logger.ShowError("Automatch columns", e); }
 		}
 
 		/// <summary>
