@@ -231,24 +231,24 @@ namespace QUALANIX
 			p_pass.Value = passNumber;
 			// Earlier statistics for this pass are removed first, so running the pass again
 			// replaces its rows instead of adding to them.
-			SqlCommand Asql = new SqlCommand("DELETE dataset_column_statistics WHERE pass = @pass", conn);
-			Asql.Parameters.Add(p_pass);
-			Asql.ExecuteNonQuery();
-			Asql.Parameters.Clear();
+			SqlCommand cmd = new SqlCommand("DELETE dataset_column_statistics WHERE pass = @pass", conn);
+			cmd.Parameters.Add(p_pass);
+			cmd.ExecuteNonQuery();
+			cmd.Parameters.Clear();
 
-			String Bsql = "INSERT INTO dataset_column_statistics " +
+			String insertSql = "INSERT INTO dataset_column_statistics " +
 				" (target_column, pass, null_rows, percent_null, min_val, max_val, total_bad_rows)" +
 				" VALUES (@target_column, @pass, @null_rows, @percent_null, @min_val, @max_val, @total_bad_rows) ";
 			// One command is reused for every column; only the parameter values change between
 			// executions.
-			Asql = new SqlCommand(Bsql, conn);
-			Asql.Parameters.Add(p_target);
-			Asql.Parameters.Add(p_pass);
-			Asql.Parameters.Add(p_null_rows);
-			Asql.Parameters.Add(p_null_percent);
-			Asql.Parameters.Add(p_min_val);
-			Asql.Parameters.Add(p_max_val);
-			Asql.Parameters.Add(p_bad_rows);
+			cmd = new SqlCommand(insertSql, conn);
+			cmd.Parameters.Add(p_target);
+			cmd.Parameters.Add(p_pass);
+			cmd.Parameters.Add(p_null_rows);
+			cmd.Parameters.Add(p_null_percent);
+			cmd.Parameters.Add(p_min_val);
+			cmd.Parameters.Add(p_max_val);
+			cmd.Parameters.Add(p_bad_rows);
 
 			for (int i = 0; i < columns.Length; i++)
 			{
@@ -294,7 +294,7 @@ namespace QUALANIX
 						column.Null_Due_To_Nonnumeric_Value +
 						column.Truncated_Due_To_Data_length;
 
-					Asql.ExecuteNonQuery();
+					cmd.ExecuteNonQuery();
 				} // if
 			} // for
 		} // WriteColumnStats
@@ -640,20 +640,20 @@ namespace QUALANIX
 			{
 				cmsdrg_To_mdc = new Conversion();
 
-				String Asql =
+				String sql =
 					"SELECT  mdc, drg " +
 					" FROM lookup_drg " +
 					" ORDER BY drg; ";
-				Asql +=
+				sql +=
 					"select mdc, ms_drg from lookup_msdrg Order By drg; ";
-				Asql +=
+				sql +=
 					"SELECT  mdc " +
 					" FROM lookup_mdc " +
 					" ORDER BY mdc";
 
-				SqlCommand Bsql = new SqlCommand(Asql, conn);
-				Bsql.CommandTimeout = global.options.QueryShortTimeout;
-				sdr = Bsql.ExecuteReader();
+				SqlCommand cmd = new SqlCommand(sql, conn);
+				cmd.CommandTimeout = global.options.QueryShortTimeout;
+				sdr = cmd.ExecuteReader();
 
 				while (sdr.Read())
 				{
