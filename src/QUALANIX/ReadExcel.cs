@@ -36,11 +36,11 @@ namespace QUALANIX
             string msVersion = string.Empty;
             // Starts a hidden Excel instance only to read its version string, so Excel must be
             // installed or this call throws; the instance is quit once the version is read.
-            Microsoft.Office.Interop.Excel.Application T = new Microsoft.Office.Interop.Excel.Application();
-            T.Visible = false;
+            Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
+            excelApp.Visible = false;
             // Only these three version strings are recognised; any other installed version falls
             // to the default.
-            switch (T.Version)
+            switch (excelApp.Version)
             {
                 case "11.0":
                     msVersion = "2003";
@@ -55,8 +55,8 @@ namespace QUALANIX
                     msVersion = "Not supported";
                     break;
             }
-            T.Quit();
-            T = null;
+            excelApp.Quit();
+            excelApp = null;
 
             return msVersion;
         }

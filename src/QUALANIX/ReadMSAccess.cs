@@ -26,11 +26,11 @@ namespace QUALANIX
             string msVersion = string.Empty;
             // Starts a hidden Excel instance to learn the Office version, so Excel must be present
             // even when reading Access files.
-            Microsoft.Office.Interop.Excel.Application T = new Microsoft.Office.Interop.Excel.Application();
-            T.Visible = false;
+            Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
+            excelApp.Visible = false;
             // Unlike the Excel reader, this version check does not recognise "14.0", so that
             // version is reported as "Not supported" and gets the ACE provider.
-            switch (T.Version)
+            switch (excelApp.Version)
             {
                 case "11.0":
                     msVersion = "2003";
@@ -42,8 +42,8 @@ namespace QUALANIX
                     msVersion = "Not supported";
                     break;
             }
-            T.Quit();
-            T = null;
+            excelApp.Quit();
+            excelApp = null;
 
             return msVersion;
         }
