@@ -147,9 +147,9 @@ namespace QUALANIX
 		/// Handles TextChanged event for Filename as well as other places that
 		/// modify the Filename.Text
 		/// </summary>
-		/// <param name="filenameResults"></param>
-		/// <param name="filenameArgs"></param>
-		private void FilenameChanged(object filenameResults, System.EventArgs filenameArgs)
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+		private void FilenameChanged(object sender, System.EventArgs e)
 		{
 			
 			// Assume not valid file
