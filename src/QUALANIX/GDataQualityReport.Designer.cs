@@ -72,7 +72,6 @@ namespace QUALANIX
 			System.Windows.Forms.SaveFileDialog save = new System.Windows.Forms.SaveFileDialog();
 			try 
 			{
-				System.DateTime now = System.DateTime.Today;
 				string today = System.DateTime.Today.ToString("yyMMdd");
 				save.FileName = DefaultFilename + today + ".rtf";
 			} 
