@@ -273,21 +273,21 @@ namespace QUALANIX
 				sqlstr += " ORDER BY ds.sort_order, st.severity ";
 				using(System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand(sqlstr, conn)) {
 					cmd.Parameters.AddWithValue("@pass", pass);
-					using(System.Data.SqlClient.SqlDataReader dtrv = cmd.ExecuteReader()) {
+					using(System.Data.SqlClient.SqlDataReader rdr = cmd.ExecuteReader()) {
 						string lastColumn = "!DKL$#";
 						string name, message;
-						while(dtrv.Read()) {
+						while(rdr.Read()) {
 							name = "";
 							//show each column name only on its first row
-							if(!lastColumn.Equals(dtrv.GetString(0))) {
-								lastColumn = dtrv.GetString(0);
-								name = dtrv.GetString(0);
+							if(!lastColumn.Equals(rdr.GetString(0))) {
+								lastColumn = rdr.GetString(0);
+								name = rdr.GetString(0);
 							} // end if
-							int severity = dtrv.GetInt16(1);
+							int severity = rdr.GetInt16(1);
 							if(level != WarningLevelsToDisplay.FileWarnings)
-								name += dtrv.IsDBNull(3) ? "\tcolumn" : "\t" + dtrv.GetInt32(3).ToString("n0");
-							message = dtrv.GetString(2);
-							if(dtrv.GetString(0) == "Major Diagnostic Group" && pass == 1)
+								name += rdr.IsDBNull(3) ? "\tcolumn" : "\t" + rdr.GetInt32(3).ToString("n0");
+							message = rdr.GetString(2);
+							if(rdr.GetString(0) == "Major Diagnostic Group" && pass == 1)
 								message = message.Replace("Value will be changed to 'Missing'", "Will try to derive from DRG");
 							name += "\t" + message + "\n";
 							switch(severity) {
@@ -313,17 +313,17 @@ namespace QUALANIX
 		protected void ShowSummaryStats(System.Data.SqlClient.SqlConnection conn, int pass) {
 
 			ReportBox.SelectionTabs = new[] { 300 };
-			string sqlstr2 =	" SELECT st.severity, st.message, st.num_rows" +
+			string sqlstr =	" SELECT st.severity, st.message, st.num_rows" +
 								" FROM dataset_column_errors st" +
 								" WHERE st.pass = @pass" +
 								" AND st.target_column is null";
 
-			using(System.Data.SqlClient.SqlCommand cmd2 = new System.Data.SqlClient.SqlCommand(sqlstr2, conn)) {
-                cmd2.Parameters.AddWithValue("@pass", pass);
-                using(System.Data.SqlClient.SqlDataReader dtrv2 = cmd2.ExecuteReader()) {
-                    while(dtrv2.Read()) {
-                        int severity = dtrv2.GetInt16(0);
-                        string name = dtrv2.GetString(1) + "\t" + (dtrv2.IsDBNull(2) ? "" : dtrv2.GetInt32(2).ToString("n0")) + "\n";
+			using(System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand(sqlstr, conn)) {
+                cmd.Parameters.AddWithValue("@pass", pass);
+                using(System.Data.SqlClient.SqlDataReader rdr = cmd.ExecuteReader()) {
+                    while(rdr.Read()) {
+                        int severity = rdr.GetInt16(0);
+                        string name = rdr.GetString(1) + "\t" + (rdr.IsDBNull(2) ? "" : rdr.GetInt32(2).ToString("n0")) + "\n";
                         switch(severity) {
                             case 1: //error
                                 Err(name);
@@ -356,21 +356,21 @@ namespace QUALANIX
                 + " FROM dataset_column_statistics stat JOIN dataset_columns ds ON stat.target_column = ds.target_column" 
                 + " WHERE stat.pass = @pass ORDER BY ds.sort_order";
 			//Write to the Report box
-			using(System.Data.SqlClient.SqlCommand cmd2 = new System.Data.SqlClient.SqlCommand(sqlstr, conn)) {
-                cmd2.Parameters.AddWithValue("@pass", pass);
-                using(System.Data.SqlClient.SqlDataReader dtrv2 = cmd2.ExecuteReader()) {
+			using(System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand(sqlstr, conn)) {
+                cmd.Parameters.AddWithValue("@pass", pass);
+                using(System.Data.SqlClient.SqlDataReader rdr = cmd.ExecuteReader()) {
                     ReportBox.SelectionFont = FixedFont;
-                    while(dtrv2.Read()) {
-                        Data(dtrv2.GetString(0));
-                        string name = "\t" + String.Format("{0,13}", dtrv2.GetInt32(1)) + "\t";
-                        if(dtrv2.IsDBNull(4)) {
+                    while(rdr.Read()) {
+                        Data(rdr.GetString(0));
+                        string name = "\t" + String.Format("{0,13}", rdr.GetInt32(1)) + "\t";
+                        if(rdr.IsDBNull(4)) {
                             name += "-\t";
                         } else {
-                            name += String.Format("{0,8:0%}", dtrv2.GetDouble(4)) + "\t";
+                            name += String.Format("{0,8:0%}", rdr.GetDouble(4)) + "\t";
                         } // end if
                         if(showMinMaxes) {
-                            name += dtrv2.IsDBNull(2) ? "     -\t" : String.Format("{0,6:0}", dtrv2.GetInt32(2)) + "\t";
-                            name += dtrv2.IsDBNull(3) ? "     -" : String.Format("{0,6:0}", dtrv2.GetInt32(3));
+                            name += rdr.IsDBNull(2) ? "     -\t" : String.Format("{0,6:0}", rdr.GetInt32(2)) + "\t";
+                            name += rdr.IsDBNull(3) ? "     -" : String.Format("{0,6:0}", rdr.GetInt32(3));
                         }
                         name += "\n";
                         Numbers(name);
