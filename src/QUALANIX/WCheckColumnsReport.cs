@@ -37,39 +37,39 @@ namespace QUALANIX
 				PageCaption("See the QUALANIX QI Software Documentation for details.\n", 100);
 				
 				// Number Values
-				int numTTbls = 0;
-				int numTTblsMatch = 0;
-				int numTTblsNotMatch =0;
-				int numTReq = 0;
-				int numTNReq = 0;
+				int numInputVars = 0;
+				int numMappedVars = 0;
+				int numUnusedVars =0;
+				int numUnmappedRequired = 0;
+				int numUnmappedWarnings = 0;
 				
 				// Count total number of variables in stage file.
 				comm = new SqlCommand("SELECT COUNT(*) FROM stage_columns" , conn);
 				// COUNT(*) returns an int, so the cast succeeds. A value larger than int would
 				// need a different cast.
-				numTTbls = (int) comm.ExecuteScalar();
+				numInputVars = (int) comm.ExecuteScalar();
 				
 				// Count total number of variables used from stage() file
 				comm = new SqlCommand(
 					"SELECT COUNT(*) FROM stage_columns WHERE target_column IS NOT NULL" , conn);
-				numTTblsMatch = (int) comm.ExecuteScalar();
+				numMappedVars = (int) comm.ExecuteScalar();
 				
 				// Count total number of columns that are excluded from process
-				numTTblsNotMatch = numTTbls - numTTblsMatch;
+				numUnusedVars = numInputVars - numMappedVars;
 				
 				// Count number required that were not found.
-				String cmdptr = "SELECT COUNT(*) FROM dataset_columns dc WHERE NOT EXISTS(SELECT * FROM stage_columns sc " + 
+				String requiredSql = "SELECT COUNT(*) FROM dataset_columns dc WHERE NOT EXISTS(SELECT * FROM stage_columns sc " + 
 					" WHERE sc.target_column = dc.target_column) ";
 				if (@global.CurrentMapping.Use3MGrouper)
 				{
-					cmdptr += " AND aprdrg_required = 'Y'";
+					requiredSql += " AND aprdrg_required = 'Y'";
 				}
 				else
 				{
-					cmdptr += " AND is_required = 'Y'";
+					requiredSql += " AND is_required = 'Y'";
 				}
-				comm = new SqlCommand(cmdptr, conn);
-  				numTReq = (int) comm.ExecuteScalar();
+				comm = new SqlCommand(requiredSql, conn);
+  				numUnmappedRequired = (int) comm.ExecuteScalar();
 				
 				// Count number not required that were not found
 				String cmd = "SELECT COUNT(*) FROM dataset_columns dc " +
@@ -79,21 +79,21 @@ namespace QUALANIX
 					" AND dc.source <> 'CALCULATED'";
 
 				comm = new SqlCommand(cmd, conn);
-				numTNReq = (int) comm.ExecuteScalar();
+				numUnmappedWarnings = (int) comm.ExecuteScalar();
 				
 				// Outputs to Report
-					Data("\tVariables in Input File:\t" + numTTbls + "\n");
-					Data("\tInput Variables Mapped to QI Variables:\t" + numTTblsMatch + "\n");
-					Data("\tUnused Input Variables:\t" + numTTblsNotMatch + "\n");
+					Data("\tVariables in Input File:\t" + numInputVars + "\n");
+					Data("\tInput Variables Mapped to QI Variables:\t" + numMappedVars + "\n");
+					Data("\tUnused Input Variables:\t" + numUnusedVars + "\n");
 				
 					// Any unmapped required variable is shown as an error line rather than plain
 					// data.
-					if (numTReq > 0) {
-						Err("\tUnmapped Required QI Variables:\t" + numTReq + "\n");
+					if (numUnmappedRequired > 0) {
+						Err("\tUnmapped Required QI Variables:\t" + numUnmappedRequired + "\n");
 					} else {
 					Data("\tUnmapped Required QI Variables:\t0\n");
 					}
-					Data("\tUnmapped QI Variable Warnings:\t" + numTNReq + "\n");
+					Data("\tUnmapped QI Variable Warnings:\t" + numUnmappedWarnings + "\n");
 
 // Detailed Lists
 				
