@@ -546,87 +546,87 @@ namespace QUALANIX
 
             // icdver stays 0 unless both year and quarter parse.
             int icdver = 0;
-            int tempInt = -1;
-            int tempInt2 = -1;
-            bool valid;
-            bool valid2;
+            int year = -1;
+            int quarter = -1;
+            bool validYear;
+            bool validQuarter;
 
             // get discharge year and quarter for comparing with icdVer
             if ((vals[dyearColumn] != null) && (vals[dqtrColumn] != null))
             {
-                valid = IsInteger(vals[dyearColumn], out tempInt);
-                valid2 = IsInteger(vals[dqtrColumn], out tempInt2);
-                if (valid)
+                validYear = IsInteger(vals[dyearColumn], out year);
+                validQuarter = IsInteger(vals[dqtrColumn], out quarter);
+                if (validYear)
                 {
-                    if (valid2)
+                    if (validQuarter)
                     {
                         // Each year from 1995 on uses the previous version for quarters 1 to 3 and
                         // steps up by one in quarter 4. The 1994 case has no quarter check and is
                         // always 12.
-                        switch (tempInt) // convert year to icdver by going across
+                        switch (year) // convert year to icdver by going across
                         {
                             case 1994: // year doesn't change until Q4 in the transition
                                 icdver = 12;
                                 break;
                             case 1995:
-                                if (tempInt2 < 4) icdver = 12; else icdver = 13;
+                                if (quarter < 4) icdver = 12; else icdver = 13;
                                 break;
                             case 1996:
-                                if (tempInt2 < 4) icdver = 13; else icdver = 14;
+                                if (quarter < 4) icdver = 13; else icdver = 14;
                                 break;
                             case 1997:
-                                if (tempInt2 < 4) icdver = 14; else icdver = 15;
+                                if (quarter < 4) icdver = 14; else icdver = 15;
                                 break;
                             case 1998:
-                                if (tempInt2 < 4) icdver = 15; else icdver = 16;
+                                if (quarter < 4) icdver = 15; else icdver = 16;
                                 break;
                             case 1999:
-                                if (tempInt2 < 4) icdver = 16; else icdver = 17;
+                                if (quarter < 4) icdver = 16; else icdver = 17;
                                 break;
                             case 2000:
-                                if (tempInt2 < 4) icdver = 17; else icdver = 18;
+                                if (quarter < 4) icdver = 17; else icdver = 18;
                                 break;
                             case 2001:
-                                if (tempInt2 < 4) icdver = 18; else icdver = 19;
+                                if (quarter < 4) icdver = 18; else icdver = 19;
                                 break;
                             case 2002:
-                                if (tempInt2 < 4) icdver = 19; else icdver = 20;
+                                if (quarter < 4) icdver = 19; else icdver = 20;
                                 break;
                             case 2003:
-                                if (tempInt2 < 4) icdver = 20; else icdver = 21;
+                                if (quarter < 4) icdver = 20; else icdver = 21;
                                 break;
                             case 2004:
-                                if (tempInt2 < 4) icdver = 21; else icdver = 22;
+                                if (quarter < 4) icdver = 21; else icdver = 22;
                                 break;
                             case 2005:
-                                if (tempInt2 < 4) icdver = 22; else icdver = 23;
+                                if (quarter < 4) icdver = 22; else icdver = 23;
                                 break;
                             case 2006:
-                                if (tempInt2 < 4) icdver = 23; else icdver = 24;
+                                if (quarter < 4) icdver = 23; else icdver = 24;
                                 break;
                             case 2007:
-                                if (tempInt2 < 4) icdver = 24; else icdver = 25;
+                                if (quarter < 4) icdver = 24; else icdver = 25;
                                 break;
                             case 2008:
-                                if (tempInt2 < 4) icdver = 25; else icdver = 26;
+                                if (quarter < 4) icdver = 25; else icdver = 26;
                                 break;
                             case 2009:
-                                if (tempInt2 < 4) icdver = 26; else icdver = 27;
+                                if (quarter < 4) icdver = 26; else icdver = 27;
                                 break;
                             case 2010:
-                                if (tempInt2 < 4) icdver = 27; else icdver = 28;
+                                if (quarter < 4) icdver = 27; else icdver = 28;
                                 break;
                             case 2011:
-                                if (tempInt2 < 4) icdver = 28; else icdver = 29;
+                                if (quarter < 4) icdver = 28; else icdver = 29;
                                 break;
                             case 2012:
-                                if (tempInt2 < 4) icdver = 29; else icdver = 30;
+                                if (quarter < 4) icdver = 29; else icdver = 30;
                                 break;
                             case 2013:
-                                if (tempInt2 < 4) icdver = 30; else icdver = 31;
+                                if (quarter < 4) icdver = 30; else icdver = 31;
                                 break;
                             case 2014:
-                                if (tempInt2 < 4) icdver = 31; else icdver = 32;
+                                if (quarter < 4) icdver = 31; else icdver = 32;
                                 break;
 
                        }
@@ -635,7 +635,7 @@ namespace QUALANIX
                         // year or quarter, leaves icdver at 0. Within 1995 to 2014, quarter 4
                         // moves to the next version. For example, 2005 Q3 gives 22 and 2005 Q4
                         // gives 23.
-                        if (tempInt > 2014) icdver = 32; // all years after 2014 have the same icdver
+                        if (year > 2014) icdver = 32; // all years after 2014 have the same icdver
                     } // end if quarter is valid integer
 
                 } // end if year is valid integer
