@@ -1945,7 +1945,7 @@ namespace QUALANIX
 
             global.Logger.LogHeading("Variables with no input:");
             str = "\t";
-            int count2 = 0;
+            int unmappedCount = 0;
 
             String[] sortedColumnKeys = new String[datasetColumns.Keys.Count];
 
@@ -1965,10 +1965,10 @@ namespace QUALANIX
                 if (!col.hasMapping)
                 {
                     str = str + key + ",   ";
-                    count2++;
+                    unmappedCount++;
                     // The first line ends after the fifth key and later lines after every sixth,
-                    // because count2 starts at 1.
-                    if ((count2 % 6) == 5)
+                    // because unmappedCount starts at 1.
+                    if ((unmappedCount % 6) == 5)
                     {
                         global.Logger.Log(str);
                         str = "\t";
