@@ -512,8 +512,8 @@ namespace QUALANIX
     #region Select File Options Windows Form Designer generated Code
     private void APRDRGLicense_Click(object sender, System.EventArgs e)
     {
-      Form a = new Show3MLicense();
-      a.Show();
+      Form licenseForm = new Show3MLicense();
+      licenseForm.Show();
     }
 
     private void EditMapperShortcuts_Click(object sender, System.EventArgs e)
