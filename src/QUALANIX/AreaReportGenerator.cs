@@ -385,7 +385,7 @@ namespace QUALANIX
 
                 // The DELETE and the INSERT go in one batch. Rows are counted per county; with
                 // zero counties nothing can be reported, so the run stops here.
-                int successes = (int)Query(conn, 
+                int successes = Query(conn, 
                     "Get initial list of counties",
                     " DELETE area_county_counts" +
                     " INSERT INTO area_county_counts (stco, min_age_cat, max_age_cat, num_discharges) " +
@@ -399,14 +399,14 @@ namespace QUALANIX
                 }
 
                 global.Logger.iAmAt("Checking for unknown counties or ones that have no discharges");
-                int numUnknownCountyCodes = (int)Query(conn,
+                int numUnknownCountyCodes = Query(conn,
                     "Checking for unknown counties",
                     "UPDATE area_county_counts SET unused_reason = 'Unknown county code'" +
                     " WHERE NOT EXISTS(SELECT * FROM lookup_county lc WHERE lc.fips_stco = area_county_counts.stco)");
 
                 // Uses the widest age range over all selected indicators, so a county is excluded
                 // only when none of its discharges could count for any indicator.
-                int numUnusedAgeCounties = (int)Query(conn,
+                int numUnusedAgeCounties = Query(conn,
                     "Counties that have no discharges between age cat "
                     + min_age_cat + " and " + maxAgeCat,
                     "UPDATE area_county_counts SET unused_reason = 'Age out of range' " +
