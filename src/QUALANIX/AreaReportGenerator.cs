@@ -256,26 +256,26 @@ namespace QUALANIX
                                 }
                                 else
                                 {
-                                    string xt = "CAST(ISNULL(lookup_county." + (geo_id)
+                                    string popGeoCode = "CAST(ISNULL(lookup_county." + (geo_id)
                                         + ", area_population_temp.stco) AS varchar(" + geo_digits + "))";
-                                    string xt2 = "CAST(ISNULL(lookup_county." + (geo_id)
+                                    string dischargeGeoCode = "CAST(ISNULL(lookup_county." + (geo_id)
                                         + ", pstco) AS varchar(" + geo_digits + "))";
                                     // Left-pads the code with zeros to geo_digits characters, e.g.
                                     // a code of 1001 with geo_digits = 5 becomes "01001".
-                                    string xt3 = " replicate('0', " + (geo_digits) + " - len(" + xt + ")) + " + (xt);
-                                    string xt6 = " replicate('0', " + (geo_digits) + " - len(" + xt2 + ")) + " + (xt2);
-                                    populationStrats += ", " + xt3;
-                                    dischargeStrats += ", " + xt6;
+                                    string paddedPopGeoCode = " replicate('0', " + (geo_digits) + " - len(" + popGeoCode + ")) + " + (popGeoCode);
+                                    string paddedDischargeGeoCode = " replicate('0', " + (geo_digits) + " - len(" + dischargeGeoCode + ")) + " + (dischargeGeoCode);
+                                    populationStrats += ", " + paddedPopGeoCode;
+                                    dischargeStrats += ", " + paddedDischargeGeoCode;
                                 }
                                 break;
                             }
                         case "Modified FIPS County Id":
                             {
                                 doTheCountyJoin = true;
-                                string xt4 = "CAST(lookup_county." + (valueColumnName) + " AS varchar(" + geo_digits + "))";
-                                string xt5 = " replicate('0', " + (geo_digits) + " - len(" + xt4 + ")) + " + (xt4);
-                                populationStrats += ", " + xt5;
-                                dischargeStrats += ", " + xt5;
+                                string fipsCode = "CAST(lookup_county." + (valueColumnName) + " AS varchar(" + geo_digits + "))";
+                                string paddedFipsCode = " replicate('0', " + (geo_digits) + " - len(" + fipsCode + ")) + " + (fipsCode);
+                                populationStrats += ", " + paddedFipsCode;
+                                dischargeStrats += ", " + paddedFipsCode;
                                 break;
                             }
                         case "User Defined":
