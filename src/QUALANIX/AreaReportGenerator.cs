@@ -128,7 +128,7 @@ namespace QUALANIX
 
                 string dischargeStrats = "";
                 string dischargeJoins = "";
-                string whereClauses = "";
+                string geoColumns = "";
 
                 string stratNames = "";
 
@@ -245,7 +245,7 @@ namespace QUALANIX
                                     // Every non-county geography column is added to
                                     // area_report_control and to its SELECT, so each name must be
                                     // a column in both tables.
-                                    whereClauses = whereClauses + ", " + geo_id;
+                                    geoColumns = geoColumns + ", " + geo_id;
                                 }
 
                                 if (global.options.ShowGeoNames)
@@ -456,8 +456,8 @@ namespace QUALANIX
 
                 Query(conn,
                     "Setup county control table",
-                    "INSERT INTO area_report_control (stco" + whereClauses + ")"
-                    + " SELECT DISTINCT lc.fips_stco " + whereClauses
+                    "INSERT INTO area_report_control (stco" + geoColumns + ")"
+                    + " SELECT DISTINCT lc.fips_stco " + geoColumns
                     + " FROM area_county_counts cc"
                     + " JOIN lookup_county lc ON cc.stco = lc.fips_stco "
                     + " WHERE cc.unused_reason IS NULL ");
