@@ -512,25 +512,25 @@ namespace QUALANIX
 
                 cmd = new SqlCommand(query, conn);
                 reader = cmd.ExecuteReader();
-                var table1 = new ArrayList();
-                var table2 = new ArrayList();
-                var table3 = new ArrayList();
+                var dischargeYears = new ArrayList();
+                var censusPopYears = new ArrayList();
+                var popMultipliers = new ArrayList();
                 while (reader.Read())
                 {
-                    table1.Add(reader["year"]);
-                    table2.Add(reader["census_pop_year"]);
-                    table3.Add(reader["population_multiplier"]);
+                    dischargeYears.Add(reader["year"]);
+                    censusPopYears.Add(reader["census_pop_year"]);
+                    popMultipliers.Add(reader["population_multiplier"]);
                 }
                 reader.Close();
 
-                for (int row = 0; row < table1.Count; row++)
+                for (int row = 0; row < dischargeYears.Count; row++)
                 {
-                    string year1 = table1[row] == DBNull.Value ? "null" : table1[row].ToString();
-                    var year2 = table2[row].ToString();
+                    string dischargeYear = dischargeYears[row] == DBNull.Value ? "null" : dischargeYears[row].ToString();
+                    var popYear = censusPopYears[row].ToString();
                     // population_multiplier must come back as a double. The unboxing cast throws
                     // on any other type, and a NULL would throw here as well.
-                    float factor = (float)((double)table3[row]);
-                    var popCol = "pop_" + year2;
+                    float factor = (float)((double)popMultipliers[row]);
+                    var popCol = "pop_" + popYear;
                     // The multiplier is written straight into the SQL text, and only when it is
                     // not 1. For example, 2.0 gives "pop_<year> * 2".
                     if (factor != 1)
@@ -542,7 +542,7 @@ namespace QUALANIX
                         "Build population temp table",
                         " INSERT INTO area_population_temp " +
                         " (discharge_year, pop_year, pop, stco, age_cat, sex, race, pcount) " +
-                        " SELECT " + year1 + ", " + year2 + ", " + popCol + ", pop.fips_stco, pop.age_cat, pop.sex_cat, pop.race_cat, " + popCol +
+                        " SELECT " + dischargeYear + ", " + popYear + ", " + popCol + ", pop.fips_stco, pop.age_cat, pop.sex_cat, pop.race_cat, " + popCol +
                         " FROM area_population pop " +
                         " JOIN area_report_control ctl ON pop.fips_stco = ctl.stco",
                         global.options.QueryLongTimeout);
