@@ -749,24 +749,24 @@ namespace QUALANIX
                          * SECTION 5.4.  PRODUCE RATE
                          */
                         global.Logger.iAmAt("Population and Discharge have been stratified, getting ready to join the tables");
-                        var i1 = "";
-                        var i2 = "";
+                        var stratJoinCondition = "";
+                        var stratValues = "";
                         for (int z = 1; z <= stratList.Count; z++)
                         {
                             string stratName = "strat" + z;
                             if (z > 1)
                             {
-                                i1 += " AND ";
-                                i2 += ", ";
+                                stratJoinCondition += " AND ";
+                                stratValues += ", ";
                             }
                             // Strat columns can be NULL, and NULL never equals NULL in SQL, so
                             // both sides are mapped to a sentinel value and rows with a NULL
                             // stratum still match.
-                            i1 += "(COALESCE(area_stratified_discharges." + (stratName)
+                            stratJoinCondition += "(COALESCE(area_stratified_discharges." + (stratName)
                                 + ", '__NULL__') = COALESCE(area_stratified_populations." + (stratName) + ", '__NULL__')) ";
                             // After the full outer join only one side may exist, so each strat
                             // value is taken from whichever table has it.
-                            i2 += "COALESCE(area_stratified_discharges." + (stratName) + ", area_stratified_populations." + (stratName) + ")";
+                            stratValues += "COALESCE(area_stratified_discharges." + (stratName) + ", area_stratified_populations." + (stratName) + ")";
                         }
 
                         string poptoComp;
@@ -793,14 +793,14 @@ namespace QUALANIX
                             " observed_numerator, observed_denominator, expected_numerator, expected_dse, pcount) "
                             + "SELECT " + reportId + ", " + indicator.quotedModule + ", " + indicator.indicatorNumber
                             + ", 'N', " +
-                            (haveStratifiers ? i2 + ", " : "") + " COALESCE(observed_numerator,0), " +
+                            (haveStratifiers ? stratValues + ", " : "") + " COALESCE(observed_numerator,0), " +
                             " COALESCE(" + poptoComp + ", 0), " +
                             " COALESCE(" + expectedCompNum + ", 0), " +
                             " COALESCE(" + expectedCompDem + ", 0), " +
                             " COALESCE(area_stratified_populations.pcount , 0)"
                             + " FROM area_stratified_populations "
                             + " FULL OUTER JOIN area_stratified_discharges"
-                            + " ON " + (haveStratifiers ? i1 : "1 = 1");
+                            + " ON " + (haveStratifiers ? stratJoinCondition : "1 = 1");
 
                         if (haveStratifiers)
                         {
