@@ -771,7 +771,7 @@ namespace QUALANIX
 
                         string poptoComp;
                         string expectedCompNum;
-                        string expectedCompDem; 
+                        string expectedCompDse; 
                         // For indicators that summarize the denominator, both the denominator and
                         // the expected values come from the discharge side instead of the
                         // population.
@@ -779,12 +779,12 @@ namespace QUALANIX
                         {
                             poptoComp = "area_stratified_discharges.observed_denominator"; // Denominator instead of population
                             expectedCompNum = "area_stratified_discharges.expected_numerator ";
-                            expectedCompDem = "area_stratified_discharges.expected_dse ";
+                            expectedCompDse = "area_stratified_discharges.expected_dse ";
                         }else
                         {
                             poptoComp = "area_stratified_populations.pcount";
                             expectedCompNum = "area_stratified_populations.expected_numerator ";
-                            expectedCompDem = "area_stratified_populations.expected_dse ";
+                            expectedCompDse = "area_stratified_populations.expected_dse ";
                         }
                         
                         query =
@@ -796,7 +796,7 @@ namespace QUALANIX
                             (haveStratifiers ? stratValues + ", " : "") + " COALESCE(observed_numerator,0), " +
                             " COALESCE(" + poptoComp + ", 0), " +
                             " COALESCE(" + expectedCompNum + ", 0), " +
-                            " COALESCE(" + expectedCompDem + ", 0), " +
+                            " COALESCE(" + expectedCompDse + ", 0), " +
                             " COALESCE(area_stratified_populations.pcount , 0)"
                             + " FROM area_stratified_populations "
                             + " FULL OUTER JOIN area_stratified_discharges"
