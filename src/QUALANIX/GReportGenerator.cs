@@ -93,10 +93,10 @@ namespace QUALANIX
 				{
 					// mcmc indicators read a fixed summary table when POA rate calculation is off.
 					// All other indicators use the table named in the indicators row.
-					string key = ((@global.options.UsePOARateCalc) || (rdr.GetString(12) != "mcmc")) ? rdr.GetString(5) : ("sum_provider_w_denom_wopoa");
+					string summaryTable = ((@global.options.UsePOARateCalc) || (rdr.GetString(12) != "mcmc")) ? rdr.GetString(5) : ("sum_provider_w_denom_wopoa");
 
 					Indicator ind = new Indicator(rdr.GetString(0), rdr.GetInt16(1), rdr.GetInt32(2), rdr.GetString(3),
-						rdr.GetString(4), key, rdr.GetString(6), rdr.GetString(7), rdr.GetString(8)
+						rdr.GetString(4), summaryTable, rdr.GetString(6), rdr.GetString(7), rdr.GetString(8)
 					, rdr.GetString(9), rdr.GetString(10), rdr.GetString(11));
 
 					a.Add(ind);
@@ -602,7 +602,7 @@ namespace QUALANIX
 
 				// Without POA rate calculation, mcmc indicators are overwritten with the
 				// without-POA columns. This must run after the general update so it wins for those
-				// rows. GetIndicators switches the summary key for the same condition.
+				// rows. GetIndicators switches the summary table for the same condition.
 				if (!@global.options.UsePOARateCalc)
 				{
 					str = " UPDATE report_data " +

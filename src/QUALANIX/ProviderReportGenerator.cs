@@ -191,7 +191,7 @@ namespace QUALANIX
 					// The flag is 1 for a case in the numerator and 0 for one in the denominator
 					// only. The expected numerator sums each case's predicted probability and
 					// expected_dse its binomial variance p(1 - p). mcmc indicators carry the
-					// without-POA summary key when POA rate calculation is off
+					// without-POA summary table when POA rate calculation is off
 					// (GReportGenerator.GetIndicators), and then use the without-POA probability.
 					string rate = indicator.summaryTable == "sum_provider_w_denom_wopoa" ? "de.rate_wopoa" : "de.rate";
 					string flag = "dm." + indicator.colname;
