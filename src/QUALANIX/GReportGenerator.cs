@@ -71,7 +71,7 @@ namespace QUALANIX
 			string query = null;
 			SqlCommand selectCommand;
 			SqlDataReader rdr;
-			ArrayList a = new ArrayList();
+			ArrayList selected = new ArrayList();
 
 			// fetch the indicators selected for this report
 			try
@@ -99,11 +99,11 @@ namespace QUALANIX
 						rdr.GetString(4), summaryTable, rdr.GetString(6), rdr.GetString(7), rdr.GetString(8)
 					, rdr.GetString(9), rdr.GetString(10), rdr.GetString(11));
 
-					a.Add(ind);
+					selected.Add(ind);
 				}
 				rdr.Close();
 
-				@global.Logger.Log(a.Count + " indicators are selected for this report.");
+				@global.Logger.Log(selected.Count + " indicators are selected for this report.");
 			}
 			catch (SqlException ex)
 			{
@@ -111,7 +111,7 @@ namespace QUALANIX
 				@global.Logger.ShowError(ex.Message);
 			}
 
-			return a;
+			return selected;
 		}
 
 		/// <summary>
