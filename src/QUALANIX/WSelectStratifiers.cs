@@ -401,9 +401,9 @@ namespace QUALANIX
 		{
 			try
 			{
-				IDataObject da = e.Data;
+				IDataObject data = e.Data;
 				// The format string has to match the name the drag source used for the data.
-				SSStratifier s = da.GetData("QUALANIX.SSStratifier") as SSStratifier;
+				SSStratifier s = data.GetData("QUALANIX.SSStratifier") as SSStratifier;
 
 
 				if (s.IsInAStratGroup())
