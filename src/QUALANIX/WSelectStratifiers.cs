@@ -403,7 +403,7 @@ namespace QUALANIX
 			{
 				IDataObject data = e.Data;
 				// The format string has to match the name the drag source used for the data.
-				SSStratifier s = data.GetData("QUALANIX.SSStratifier") as SSStratifier;
+				SSStratifier s = data.GetData(SSStratifier.DragFormat) as SSStratifier;
 
 
 				if (s.IsInAStratGroup())
