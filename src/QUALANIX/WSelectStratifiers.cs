@@ -360,10 +360,10 @@ namespace QUALANIX
 		{
 			Point saveAutoScrollPosition,  nextSetPosition;
 			// getting scrollbar to settle down so form doesn't jitter
-			Point newSSP;
-			newSSP = StratGroupsPanel.AutoScrollPosition;
+			Point currentScroll;
+			currentScroll = StratGroupsPanel.AutoScrollPosition;
 			// The getter gives the scroll as negative offsets and the setter takes positive ones.
-			saveAutoScrollPosition = new Point (-newSSP.X, -StratGroupsPanel.AutoScrollPosition.Y);
+			saveAutoScrollPosition = new Point (-currentScroll.X, -StratGroupsPanel.AutoScrollPosition.Y);
 			StratGroupsPanel.AutoScrollPosition = new Point(0,0);
 
 			StratGroupsPanel.SuspendLayout();
@@ -374,7 +374,7 @@ namespace QUALANIX
 				nextSetPosition.Y += set.Height + SetSpacingY;
 			}
 			// Indexing Sets[0] throws when Sets is empty.
-			SSStratifierSet czSet = (SSStratifierSet) Sets[0];
+			SSStratifierSet firstSet = (SSStratifierSet) Sets[0];
 			StratGroupsPanel.ResumeLayout();
 
 			StratGroupsPanel.AutoScrollPosition = saveAutoScrollPosition;
