@@ -36,7 +36,7 @@ namespace QUALANIX
 					String module_name = reader.GetString(0);
 					// indicator_number is read as a 16-bit value; a column of another integer
 					// width makes GetInt16 throw.
-					int module_number = reader.GetInt16(1);
+					int indicator_number = reader.GetInt16(1);
 					String indName = reader.GetString(2);
 					String desc = reader.GetString(3);
 					String target = reader.GetString(4);
@@ -49,7 +49,7 @@ namespace QUALANIX
 
 						oldType = target;
 					}
-					Section(module_name + " " + module_number + " " + indName);
+					Section(module_name + " " + indicator_number + " " + indName);
 					BodyText(desc + "\n");
 				}
 				con.Close();
