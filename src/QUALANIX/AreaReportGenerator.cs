@@ -128,7 +128,7 @@ namespace QUALANIX
 
                 string dischargeStrats = "";
                 string dischargeJoins = "";
-                string whereClauses = "";
+                string geoColumns = "";
 
                 string stratNames = "";
 
@@ -245,7 +245,7 @@ namespace QUALANIX
                                     // Every non-county geography column is added to
                                     // area_report_control and to its SELECT, so each name must be
                                     // a column in both tables.
-                                    whereClauses = whereClauses + ", " + geo_id;
+                                    geoColumns = geoColumns + ", " + geo_id;
                                 }
 
                                 if (global.options.ShowGeoNames)
@@ -256,26 +256,26 @@ namespace QUALANIX
                                 }
                                 else
                                 {
-                                    string xt = "CAST(ISNULL(lookup_county." + (geo_id)
+                                    string popGeoCode = "CAST(ISNULL(lookup_county." + (geo_id)
                                         + ", area_population_temp.stco) AS varchar(" + geo_digits + "))";
-                                    string xt2 = "CAST(ISNULL(lookup_county." + (geo_id)
+                                    string dischargeGeoCode = "CAST(ISNULL(lookup_county." + (geo_id)
                                         + ", pstco) AS varchar(" + geo_digits + "))";
                                     // Left-pads the code with zeros to geo_digits characters, e.g.
                                     // a code of 1001 with geo_digits = 5 becomes "01001".
-                                    string xt3 = " replicate('0', " + (geo_digits) + " - len(" + xt + ")) + " + (xt);
-                                    string xt6 = " replicate('0', " + (geo_digits) + " - len(" + xt2 + ")) + " + (xt2);
-                                    populationStrats += ", " + xt3;
-                                    dischargeStrats += ", " + xt6;
+                                    string paddedPopGeoCode = " replicate('0', " + (geo_digits) + " - len(" + popGeoCode + ")) + " + (popGeoCode);
+                                    string paddedDischargeGeoCode = " replicate('0', " + (geo_digits) + " - len(" + dischargeGeoCode + ")) + " + (dischargeGeoCode);
+                                    populationStrats += ", " + paddedPopGeoCode;
+                                    dischargeStrats += ", " + paddedDischargeGeoCode;
                                 }
                                 break;
                             }
                         case "Modified FIPS County Id":
                             {
                                 doTheCountyJoin = true;
-                                string xt4 = "CAST(lookup_county." + (valueColumnName) + " AS varchar(" + geo_digits + "))";
-                                string xt5 = " replicate('0', " + (geo_digits) + " - len(" + xt4 + ")) + " + (xt4);
-                                populationStrats += ", " + xt5;
-                                dischargeStrats += ", " + xt5;
+                                string fipsCode = "CAST(lookup_county." + (valueColumnName) + " AS varchar(" + geo_digits + "))";
+                                string paddedFipsCode = " replicate('0', " + (geo_digits) + " - len(" + fipsCode + ")) + " + (fipsCode);
+                                populationStrats += ", " + paddedFipsCode;
+                                dischargeStrats += ", " + paddedFipsCode;
                                 break;
                             }
                         case "User Defined":
@@ -385,7 +385,7 @@ namespace QUALANIX
 
                 // The DELETE and the INSERT go in one batch. Rows are counted per county; with
                 // zero counties nothing can be reported, so the run stops here.
-                int successes = (int)Query(conn, 
+                int successes = Query(conn, 
                     "Get initial list of counties",
                     " DELETE area_county_counts" +
                     " INSERT INTO area_county_counts (stco, min_age_cat, max_age_cat, num_discharges) " +
@@ -399,14 +399,14 @@ namespace QUALANIX
                 }
 
                 global.Logger.iAmAt("Checking for unknown counties or ones that have no discharges");
-                int numUnknownCountyCodes = (int)Query(conn,
+                int numUnknownCountyCodes = Query(conn,
                     "Checking for unknown counties",
                     "UPDATE area_county_counts SET unused_reason = 'Unknown county code'" +
                     " WHERE NOT EXISTS(SELECT * FROM lookup_county lc WHERE lc.fips_stco = area_county_counts.stco)");
 
                 // Uses the widest age range over all selected indicators, so a county is excluded
                 // only when none of its discharges could count for any indicator.
-                int numUnusedAgeCounties = (int)Query(conn,
+                int numUnusedAgeCounties = Query(conn,
                     "Counties that have no discharges between age cat "
                     + min_age_cat + " and " + maxAgeCat,
                     "UPDATE area_county_counts SET unused_reason = 'Age out of range' " +
@@ -456,8 +456,8 @@ namespace QUALANIX
 
                 Query(conn,
                     "Setup county control table",
-                    "INSERT INTO area_report_control (stco" + whereClauses + ")"
-                    + " SELECT DISTINCT lc.fips_stco " + whereClauses
+                    "INSERT INTO area_report_control (stco" + geoColumns + ")"
+                    + " SELECT DISTINCT lc.fips_stco " + geoColumns
                     + " FROM area_county_counts cc"
                     + " JOIN lookup_county lc ON cc.stco = lc.fips_stco "
                     + " WHERE cc.unused_reason IS NULL ");
@@ -512,25 +512,25 @@ namespace QUALANIX
 
                 cmd = new SqlCommand(query, conn);
                 reader = cmd.ExecuteReader();
-                var table1 = new ArrayList();
-                var table2 = new ArrayList();
-                var table3 = new ArrayList();
+                var dischargeYears = new ArrayList();
+                var censusPopYears = new ArrayList();
+                var popMultipliers = new ArrayList();
                 while (reader.Read())
                 {
-                    table1.Add(reader["year"]);
-                    table2.Add(reader["census_pop_year"]);
-                    table3.Add(reader["population_multiplier"]);
+                    dischargeYears.Add(reader["year"]);
+                    censusPopYears.Add(reader["census_pop_year"]);
+                    popMultipliers.Add(reader["population_multiplier"]);
                 }
                 reader.Close();
 
-                for (int row = 0; row < table1.Count; row++)
+                for (int row = 0; row < dischargeYears.Count; row++)
                 {
-                    string year1 = table1[row] == DBNull.Value ? "null" : table1[row].ToString();
-                    var year2 = table2[row].ToString();
+                    string dischargeYear = dischargeYears[row] == DBNull.Value ? "null" : dischargeYears[row].ToString();
+                    var popYear = censusPopYears[row].ToString();
                     // population_multiplier must come back as a double. The unboxing cast throws
                     // on any other type, and a NULL would throw here as well.
-                    float factor = (float)((double)table3[row]);
-                    var popCol = "pop_" + year2;
+                    float factor = (float)((double)popMultipliers[row]);
+                    var popCol = "pop_" + popYear;
                     // The multiplier is written straight into the SQL text, and only when it is
                     // not 1. For example, 2.0 gives "pop_<year> * 2".
                     if (factor != 1)
@@ -542,7 +542,7 @@ namespace QUALANIX
                         "Build population temp table",
                         " INSERT INTO area_population_temp " +
                         " (discharge_year, pop_year, pop, stco, age_cat, sex, race, pcount) " +
-                        " SELECT " + year1 + ", " + year2 + ", " + popCol + ", pop.fips_stco, pop.age_cat, pop.sex_cat, pop.race_cat, " + popCol +
+                        " SELECT " + dischargeYear + ", " + popYear + ", " + popCol + ", pop.fips_stco, pop.age_cat, pop.sex_cat, pop.race_cat, " + popCol +
                         " FROM area_population pop " +
                         " JOIN area_report_control ctl ON pop.fips_stco = ctl.stco",
                         global.options.QueryLongTimeout);
@@ -749,29 +749,29 @@ namespace QUALANIX
                          * SECTION 5.4.  PRODUCE RATE
                          */
                         global.Logger.iAmAt("Population and Discharge have been stratified, getting ready to join the tables");
-                        var i1 = "";
-                        var i2 = "";
+                        var stratJoinCondition = "";
+                        var stratValues = "";
                         for (int z = 1; z <= stratList.Count; z++)
                         {
                             string stratName = "strat" + z;
                             if (z > 1)
                             {
-                                i1 += " AND ";
-                                i2 += ", ";
+                                stratJoinCondition += " AND ";
+                                stratValues += ", ";
                             }
                             // Strat columns can be NULL, and NULL never equals NULL in SQL, so
                             // both sides are mapped to a sentinel value and rows with a NULL
                             // stratum still match.
-                            i1 += "(COALESCE(area_stratified_discharges." + (stratName)
+                            stratJoinCondition += "(COALESCE(area_stratified_discharges." + (stratName)
                                 + ", '__NULL__') = COALESCE(area_stratified_populations." + (stratName) + ", '__NULL__')) ";
                             // After the full outer join only one side may exist, so each strat
                             // value is taken from whichever table has it.
-                            i2 += "COALESCE(area_stratified_discharges." + (stratName) + ", area_stratified_populations." + (stratName) + ")";
+                            stratValues += "COALESCE(area_stratified_discharges." + (stratName) + ", area_stratified_populations." + (stratName) + ")";
                         }
 
                         string poptoComp;
                         string expectedCompNum;
-                        string expectedCompDem; 
+                        string expectedCompDse; 
                         // For indicators that summarize the denominator, both the denominator and
                         // the expected values come from the discharge side instead of the
                         // population.
@@ -779,12 +779,12 @@ namespace QUALANIX
                         {
                             poptoComp = "area_stratified_discharges.observed_denominator"; // Denominator instead of population
                             expectedCompNum = "area_stratified_discharges.expected_numerator ";
-                            expectedCompDem = "area_stratified_discharges.expected_dse ";
+                            expectedCompDse = "area_stratified_discharges.expected_dse ";
                         }else
                         {
                             poptoComp = "area_stratified_populations.pcount";
                             expectedCompNum = "area_stratified_populations.expected_numerator ";
-                            expectedCompDem = "area_stratified_populations.expected_dse ";
+                            expectedCompDse = "area_stratified_populations.expected_dse ";
                         }
                         
                         query =
@@ -793,14 +793,14 @@ namespace QUALANIX
                             " observed_numerator, observed_denominator, expected_numerator, expected_dse, pcount) "
                             + "SELECT " + reportId + ", " + indicator.quotedModule + ", " + indicator.indicatorNumber
                             + ", 'N', " +
-                            (haveStratifiers ? i2 + ", " : "") + " COALESCE(observed_numerator,0), " +
+                            (haveStratifiers ? stratValues + ", " : "") + " COALESCE(observed_numerator,0), " +
                             " COALESCE(" + poptoComp + ", 0), " +
                             " COALESCE(" + expectedCompNum + ", 0), " +
-                            " COALESCE(" + expectedCompDem + ", 0), " +
+                            " COALESCE(" + expectedCompDse + ", 0), " +
                             " COALESCE(area_stratified_populations.pcount , 0)"
                             + " FROM area_stratified_populations "
                             + " FULL OUTER JOIN area_stratified_discharges"
-                            + " ON " + (haveStratifiers ? i1 : "1 = 1");
+                            + " ON " + (haveStratifiers ? stratJoinCondition : "1 = 1");
 
                         if (haveStratifiers)
                         {
