@@ -1274,13 +1274,13 @@ namespace QUALANIX
                     } // end all diagnoses
 
                     // batch load
-                    if (TotalRowsLoaded % 1000 == 0)
+                    if (TotalRowsLoaded % global.NumberOfRowsToUpdateAtAtime == 0)
                     {
                         SaveDataToDatabase();
                         // The log countdown only moves when a batch is flushed, and it moves in
                         // steps of 1000. So a setting of 2500 between log messages actually logs
                         // on every third flush, about every 3000 rows.
-                        rowsToNextLogMessage -= 1000;
+                        rowsToNextLogMessage -= global.NumberOfRowsToUpdateAtAtime;
                         if (rowsToNextLogMessage <= 0)
                         {
 
