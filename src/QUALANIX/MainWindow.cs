@@ -92,10 +92,10 @@ namespace QUALANIX
             String dsn = global.ExtractStringFromSS( global.dbSecureConnString );
             // TestDatabase returns null on success and an error message on failure, so a non-null
             // value means the connection failed.
-            String connectionString = this.TestDatabase( dsn );
-            if ( connectionString != null )
+            String connectError = this.TestDatabase( dsn );
+            if ( connectError != null )
             {
-                System.Windows.Forms.MessageBox.Show( this, connectionString + "\n\nChange your database.", "Failed to connect to database" );
+                System.Windows.Forms.MessageBox.Show( this, connectError + "\n\nChange your database.", "Failed to connect to database" );
 
                 // prior to 5.0 SP1, leaving open this program and dbOptions simultaneously caused loss of heap space and hang on RawRates
                 // modified so that user closes program to access dbOptions, then restarts program
