@@ -59,7 +59,7 @@ namespace QUALANIX
 
             Resize += new EventHandler( MainWindow_Resize );
             MainWindow_Resize( null, null );
-            Load += new EventHandler( MainWindow_Paint );
+            Load += new EventHandler( MainWindow_Load );
 
             ReleaseDate.Text = global.ReleaseVersion;
 
@@ -70,10 +70,10 @@ namespace QUALANIX
         }
 
         /// <summary>
-        /// Handles Load, not Paint. The ProgramStarted flag makes the startup sequence run only
+        /// The ProgramStarted flag makes the startup sequence run only
         /// once per window.
         /// </summary>
-        private void MainWindow_Paint( object sender, System.EventArgs e )
+        private void MainWindow_Load( object sender, System.EventArgs e )
         {
             if ( this.ProgramStarted )
             {
