@@ -174,8 +174,8 @@ namespace QUALANIX
             // MainWindow.
             if (item == ImportData)
             {
-                // The wizard is shown by its constructor; the local is not used afterwards.
-                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.DataLoad);
+                // The wizard is shown by its constructor.
+                new Wizard((MainWindow)this.Parent, Wizard.DataLoad);
             }
             else if(item == ExportData)
             {
@@ -183,15 +183,15 @@ namespace QUALANIX
             }
             else if (item == AreaReport)
             {
-                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.AreaReport);
+                new Wizard((MainWindow)this.Parent, Wizard.AreaReport);
             }
             else if (item == ProviderReport)
             {
-                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.ProviderReport);
+                new Wizard((MainWindow)this.Parent, Wizard.ProviderReport);
             }
             else if (item == WebReport)
             {
-                Wizard wizard = new Wizard((MainWindow)this.Parent, Wizard.WebReport);
+                new Wizard((MainWindow)this.Parent, Wizard.WebReport);
             }
             else if (item == ViewReport)
             {
@@ -202,19 +202,19 @@ namespace QUALANIX
             else if (item == ShowQuickReport)
             {
                 QuickReport quickReportWindow = new QuickReport();
-                DialogResult aDialogResult = quickReportWindow.ShowDialog((MainWindow)this.Parent);
+                quickReportWindow.ShowDialog((MainWindow)this.Parent);
                 quickReportWindow.Dispose();
             }
             else if (item == EditHospitals)
             {
                 WEditHospitalTable editHospitalsWindow = new WEditHospitalTable();
-                DialogResult aDialogResult = editHospitalsWindow.ShowDialog((MainWindow)this.Parent);
+                editHospitalsWindow.ShowDialog((MainWindow)this.Parent);
                 editHospitalsWindow.Dispose();
             }
             else if (item == OptionsWindow)
             {
                 WProgramOptions optionsDialog = new WProgramOptions();
-                DialogResult aDialogResult = optionsDialog.ShowDialog((MainWindow)this.Parent);
+                optionsDialog.ShowDialog((MainWindow)this.Parent);
                 optionsDialog.Dispose();
             }
             else if (item == DataLoadReport)
@@ -225,7 +225,7 @@ namespace QUALANIX
                 dataLoadWindow.Buttons.BackBtn.Visible = false;
                 dataLoadWindow.Buttons.CancelBtn.Text = "Close";
                 ((MainWindow)this.Parent).LoadDataLoadReport(); //update the data with whatever may have changed (ie a new hospital table)
-                DialogResult aDialogResult = dataLoadWindow.ShowDialog((MainWindow)this.Parent);
+                dataLoadWindow.ShowDialog((MainWindow)this.Parent);
                 dataLoadWindow.Dispose();
             }
 			else if(item == ElsavexTemp)
@@ -235,7 +235,7 @@ namespace QUALANIX
             else if (item == DischargeLevelReporting)
             {
                 PatientReporting patientReporting = new PatientReporting();
-                DialogResult aDialogResult = patientReporting.ShowDialog((MainWindow)this.Parent);
+                patientReporting.ShowDialog((MainWindow)this.Parent);
                 patientReporting.Dispose();
             }
             else if(item == Exit)
