@@ -253,9 +253,9 @@ namespace QUALANIX
                 RijndaelEncryptionClass objCriptography = new RijndaelEncryptionClass();
                 // IEXP is stored encrypted in app settings and names the program started; QI_URL
                 // is passed to it as the argument.
-                string url = objCriptography.DecryptASCIIString(ConfigurationManager.AppSettings["IEXP"]).ToString();
+                string program = objCriptography.DecryptASCIIString(ConfigurationManager.AppSettings["IEXP"]).ToString();
                 string qiURL = ConfigurationManager.AppSettings["QI_URL"].ToString();
-                System.Diagnostics.Process.Start(url, qiURL);
+                System.Diagnostics.Process.Start(program, qiURL);
 				}
 				catch (Exception ex)
 				{
