@@ -162,7 +162,7 @@ namespace QUALANIX
             int skipped = 0;
             int lineNum = 0;
             int badData = 0;
-            int unchanged;
+            int rowsUpdated;
 
             bool ret;
 
@@ -367,11 +367,11 @@ namespace QUALANIX
                             prmHospstcoUpdate.Value = (hospstcoInt > 0) ? (object)hospstcoInt : DBNull.Value;
                             prmHospNameUpdate.Value = (hospNameKey == null) ? DBNull.Value : (object)hospNameKey;
 
-                            unchanged = stmtHospitalUpdate.ExecuteNonQuery();
+                            rowsUpdated = stmtHospitalUpdate.ExecuteNonQuery();
 
                             // ExecuteNonQuery returns the affected row count. Zero means the id
                             // existed but the user_edited filter kept the row as it was.
-                            if (unchanged > 0)
+                            if (rowsUpdated > 0)
                             {
                                 edited++;
                             }
