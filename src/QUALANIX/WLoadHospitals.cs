@@ -385,10 +385,9 @@ namespace QUALANIX
                         // The status text is rebuilt after every line that has a usable id, so it
                         // shows progress during the load. The inserted count appears only when it
                         // is above zero.
-                        int skippedTotal = skipped;
                         StatusArea.Text = edited + " updated, "
                             + ((inserted > 0) ? inserted + " inserted, " : "")
-                            + skippedTotal + " skipped";
+                            + skipped + " skipped";
                     }
                 }
 
