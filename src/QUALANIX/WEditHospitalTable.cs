@@ -174,8 +174,8 @@ namespace QUALANIX
 				SqlCommand cmd = new SqlCommand (sqlCmd, conn);
 				cmd.CommandTimeout = @global.options.QueryLongTimeout;
 				SqlParameter p3 = new SqlParameter("@hospstco", SqlDbType.Int);
-				SqlParameter p1 = new SqlParameter("@name", SqlDbType.VarChar, 50);
-				SqlParameter p2 = new SqlParameter("@hospid", SqlDbType.VarChar, 12);
+				SqlParameter p1 = new SqlParameter("@name", SqlDbType.VarChar, @global.MAXHOSPNAME);
+				SqlParameter p2 = new SqlParameter("@hospid", SqlDbType.VarChar, @global.MAXHOSPID);
 				
 				cmd.Parameters.Add(p2);
 				cmd.Parameters.Add(p1);

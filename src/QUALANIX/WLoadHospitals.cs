@@ -188,7 +188,7 @@ namespace QUALANIX
                 string sqlStrHospitalExist = "SELECT hospid FROM lookup_hospital WHERE hospid = @hospid";
                 SqlCommand stmtHospitalExist = new SqlCommand(sqlStrHospitalExist, conn);
                 stmtHospitalExist.CommandTimeout = global.options.QueryShortTimeout;
-                SqlParameter prmHospidKey = new SqlParameter("@hospid", SqlDbType.VarChar, 12);
+                SqlParameter prmHospidKey = new SqlParameter("@hospid", SqlDbType.VarChar, global.MAXHOSPID);
                 stmtHospitalExist.Parameters.Add(prmHospidKey);
 
 
@@ -197,9 +197,9 @@ namespace QUALANIX
                 string sqlStrHospitalInsert = "INSERT INTO lookup_hospital (hospid, hospstco, name, num_discharges, user_edited, is_selected)  VALUES (@hospid, @hospstco, @name, 0, 'N', 'N')";
                 SqlCommand stmtHospitalInsert = new SqlCommand(sqlStrHospitalInsert, conn);
                 stmtHospitalInsert.CommandTimeout = global.options.QueryShortTimeout;
-                SqlParameter prmHospidInsert = new SqlParameter("@hospid", SqlDbType.VarChar, 12);
+                SqlParameter prmHospidInsert = new SqlParameter("@hospid", SqlDbType.VarChar, global.MAXHOSPID);
                 SqlParameter prmHospstcoInsert = new SqlParameter("@hospstco", SqlDbType.Int);
-                SqlParameter prmHospNameInsert = new SqlParameter("@name", SqlDbType.VarChar, 50);
+                SqlParameter prmHospNameInsert = new SqlParameter("@name", SqlDbType.VarChar, global.MAXHOSPNAME);
                 stmtHospitalInsert.Parameters.Add(prmHospidInsert);
                 stmtHospitalInsert.Parameters.Add(prmHospstcoInsert);
                 stmtHospitalInsert.Parameters.Add(prmHospNameInsert);
@@ -218,9 +218,9 @@ namespace QUALANIX
 
                 SqlCommand stmtHospitalUpdate = new SqlCommand(sqlStrHospitalUpdate, conn);
                 stmtHospitalUpdate.CommandTimeout = global.options.QueryShortTimeout;
-                SqlParameter prmHospidUpdate = new SqlParameter("@hospid", SqlDbType.VarChar, 12);
+                SqlParameter prmHospidUpdate = new SqlParameter("@hospid", SqlDbType.VarChar, global.MAXHOSPID);
                 SqlParameter prmHospstcoUpdate = new SqlParameter("@hospstco", SqlDbType.Int);
-                SqlParameter prmHospNameUpdate = new SqlParameter("@name", SqlDbType.VarChar, 50);
+                SqlParameter prmHospNameUpdate = new SqlParameter("@name", SqlDbType.VarChar, global.MAXHOSPNAME);
                 stmtHospitalUpdate.Parameters.Add(prmHospidUpdate);
                 stmtHospitalUpdate.Parameters.Add(prmHospstcoUpdate);
                 stmtHospitalUpdate.Parameters.Add(prmHospNameUpdate);
@@ -292,19 +292,19 @@ namespace QUALANIX
                         global.Logger.ShowError("Missing hospital id on line " + lineNum);
                         skipped++;
                     }
-                    else if (hospidKey != null && hospidKey.Length > 12)
+                    else if (hospidKey != null && hospidKey.Length > global.MAXHOSPID)
                     {
-                        global.Logger.ShowError("Maximum hospital id length (" + 12 + ") exceed for id = " + hospidKey);
+                        global.Logger.ShowError("Maximum hospital id length (" + global.MAXHOSPID + ") exceed for id = " + hospidKey);
                         skipped++;
                     }
                     else
                     {
                         // Names are cut to 50 characters to fit the VarChar(50) parameter. The
                         // line is counted as bad data but is still loaded.
-                        if (hospNameKey != null && hospNameKey.Length > 50)
+                        if (hospNameKey != null && hospNameKey.Length > global.MAXHOSPNAME)
                         {
                             badData++;
-                            hospNameKey = hospNameKey.Substring(0, 50);
+                            hospNameKey = hospNameKey.Substring(0, global.MAXHOSPNAME);
                         }
 
                         // An empty name is stored as NULL, not as an empty string.
