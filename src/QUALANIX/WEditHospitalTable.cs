@@ -196,7 +196,7 @@ namespace QUALANIX
 							@global.Logger.ShowWarning("Special character(s) removed from Hospital ID: " + cfixed);
 						}	
 
-						convert = convert = @global.options.HasSpecialChar(he.HospitalName(), out fixed_name);
+						convert = @global.options.HasSpecialChar(he.HospitalName(), out fixed_name);
 						if (convert)
 						{
 							@global.Logger.ShowWarning("Special character(s) removed from Hospital Name: " + fixed_name);
