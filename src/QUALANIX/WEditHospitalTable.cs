@@ -173,13 +173,13 @@ namespace QUALANIX
 				
 				SqlCommand cmd = new SqlCommand (sqlCmd, conn);
 				cmd.CommandTimeout = @global.options.QueryLongTimeout;
-				SqlParameter p3 = new SqlParameter("@hospstco", SqlDbType.Int);
-				SqlParameter p1 = new SqlParameter("@name", SqlDbType.VarChar, @global.MAXHOSPNAME);
-				SqlParameter p2 = new SqlParameter("@hospid", SqlDbType.VarChar, @global.MAXHOSPID);
+				SqlParameter prmHospstco = new SqlParameter("@hospstco", SqlDbType.Int);
+				SqlParameter prmName = new SqlParameter("@name", SqlDbType.VarChar, @global.MAXHOSPNAME);
+				SqlParameter prmHospid = new SqlParameter("@hospid", SqlDbType.VarChar, @global.MAXHOSPID);
 				
-				cmd.Parameters.Add(p2);
-				cmd.Parameters.Add(p1);
-				cmd.Parameters.Add(p3);
+				cmd.Parameters.Add(prmHospid);
+				cmd.Parameters.Add(prmName);
+				cmd.Parameters.Add(prmHospstco);
 				
 				foreach(HospitalEditor he in hospitals)
 				{
@@ -204,11 +204,11 @@ namespace QUALANIX
 
 						// The name bound here is the cleaned string written by HasSpecialChar's out
 						// parameter. The ID is the stored one, so that the WHERE clause finds its row.
-						p2.Value = he.Hospid.Text;
-						p1.Value = (fixed_name == null ? DBNull.Value : (object)fixed_name);
+						prmHospid.Value = he.Hospid.Text;
+						prmName.Value = (fixed_name == null ? DBNull.Value : (object)fixed_name);
 						// County codes of zero or below, including the -1 that marks a NULL county
 						// on load, are saved as NULL rather than as a number.
-						p3.Value = he.HospstcoNum() > 0 ? (object)he.HospstcoNum() : DBNull.Value;
+						prmHospstco.Value = he.HospstcoNum() > 0 ? (object)he.HospstcoNum() : DBNull.Value;
 						cmd.ExecuteNonQuery();
 					}
 				}
