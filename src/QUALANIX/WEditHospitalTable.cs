@@ -72,11 +72,11 @@ namespace QUALANIX
 					}
 					// -1 stands for "no county" when hospstco is NULL; the save step turns any
 					// value that is not positive back into NULL.
-					int num = -1;
+					int hospstco = -1;
 					object obj = reader["hospstco"];
 					if (obj != DBNull.Value)
 					{
-						num = (int)obj;
+						hospstco = (int)obj;
 					}
 
 					string id =  (string)reader["hospid"]; 
@@ -85,7 +85,7 @@ namespace QUALANIX
 					// A NULL discharge count is shown as 0, so it looks the same as a real zero.
 					int num_discharges = reader["num_discharges"] != DBNull.Value ? (int)reader["num_discharges"] : 0;
 					
-					HospitalEditor he = new HospitalEditor(id, name, num_discharges,  num, county_name);
+					HospitalEditor he = new HospitalEditor(id, name, num_discharges,  hospstco, county_name);
 					he.Location = p;
 
 					// Child positions are relative to the editor, so subtracting the editor's X
@@ -157,7 +157,7 @@ namespace QUALANIX
 			@global.Logger.LogHeading("Saving hospital information");
 
 			bool convert;
-			string cfixed = "";
+			string fixed_id = "";
 			string fixed_name = "";
 			string sqlCmd = "not set";
 			SqlConnection conn = null;
@@ -190,10 +190,10 @@ namespace QUALANIX
 					}
 					else
 					{
-						convert = @global.options.HasSpecialChar(he.Hospid.Text, out cfixed);
+						convert = @global.options.HasSpecialChar(he.Hospid.Text, out fixed_id);
 						if (convert)
 						{
-							@global.Logger.ShowWarning("Special character(s) removed from Hospital ID: " + cfixed);
+							@global.Logger.ShowWarning("Special character(s) removed from Hospital ID: " + fixed_id);
 						}	
 
 						convert = @global.options.HasSpecialChar(he.HospitalName(), out fixed_name);
