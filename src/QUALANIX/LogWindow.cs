@@ -426,8 +426,8 @@ namespace QUALANIX
 
 				SaveTabs();
 				// Five tab stops, in pixels, for the file and table columns below.
-				int[] savetabs = {10,170,240,310,380};		// positions of tabs in the win
-				SetTabs(savetabs);
+				int[] tabs = {10,170,240,310,380};		// positions of tabs in the win
+				SetTabs(tabs);
 
 					// Database Size Reporting
 				LogHeading("Database Sizing " + when);
