@@ -221,7 +221,7 @@ namespace QUALANIX
 					}
 				
                     //Display the timeout error-message box
-                    if (lastResult == DialogResult.Retry)
+                    if (lastResult == TimeoutError)
                     {
                         System.Windows.Forms.MessageBox.Show("A Timeout error has occurred.  \nThe \'Indicator Flag Query Timeout\' value in Program Options may be to small for this dataset");
                         global.WizardErrorOccurred = true;
