@@ -59,7 +59,7 @@ namespace QUALANIX
 
             Resize += new EventHandler( MainWindow_Resize );
             MainWindow_Resize( null, null );
-            Load += new EventHandler( MainWindow_Paint );
+            Load += new EventHandler( MainWindow_Load );
 
             ReleaseDate.Text = global.ReleaseVersion;
 
@@ -70,10 +70,10 @@ namespace QUALANIX
         }
 
         /// <summary>
-        /// Handles Load, not Paint. The ProgramStarted flag makes the startup sequence run only
+        /// The ProgramStarted flag makes the startup sequence run only
         /// once per window.
         /// </summary>
-        private void MainWindow_Paint( object sender, System.EventArgs e )
+        private void MainWindow_Load( object sender, System.EventArgs e )
         {
             if ( this.ProgramStarted )
             {
@@ -92,10 +92,10 @@ namespace QUALANIX
             String dsn = global.ExtractStringFromSS( global.dbSecureConnString );
             // TestDatabase returns null on success and an error message on failure, so a non-null
             // value means the connection failed.
-            String connectionString = this.TestDatabase( dsn );
-            if ( connectionString != null )
+            String connectError = this.TestDatabase( dsn );
+            if ( connectError != null )
             {
-                System.Windows.Forms.MessageBox.Show( this, connectionString + "\n\nChange your database.", "Failed to connect to database" );
+                System.Windows.Forms.MessageBox.Show( this, connectError + "\n\nChange your database.", "Failed to connect to database" );
 
                 // prior to 5.0 SP1, leaving open this program and dbOptions simultaneously caused loss of heap space and hang on RawRates
                 // modified so that user closes program to access dbOptions, then restarts program

@@ -72,11 +72,11 @@ namespace QUALANIX
 					}
 					// -1 stands for "no county" when hospstco is NULL; the save step turns any
 					// value that is not positive back into NULL.
-					int num = -1;
+					int hospstco = -1;
 					object obj = reader["hospstco"];
 					if (obj != DBNull.Value)
 					{
-						num = (int)obj;
+						hospstco = (int)obj;
 					}
 
 					string id =  (string)reader["hospid"]; 
@@ -85,7 +85,7 @@ namespace QUALANIX
 					// A NULL discharge count is shown as 0, so it looks the same as a real zero.
 					int num_discharges = reader["num_discharges"] != DBNull.Value ? (int)reader["num_discharges"] : 0;
 					
-					HospitalEditor he = new HospitalEditor(id, name, num_discharges,  num, county_name);
+					HospitalEditor he = new HospitalEditor(id, name, num_discharges,  hospstco, county_name);
 					he.Location = p;
 
 					// Child positions are relative to the editor, so subtracting the editor's X
@@ -157,7 +157,7 @@ namespace QUALANIX
 			@global.Logger.LogHeading("Saving hospital information");
 
 			bool convert;
-			string cfixed = "";
+			string fixed_id = "";
 			string fixed_name = "";
 			string sqlCmd = "not set";
 			SqlConnection conn = null;
@@ -173,13 +173,13 @@ namespace QUALANIX
 				
 				SqlCommand cmd = new SqlCommand (sqlCmd, conn);
 				cmd.CommandTimeout = @global.options.QueryLongTimeout;
-				SqlParameter p3 = new SqlParameter("@hospstco", SqlDbType.Int);
-				SqlParameter p1 = new SqlParameter("@name", SqlDbType.VarChar, 50);
-				SqlParameter p2 = new SqlParameter("@hospid", SqlDbType.VarChar, 12);
+				SqlParameter prmHospstco = new SqlParameter("@hospstco", SqlDbType.Int);
+				SqlParameter prmName = new SqlParameter("@name", SqlDbType.VarChar, @global.MAXHOSPNAME);
+				SqlParameter prmHospid = new SqlParameter("@hospid", SqlDbType.VarChar, @global.MAXHOSPID);
 				
-				cmd.Parameters.Add(p2);
-				cmd.Parameters.Add(p1);
-				cmd.Parameters.Add(p3);
+				cmd.Parameters.Add(prmHospid);
+				cmd.Parameters.Add(prmName);
+				cmd.Parameters.Add(prmHospstco);
 				
 				foreach(HospitalEditor he in hospitals)
 				{
@@ -190,13 +190,13 @@ namespace QUALANIX
 					}
 					else
 					{
-						convert = @global.options.HasSpecialChar(he.Hospid.Text, out cfixed);
+						convert = @global.options.HasSpecialChar(he.Hospid.Text, out fixed_id);
 						if (convert)
 						{
-							@global.Logger.ShowWarning("Special character(s) removed from Hospital ID: " + cfixed);
+							@global.Logger.ShowWarning("Special character(s) removed from Hospital ID: " + fixed_id);
 						}	
 
-						convert = convert = @global.options.HasSpecialChar(he.HospitalName(), out fixed_name);
+						convert = @global.options.HasSpecialChar(he.HospitalName(), out fixed_name);
 						if (convert)
 						{
 							@global.Logger.ShowWarning("Special character(s) removed from Hospital Name: " + fixed_name);
@@ -204,11 +204,11 @@ namespace QUALANIX
 
 						// The name bound here is the cleaned string written by HasSpecialChar's out
 						// parameter. The ID is the stored one, so that the WHERE clause finds its row.
-						p2.Value = he.Hospid.Text;
-						p1.Value = (fixed_name == null ? DBNull.Value : (object)fixed_name);
+						prmHospid.Value = he.Hospid.Text;
+						prmName.Value = (fixed_name == null ? DBNull.Value : (object)fixed_name);
 						// County codes of zero or below, including the -1 that marks a NULL county
 						// on load, are saved as NULL rather than as a number.
-						p3.Value = he.HospstcoNum() > 0 ? (object)he.HospstcoNum() : DBNull.Value;
+						prmHospstco.Value = he.HospstcoNum() > 0 ? (object)he.HospstcoNum() : DBNull.Value;
 						cmd.ExecuteNonQuery();
 					}
 				}
