@@ -91,7 +91,7 @@ namespace QUALANIX
     private void OkBtn_Click(object sender, System.EventArgs e)
     {
 
-      // Ok returns Yes rather than the wizard's next result, marking the end of the wizard.
+      // Ok returns Yes, the wizard's next result, rather than its OK result, marking the end of the wizard.
       if (Screen.ValidateUserInput())
       {
         // Tell the dialog we're finished and we like our data
