@@ -398,6 +398,15 @@ namespace QUALANIX
 		}
 
 		/// <summary>
+		/// True with no stratifier, or with County or Hospital ID alone: every row then holds a rate
+		/// that is clamped at 1. Finer strata hold a plain O/E ratio that may exceed 1.
+		/// </summary>
+		private bool ClampsEveryRowAtOne
+		{
+			get { return (allStrats == "County, ") || (allStrats == "Hospital ID, ") || (allStrats == ""); }
+		}
+
+		/// <summary>
 		/// Negatives are always set to 0. The upper clamp at 1 applies to every row only with no
 		/// stratifier, or with County or Hospital ID alone. Otherwise it applies to total rows
 		/// only, because stratified rows hold a plain O/E ratio that may legitimately exceed 1.
@@ -417,7 +426,7 @@ namespace QUALANIX
 				@global.Logger.Log("Adjusted " + colname + " = 0 for " + n + " rows");
 
 			Spin();
-			if ((allStrats == "County, ") || (allStrats == "Hospital ID, ") || (allStrats == ""))
+			if (ClampsEveryRowAtOne)
 			{
 				query = "UPDATE report_data SET " + colname + " = 1 " +
 					" WHERE report_id = " + reportId + " AND " + colname + "> 1";
@@ -925,10 +934,9 @@ namespace QUALANIX
 
 				if (calcRiskAdj)
 				{
-					// As in TruncateRateConditional, the bare O/E ratio of a finer stratum may exceed 1.
 					str += " UPDATE report_data SET risk_adj_ci_low = 0 WHERE risk_adj_ci_low < 0 AND report_id = " + reportId +
 						" UPDATE report_data SET risk_adj_ci_high = 1 WHERE risk_adj_ci_high > 1 AND report_id = " + reportId +
-						((allStrats == "County, ") || (allStrats == "Hospital ID, ") || (allStrats == "") ? "" : " AND is_total_row = 'Y'");
+						(ClampsEveryRowAtOne ? "" : " AND is_total_row = 'Y'");
 				}
 
 				command = new SqlCommand(str, conn);
