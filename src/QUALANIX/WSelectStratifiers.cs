@@ -363,7 +363,7 @@ namespace QUALANIX
 			Point currentScroll;
 			currentScroll = StratGroupsPanel.AutoScrollPosition;
 			// The getter gives the scroll as negative offsets and the setter takes positive ones.
-			saveAutoScrollPosition = new Point (-currentScroll.X, -StratGroupsPanel.AutoScrollPosition.Y);
+			saveAutoScrollPosition = new Point (-currentScroll.X, -currentScroll.Y);
 			StratGroupsPanel.AutoScrollPosition = new Point(0,0);
 
 			StratGroupsPanel.SuspendLayout();
@@ -401,9 +401,8 @@ namespace QUALANIX
 		{
 			try
 			{
-				IDataObject data = e.Data;
 				// The format string has to match the name the drag source used for the data.
-				SSStratifier s = data.GetData(SSStratifier.DragFormat) as SSStratifier;
+				SSStratifier s = e.Data.GetData(SSStratifier.DragFormat) as SSStratifier;
 
 
 				if (s.IsInAStratGroup())
